@@ -1,0 +1,37 @@
+using System.Collections;
+using UnityEngine;
+
+namespace AssetBundles.GuitarSkin
+{
+	public class GuitarSkinLocalSlicingAssetLoader : GuitarSkinLocalAssetLoader
+	{
+		public GuitarSkinLocalSlicingAssetLoader(string ressourcePath, GuitarSkin skinToFill) :base(ressourcePath, skinToFill)
+		{
+		}
+
+		public override IEnumerator LoadSkin()
+        {
+			yield return LoadBundle();
+
+            var task = AssetLoader<Sprite>.Load(_assetBundle, "GUITAR-BACKGROUND",
+				    (Sprite r) =>
+				    {
+					    skin.guitarBackground = r;
+				    });
+			// The sprite must finish loading before the bundle is unloaded.
+			yield return task;
+
+			// Passing false frees the bundle but keeps the sprite the skin uses; true would
+			// destroy it.
+			_assetBundle.Unload(false);
+			_assetBundle = null;
+		}
+
+		protected override IEnumerator LoadBundle()
+		{
+			var request = AssetBundle.LoadFromFileAsync(ressourcePath);
+			yield return request;
+			_assetBundle = request.assetBundle;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Devices
+{
+    /// <summary>
+    /// Always creates DeviceManagerImpl.
+    /// </summary>
+    public class DeviceModule
+    {
+        // Factory
+        public DeviceManager CreateDeviceManager()
+		{
+		    return new DeviceManagerImpl();
+		}
+	}
+}

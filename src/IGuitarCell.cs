@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+
+public interface IGuitarCell
+{
+	event Action onCellClick;
+
+	void SetGuitarName(string text);
+
+	void SetGuitarSprite(Sprite sprite);
+
+	void SetStatText(string text);
+
+	/// <summary>
+	/// Only one icon is visible at a time, given by the value passed.
+	/// </summary>
+	void SetVisibleIcone(GuitarCellIcon icon);
+}
