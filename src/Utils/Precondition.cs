@@ -1,0 +1,15 @@
+using System;
+
+namespace Utils
+{
+    public static class Precondition
+    {
+        public static void CheckNotNull(object o)
+        {
+            if (o == null)
+            {
+                throw new ArgumentNullException();
+            }
+        }
+    }
+}
