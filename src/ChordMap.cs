@@ -121,6 +121,10 @@ public partial class ChordMap
         new ChordNameCorrespondance("F#aug",49,53,57,61,61,49),
         new ChordNameCorrespondance("Asus4",57,50,57,62,57,57),
         new ChordNameCorrespondance("A#sus4",46,53,58,63,58,46),
-        new ChordNameCorrespondance("A#",58,53,58,62,67,62)
+        new ChordNameCorrespondance("A#",58,53,58,62,67,62),
+        new ChordNameCorrespondance("C",0,48,52,55,60,64),
+        new ChordNameCorrespondance("Am",0,45,52,57,60,64),
+        new ChordNameCorrespondance("F",41,48,53,57,60,65),
+        new ChordNameCorrespondance("G",43,47,50,55,62,67)
     };
 }

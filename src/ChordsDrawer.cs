@@ -9,7 +9,7 @@ public class ChordsDrawer : MonoBehaviour, IChordsDrawer
     /// Open-string MIDI note of each string, lowest first; a fretted note's fret number is its MIDI
     /// value minus the entry for its string. Example: 45 on string 0 is fret 5.
     /// </summary>
-    private static int[] midiEmptyRef = { 40, 45, 50, 55, 59, 64 };
+    public static int[] midiEmptyRef = { 40, 45, 50, 55, 59, 64 };
 
     private static int[] possibleStartFrets = { 1, 3, 5, 7, 9 };
 

@@ -7,9 +7,10 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// One cell of the picker; shows free, premium or unlocked from the subscription state and raises a
-/// click event with its guitar.
+/// click event with its guitar. The older guitar list uses it as its IGuitarCell, without a guitar
+/// model: its presenter then sets the name, image, label and icon.
 /// </summary>
-public class GuitarCell : MonoBehaviour
+public class GuitarCell : MonoBehaviour, IGuitarCell
 {
     private const string FreeStatusText = "FREE";
     private const string LockStatusText = "PREMIUM";
@@ -30,9 +31,14 @@ public class GuitarCell : MonoBehaviour
     [SerializeField] private RectTransform _guitarStatusRectTransform;
 
     [SerializeField] private Guitar _guitarModel;
+    [SerializeField] private Text _guitarNameText;
+    [SerializeField] private Image _guitarImage;
+
+    public Camera UICamera;
 
     private InAppManager _inAppManager;
     public event Action<IGuitar> OnGuitarCellClicked;
+    public event Action onCellClick;
     private bool _isSelectedState;
 
     private void Awake()
@@ -65,6 +71,10 @@ public class GuitarCell : MonoBehaviour
         // The selection look is reapplied on every redraw because SetSelectedGuitar skips
         // redrawing while the cell is inactive.
         SetIsSelectedState(_isSelectedState); 
+        if (_guitarModel == null)
+        {
+            return;
+        }
         if (_guitarModel.IsPremium)
         {
             // Premium guitars count as unlocked only with an active subscription; free guitars
@@ -133,6 +143,27 @@ public class GuitarCell : MonoBehaviour
     public void OnGuitarClicked()
     {
         if (OnGuitarCellClicked != null) OnGuitarCellClicked(_guitarModel);
+        if (onCellClick != null) onCellClick();
+    }
+
+    public void SetGuitarName(string text)
+    {
+        _guitarNameText.text = text;
+    }
+
+    public void SetGuitarSprite(Sprite sprite)
+    {
+        _guitarImage.sprite = sprite;
+    }
+
+    public void SetStatText(string text)
+    {
+        _guitarStateText.text = text;
+    }
+
+    public void SetVisibleIcone(GuitarCellIcon icon)
+    {
+        SetGuitarState(_guitarStateText.text, icon);
     }
 
     public IGuitar GetGuitarModel()

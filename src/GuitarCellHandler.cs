@@ -62,7 +62,7 @@ public class GuitarCellHandler : MonoBehaviour, IGuitarCellHandler, IGuitarCellI
             ApplicationGraph.GetInappManager(),
             applicationGraph.musicGamingAudioEngine.GetSamplingSynthUnit(),
             this,
-            new GuitarPreviewPlayer(applicationGraph, applicationGraph.musicGamingAudioEngine.GetMultiPlayerUnit().GetPlayer(0))
+            new GuitarPreviewPlayer(applicationGraph.musicGamingAudioEngine.GetMultiPlayerUnit().GetPlayer(0))
             );
 
         presenter.Initialize();

@@ -42,7 +42,7 @@ public class GuitarCellHandlerPresenter : IGuitarCellPresenterInstantiator
             IGuitarCellHandler guitarCellHandler, 
             IGuitarHolder guitarHolder, 
             IHorizontalScrollSnapDecorator horizontalScrollSnap,
-            IApplicationRouter router,
+            ApplicationRouter router,
             InAppManager inAppManager,
             SamplingSynthUnit samplingSynth,
             IGuitarCellInstantiator cellInstantiator,
@@ -72,13 +72,15 @@ public class GuitarCellHandlerPresenter : IGuitarCellPresenterInstantiator
 
     public IGuitarHolder guitarHolder { get; private set; }
     public IHorizontalScrollSnapDecorator horizontalScrollSnap { get; private set; }
-    public IApplicationRouter router { get; private set; }
+    public ApplicationRouter router { get; private set; }
     public InAppManager inAppManager { get; private set; }
     public SamplingSynthUnit samplingSynth { get; private set; }
     public IGuitarCellInstantiator cellInstantiator { get; private set; }
     public IGuitarPreviewPlayer previewPlayer { get; private set; }
 
     public IGuitarCellPresenter[] cellPresenters { get; private set; }
+
+    private GuitarSelectionHandler selectionHandler;
 
     public void Initialize(IGuitarCellPresenterInstantiator presenterInstantiator)
     {
@@ -121,10 +123,11 @@ public class GuitarCellHandlerPresenter : IGuitarCellPresenterInstantiator
     {
         IGuitarCell cell = cellInstantiator.InstantiateCell();
 
-        // Each cell gets its own selection handler.
-        GuitarSelectionHandler handler = new GuitarSelectionHandler(router, inAppManager, samplingSynth, guitarHolder, new GuitarSelectionHandler.ErrorDisplayer());
+        // The cells share one selection handler, so each tap compares with the latest choice.
+        if (selectionHandler == null)
+            selectionHandler = new GuitarSelectionHandler(router, inAppManager, samplingSynth, guitarHolder, new ErrorDisplayer());
 
-        GuitarCellPresenter cellPresenter = new GuitarCellPresenter(cell, handler, inAppManager);
+        GuitarCellPresenter cellPresenter = new GuitarCellPresenter(cell, selectionHandler, inAppManager);
         cellPresenter.SetGuitar(guitar);
 
         return cellPresenter;

@@ -12,7 +12,10 @@ public interface IGuitarCellPresenter
 
 public interface IGuitarSelectionHandler
 {
-    void HandleGuitarSelection(IGuitar guitar);
+    event System.Action<IGuitar> OnGuitarLoadFailed;
+    bool HandleGuitarSelection(IGuitar guitar);
+    void CloseAndLoadGuitarIfNeeded();
+    IGuitar GetPreSelectedGuitar();
 }
 
 /// <summary>
@@ -84,9 +87,10 @@ public class GuitarCellPresenter : IGuitarCellPresenter
 
     private void OnCellClick()
     {
-        if (guitar != null)
+        // A tap in the list selects at once: the guitar loads as soon as it becomes the choice.
+        if (guitar != null && cellClickHandler.HandleGuitarSelection(guitar))
         {
-            cellClickHandler.HandleGuitarSelection(guitar);
+            cellClickHandler.CloseAndLoadGuitarIfNeeded();
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using Fretboard;
-using Fretboard.SelectChord;
 using UnityEngine;
 
 

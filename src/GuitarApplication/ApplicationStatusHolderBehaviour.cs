@@ -1,5 +1,7 @@
 using UnityEngine.Networking;
+using System;
 using System.Collections;
+using Async;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 
@@ -60,6 +62,16 @@ namespace GuitarApplication
         {
             // Dev counts as deployed too: only NoDeployed returns false.
             return _internalAppStatus != AppStatus.NoDeployed;
+        }
+
+        /// <summary>
+        /// Runs the status request on the graph's job executor; onDone is called whether it ends,
+        /// fails or throws.
+        /// </summary>
+        public void RunStep(Action onDone)
+        {
+            var request = AppStatusRetrievingRequest(ApplicationGraph.GetDeviceManager().GetRuntimeTypeName());
+            ApplicationGraph.GetAsyncJobExecutor().Execute(new AsyncJob(request, succeeded => onDone()));
         }
 
         public bool DidReceiveStatusFromServer()

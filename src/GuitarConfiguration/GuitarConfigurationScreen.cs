@@ -87,6 +87,7 @@ namespace GuitarConfiguration
             _guitarSelectionHandler = new GuitarSelectionHandler(_applicationRouter, _inAppMananger, samplingSynth,
                 _guitarHolder,
                 new ErrorDisplayer());
+            _guitarSelectionHandler.OnGuitarLoadFailed += OnGuitarLoadFailed;
 
             var guitarModel = _guitarSelectionHandler.GetPreSelectedGuitar();
             foreach (var guitarCell in _guitarCells)
@@ -240,6 +241,17 @@ namespace GuitarConfiguration
         private void SyncUiWithInAppManager(string inappId = null)
         {
             _unlockAllButton.gameObject.SetActive(!_inAppMananger.IsSubscribe());
+        }
+
+        /// <summary>
+        /// A failed load reverts the choice to the active guitar, so the highlight goes back to it.
+        /// </summary>
+        private void OnGuitarLoadFailed(IGuitar activeGuitar)
+        {
+            foreach (var guitarCell in _guitarCells)
+            {
+                guitarCell.SetSelectedGuitar(guitarCell.GetGuitarModel().Equals(activeGuitar));
+            }
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections;
 using Ads;
 using AdditionalContent;
 using Config;
-using Config.ConfigStorageContainer;
+using static Config.ConfigStorageContainer;
 using Devices;
 using GuitarApplication;
 using InAppOptimization;
@@ -22,7 +22,7 @@ namespace LaunchFlow
     public class LaunchFlowController
     {
         /// <summary>
-        /// This is the longest wait for the in-app manager to leave IN_PROGRESS. After it, the
+        /// This is the longest wait for the in-app manager to leave Initializing. After it, the
         /// launch goes on with whatever subscription state is known by then.
         /// </summary>
         private const int InAppManagerInitializationTimeoutSeconds = 5;
@@ -125,7 +125,7 @@ namespace LaunchFlow
                 float start = Time.realtimeSinceStartup;
 
                 yield return new WaitUntil(() =>
-                    _inAppManager.GetStatus() != InAppManagerStatus.IN_PROGRESS ||
+                    _inAppManager.GetStatus() != Status.Initializing ||
                     Time.realtimeSinceStartup - start > InAppManagerInitializationTimeoutSeconds);
             }
 

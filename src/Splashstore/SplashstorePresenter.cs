@@ -68,6 +68,7 @@ namespace Splashstore
             }
             else
             {
+                _inAppManager.OnInAppInitializedDelegate -= OnInAppManagerInitialized;
                 _inAppManager.OnInAppInitializedDelegate += OnInAppManagerInitialized;
             }
             
@@ -120,7 +121,7 @@ namespace Splashstore
 
         public void OnBackButtonClicked()
         {
-            _event.SendEvent(EventType.SplashStoreDismiss, StoreDismissReason.CloseButton.ToString());
+            _event.SendEvent(EventType.SplashStoreDismiss, StoreDismissReason.CloseButton.StringValue());
             _view.HideView();
         }
 
@@ -185,7 +186,7 @@ namespace Splashstore
             {
                 // Builds a RegionInfo for every specific culture on each call, so this costs a
                 // scan of all cultures.
-                var ri = new RegionInfo(ci.LCID);
+                var ri = new RegionInfo(ci.Name);
                 var currencySymbolEquals = String.Equals(ri.ISOCurrencySymbol, currencyCode, StringComparison.CurrentCultureIgnoreCase);
                 if (currencySymbolEquals)
                 {

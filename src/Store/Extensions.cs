@@ -14,7 +14,7 @@ namespace Store
         }
 
         public static string URLString(this VerifyReceiptURLType type) =>
-            type == VerifyReceiptURLType.Applestore
+            type == VerifyReceiptURLType.production
                 ? "https://validation.example/0.4/in_app/validation/ios"
                 : "https://dev.validation.example/0.4/in_app/validation/ios";
     }

@@ -36,6 +36,7 @@ namespace Store
 
         public void Restore(Action<bool> callback)
         {
+            callback(false);
         }
 
         public void RestoreCompleted(bool isSuccess)

@@ -65,13 +65,13 @@ namespace Store
         {
             var eventInstallationId = GameEventSender.Instance().InstallationId;
             return new BRAROTIAReceiptValidator(
-                mono: monoBehaviour,
+                monoBehaviour: monoBehaviour,
                 endAppId: endAppId, 
                 endAppKey: endAppKey,
                 eventInstallationId: eventInstallationId,
-                application: Utils.Device.Default(),
+                deviceInfoProvider: Utils.Device.Default(),
                 endInstallationId: string.Empty,
-                verifyReceiptUrlType: GetVerifyReceiptURLType()
+                service: GetVerifyReceiptURLType()
             );
         }
         

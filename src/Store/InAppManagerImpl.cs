@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Config;
@@ -137,7 +138,7 @@ namespace Store
                 var skuWithoutPrefix = sku.Substring(subscriptionAbTestPrefix.Length);
                 var skuWithoutPrefixSplit = skuWithoutPrefix.Split(new char[] {'.'});
                 var editorPrice = ExtractEditorPrice(skuWithoutPrefixSplit, _premiumPassIds.Contains(sku));
-                decimal decimalEditorPrice = decimal.Parse(editorPrice);
+                decimal decimalEditorPrice = decimal.Parse(editorPrice, CultureInfo.InvariantCulture);
                 var localizedEditorPriceString = editorPrice + "$";
                 productMetadata = new ProductMetadata(localizedEditorPriceString, string.Empty, string.Empty, "USD",
                     decimalEditorPrice);
@@ -266,15 +267,17 @@ namespace Store
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
         {
+            var payment = default(Payment);
             try
             {
-                var payment = _userProcessingPayments.First(c => e.purchasedProduct.definition.id == c.ProductId);
+                payment = _userProcessingPayments.First(c => e.purchasedProduct.definition.id == c.ProductId);
                 _userProcessingPayments.Remove(payment);
                 payment.TransactionId = _inAppManagerExtension.GetTransactionId(e);
                 return ProcessUserInitiatedPurchase(payment);
             }
             catch
             {
+                payment.OnFailure();
                 return PurchaseProcessingResult.Complete;
             }
         }
@@ -286,6 +289,10 @@ namespace Store
 
         private void AndroidVerificatorHandler(Dictionary<string, bool> verifResult)
         {
+            if (verifResult == null)
+            {
+                return;
+            }
             foreach (var productId in _premiumPassIds)
             {
                 if (verifResult.ContainsKey(productId) && verifResult[productId])
@@ -398,23 +405,17 @@ namespace Store
             var verificator = CreateBrarotiaGooglePlaySubscriptionVerificator(_monoBehaviour);
             verificator.VerifySubscription(googlePlaySubInfosList, verificationResults =>
                 {
-                    foreach (var verificationResult in verificationResults)
-                    {
-                        if (!verificationResult.Key.Equals(payment.ProductId))
-                        {
-                            continue;
-                        }
-
-                        if (verificationResult.Value)
-                        {
-                            payment.OnSuccess();
-                        }
-                        else
-                        {
-                            payment.OnFailure();
-                        }
-                    }
                     completion(verificationResults);
+                    bool verified;
+                    if (verificationResults != null && verificationResults.TryGetValue(payment.ProductId, out verified) && verified)
+                    {
+                        _controller.ConfirmPendingPurchase(_controller.products.WithID(payment.ProductId));
+                        payment.OnSuccess();
+                    }
+                    else
+                    {
+                        payment.OnFailure();
+                    }
                 }
             );
         }

@@ -61,8 +61,7 @@ namespace Store
                     CardTitle: "----",
                     CardDescription: "----");
 
-                // This handler is added on each ShowScreen call before init and is never removed,
-                // so repeated opens stack up duplicate refreshes.
+                _inappManager.OnInAppInitializedDelegate -= OnInAppManagerInitialized;
                 _inappManager.OnInAppInitializedDelegate += OnInAppManagerInitialized;
             }
         }

@@ -21,7 +21,7 @@ namespace BRAROTIA.Ads
 	    private Placement _uniqueBannerPlacement;
 	    private BRAROTIAMoPubWrapper _parentWrapper;
 	
-	    public event BannerDisplayStateDidChange BannerDisplayStateDidChangeEvent;
+	    public event BRAROTIAMoPubWrapper.BannerDisplayStateDidChange BannerDisplayStateDidChangeEvent;
 	
 	    public float BannerHeight { get; private set; }
 	

@@ -26,12 +26,12 @@ namespace BRAROTIA.Audio
         {
         }
 
-        public bool NeedToBeLoaded()
+        public override bool NeedToBeLoaded()
         {
             return false;
         }
 
-        public IEnumerator Load(Text statusText)
+        public override IEnumerator Load(Text statusText)
         {
             return null;
         }

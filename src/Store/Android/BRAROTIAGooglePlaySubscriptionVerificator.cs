@@ -146,10 +146,10 @@ namespace Store.Android {
             
             MonoBehaviour.StartCoroutine(Post(request, result =>
             {
-                // On a network or HTTP error the completion is never called, so callers get no
-                // result at all.
+                // On a network or HTTP error the completion gets null: no result.
                 if (request.isNetworkError || request.isHttpError)
                 {
+                    completion(null);
                     return;
                 } 
                 

@@ -43,7 +43,7 @@ namespace BRAROTIA.Guitar.GuitarStyle
         /// </summary>
         private static int GetNoteNumber(int stringIndex, int fretIndex)
         {
-            var emptyChordMidiNumber = ChordMap.emptyChordMidiNumbers[stringIndex];
+            var emptyChordMidiNumber = ChordsDrawer.midiEmptyRef[stringIndex];
             var noteToPlay = emptyChordMidiNumber + fretIndex;
             return noteToPlay;
         }

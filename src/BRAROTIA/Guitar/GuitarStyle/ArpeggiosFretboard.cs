@@ -122,12 +122,16 @@ namespace BRAROTIA.Guitar.GuitarStyle
             if (_fretIndicator1 == null && _fretIndicator2 == null)
                 return;
 
-            // If only indicator2 is given, this branch runs with a null indicator1, so nothing is
-            // shown.
+            // A lone indicator, first or second, takes the solo position.
             if (_fretIndicator2 == null)
             {
                 _fretIndicator1.sprite = indicator1;
                 _fretIndicator1.gameObject.transform.localPosition = _soloFretIndicatorPos;
+            }
+            else if (_fretIndicator1 == null)
+            {
+                _fretIndicator2.sprite = indicator2;
+                _fretIndicator2.gameObject.transform.localPosition = _soloFretIndicatorPos;
             }
             else
             {
@@ -181,7 +185,7 @@ namespace BRAROTIA.Guitar.GuitarStyle
 
         private static int GetNoteNumber(int stringIndex, int fretIndex)
         {
-            var emptyChordMidiNumber = ChordMap.emptyChordMidiNumbers[stringIndex];
+            var emptyChordMidiNumber = ChordsDrawer.midiEmptyRef[stringIndex];
             var noteToPlay = emptyChordMidiNumber + fretIndex;
             return noteToPlay;
         }

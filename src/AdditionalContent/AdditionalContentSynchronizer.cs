@@ -1,0 +1,9 @@
+using System;
+
+namespace AdditionalContent
+{
+    public interface AdditionalContentSynchronizer
+    {
+        void Synchronize(Action onDone);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace AdditionalContent
+{
+    public interface ExternalAccompanimentDownloader
+    {
+        event Action<string> InfoMessageChanged;
+    }
+}

@@ -1,0 +1,8 @@
+namespace AssetBundles
+{
+    public enum IntroCarouselRessourceKind
+    {
+        android_control,
+        android_variation1
+    }
+}

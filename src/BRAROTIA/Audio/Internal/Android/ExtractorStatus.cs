@@ -1,0 +1,9 @@
+namespace BRAROTIA.Audio.Internal.Android
+{
+    public enum ExtractorStatus
+    {
+        InProgress,
+        Success,
+        Error
+    }
+}

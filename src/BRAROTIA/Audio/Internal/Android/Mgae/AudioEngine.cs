@@ -1,0 +1,11 @@
+namespace BRAROTIA.Audio.Internal.Android.Mgae
+{
+    public interface AudioEngine
+    {
+        MultiPlayerUnit GetMultiPlayerUnit();
+        SamplerUnit GetSamplerUnit();
+        SamplingSynthUnit GetSamplingSynthUnit();
+        void SetAudioRendering(bool enable);
+        void Destroy();
+    }
+}

@@ -1,0 +1,7 @@
+namespace BRAROTIA.Audio
+{
+    public interface MultiPlayerUnit
+    {
+        Player GetPlayer(int index);
+    }
+}

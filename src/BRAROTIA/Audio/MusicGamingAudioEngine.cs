@@ -1,0 +1,11 @@
+namespace BRAROTIA.Audio
+{
+    public interface MusicGamingAudioEngine
+    {
+        MultiPlayerUnit GetMultiPlayerUnit();
+        SamplerUnit GetSamplerUnit();
+        SamplingSynthUnit GetSamplingSynthUnit();
+        void SetAudioRendering(bool enable);
+        void Destroy();
+    }
+}

@@ -1,0 +1,8 @@
+namespace BRAROTIA.Core.Settings
+{
+    public enum BuildTarget
+    {
+        Prototype,
+        BRAROTIA
+    }
+}

@@ -1,0 +1,7 @@
+namespace BRAROTIA.GameEvent
+{
+    public interface IGameEventSender
+    {
+        void SendEvent(EventType type, string payload);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace BRAROTIA.Guitar.FreeMode
+{
+    public interface ISelectCordsControl
+    {
+        void RefreshDetectableChord();
+        void StopDetectingTouches();
+        event Action<IMidiChord> OnSelectedUITouched;
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+public interface ICurrentChordProvider
+{
+    event Action<ICurrentChordProvider, IMidiChord> OnCurrentChodeDidChange;
+    IMidiChord GetCurrentMidiChord();
+    bool GetIsMuteRepresentationEnabled();
+}
+
+public interface IChordsList
+{
+    event Action<IChordsList> OnSelectedChodsListChanged;
+    List<IMidiChord> GetPlayableChords();
+    void AddChord(IMidiChord chord);
+    bool RemoveChord(IMidiChord chord);
+}
+
+public interface ISelectedChord
+{
+    event Action<ISelectedChord, IMidiChord> OnSelectedChodChanged;
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Config
+{
+    public interface WeeklyFeaturedTrackManager
+    {
+        void RequestWeeklyFeaturedTrack(Action<WeeklyFeaturedTrack> callback);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Devices
+{
+    public interface DeviceManager
+    {
+        RuntimeType GetRuntimeType();
+        DeviceTarget GetDeviceTarget();
+        string GetRuntimeTypeName();
+        bool IsDevelopmentBuild();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Devices
+{
+    public enum DeviceTarget
+    {
+        Android,
+        Ios,
+        NotSupported
+    }
+}

@@ -1,0 +1,9 @@
+namespace Devices
+{
+    public enum RuntimeType
+    {
+        Editor,
+        Android,
+        Ios
+    }
+}

@@ -1,0 +1,10 @@
+namespace FirstUseIndicator
+{
+    public interface IFirstUseIndicator
+    {
+        void PlayIndication();
+        void HideIndication();
+        void ValidateFirstUse();
+        bool GetIsNeverUsed();
+    }
+}

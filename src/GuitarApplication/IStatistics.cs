@@ -1,0 +1,8 @@
+namespace GuitarApplication
+{
+    public interface IStatistics
+    {
+        int GetNumberAppLaunches();
+        void IncrementNumAppLaunches();
+    }
+}

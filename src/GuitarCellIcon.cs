@@ -1,0 +1,6 @@
+public enum GuitarCellIcon
+{
+    Unlocked,
+    Premium,
+    WatchRewardAd
+}

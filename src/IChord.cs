@@ -1,0 +1,6 @@
+public interface IChord
+{
+    string GetName();
+    int[] GetFingers();
+    int GetHash();
+}

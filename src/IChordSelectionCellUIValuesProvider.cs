@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IChordSelectionCellUIValuesProvider
+{
+    Color GetCellBackgroundColor();
+    Color GetCellSelectedBackgroundColor();
+    Color GetCellSelectedTextColor();
+    Color GetCellTextColor();
+    Color GetCellAddedTextColor();
+}

@@ -1,0 +1,4 @@
+public interface IChordsDrawer
+{
+    void DrawChord(IChordContainer chord);
+}

@@ -1,0 +1,4 @@
+public interface IChordsSelectorPresenter
+{
+    void OnBackButtonClick();
+}

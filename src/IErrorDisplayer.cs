@@ -1,0 +1,4 @@
+public interface IErrorDisplayer
+{
+    void Display(string title, string message);
+}

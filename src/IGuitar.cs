@@ -1,0 +1,21 @@
+using System;
+using AssetBundles.GuitarSkin;
+using UnityEngine;
+
+public interface IGuitar
+{
+    event Action<bool> OnGuitarSelected;
+    bool isSelected { get; set; }
+
+    string FilePath { get; }
+    string GuitarName { get; }
+    bool IsPremium { get; }
+    string PreviewName { get; }
+    Sprite GuitarSelectionCellImage { get; }
+    SkinReference SkinReference { get; }
+
+    IGuitarSkinProxy GetSkinProxy();
+    void SetupSkinProxy(IGuitarSkinProxy proxy);
+    Vector2 GetArpeggiosSoundboxPosition();
+    Vector2 GetChordsSoundboxPosition();
+}

@@ -1,8 +1,0 @@
-using UnityEngine;
-
-public interface IGuitarCellHandler {
-	/// <summary>
-	/// Sets the number of pages the cells are spread over.
-	/// </summary>
-	void SetupNbPage(int nbPage);
-}

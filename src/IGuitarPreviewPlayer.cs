@@ -1,0 +1,5 @@
+public interface IGuitarPreviewPlayer
+{
+    void PlayPreviewForGuitar(IGuitar guitar);
+    void StopPreview();
+}

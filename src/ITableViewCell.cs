@@ -1,0 +1,4 @@
+public interface ITableViewCell
+{
+    int GetCellIndex();
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace InHouseAds
+{
+    public interface IInHouseStoreDisplayer
+    {
+        event Action OnInHouseStoreDismiss;
+        void DisplayInHouseStore();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace InHouseAds
+{
+    public interface InHouseAdsManager
+    {
+        bool ShowInHouseAdsIfAppropriate(Func<InHouseAdsPlacement, bool> showInHouseScreenFunction);
+    }
+}

@@ -1,0 +1,8 @@
+namespace InHouseAds
+{
+    public interface InHouseAdsStorage
+    {
+        int ReadNumberOfAdsShown();
+        void WriteNumberOfAdsShown(int n);
+    }
+}

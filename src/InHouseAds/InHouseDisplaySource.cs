@@ -1,0 +1,8 @@
+namespace InHouseAds
+{
+    public enum InHouseDisplaySource
+    {
+        EndGame,
+        PauseMenu
+    }
+}

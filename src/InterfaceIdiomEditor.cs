@@ -1,0 +1,8 @@
+/// <summary>
+/// The device idiom to preview in the editor.
+/// </summary>
+public enum InterfaceIdiomEditor
+{
+    iPhone,
+    iPad
+}

@@ -1,0 +1,4 @@
+public class StrockUserAction : IUserAction
+{
+    public MusicNoteMidiEvent note;
+}

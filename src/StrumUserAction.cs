@@ -1,0 +1,11 @@
+public class StrumUserAction : IUserAction
+{
+    public enum Orientation
+    {
+        Down,
+        Up
+    }
+
+    public MusicNoteMidiEvent[] notes;
+    public Orientation orientation;
+}

@@ -1,0 +1,6 @@
+public interface TableViewDelegate
+{
+    int numberOfRows();
+    void configureTableViewCellAtIndex(ITableViewCell cell, int index);
+    void topCellIndexChange(int topCellIndex);
+}

@@ -1,0 +1,9 @@
+namespace Utils
+{
+    public interface IDeviceInfoProvider
+    {
+        string GetDevicePlatformName();
+        string GetDeviceModel();
+        string GetCountryCode();
+    }
+}

@@ -1,0 +1,217 @@
+// Audio: the Android engine built by AudioEngineFactory, its units and the SDK stand-in they drive.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BRAROTIA.Audio;
+using GuitarHost;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class AudioTests : IDisposable
+{
+    readonly string _dir = Directory.CreateTempSubdirectory("audio").FullName;
+    readonly List<string> _lines = new List<string>();
+
+    public AudioTests()
+    {
+        StandIn.Reset(_dir);
+        StandIn.Print = line => { lock (_lines) _lines.Add(line); };
+    }
+
+    public void Dispose()
+    {
+        StandIn.Reset(_dir);
+        StandIn.Print = Console.WriteLine;
+        Directory.Delete(_dir, true);
+    }
+
+    MusicGamingAudioEngine Engine(int players = 1, int samples = 5, int tracks = 2) =>
+        new GameObject("Audio").AddComponent<AudioEngineFactory>().CreateForApp(players, samples, tracks);
+
+    string[] Audio()
+    {
+        lock (_lines)
+        {
+            var audio = _lines.Where(l => l.StartsWith("[audio] ")).Select(l => l.Substring(8)).ToArray();
+            _lines.Clear();
+            return audio;
+        }
+    }
+
+    static LoadingResult Wait(Action<Action<LoadingResult>> load)
+    {
+        LoadingResult result = null;
+        load(r => result = r);
+        Assert.True(StandIn.RunUntil(() => result != null, 2f));
+        return result;
+    }
+
+    string Extracted(string unit, string path) => Path.Combine(_dir, "game_audio", unit, path);
+
+    [Fact]
+    public void Launch_builds_the_engine_loads_samples_and_guitar_and_turns_rendering_on()
+    {
+        using var app = HostApp.Start(_dir);
+        Assert.True(StandIn.RunUntil(() => GuitarApplication.ApplicationGraph.GetMusicGamingAudioEngine() != null, 30f));
+        app.Run(1f);
+        var audio = app.Output.Where(l => l.StartsWith("[audio] ")).ToList();
+        Assert.Equal("[audio] engine created: 2 channels, 1 players, 5 samples, 2 tracks", audio[0]);
+        Assert.Contains("[audio] sample 0 loaded: SamplesBRAROTIA/pianoLearn_applause.opus", audio);
+        Assert.Contains("[audio] sample 4 loaded: SamplesBRAROTIA/pianoLearn_click.opus", audio);
+        Assert.Contains("[audio] instrument loaded: Guitars/Classic (16 note files)", audio);
+        Assert.Equal("[audio] rendering on", audio.Last());
+        Assert.True(File.Exists(Extracted("sampler", "SamplesBRAROTIA/pianoLearn_scoreUp.opus")));
+        Assert.True(File.Exists(Extracted("sampling_synth", "Guitars/Classic/note_85.opus")));
+    }
+
+    [Fact]
+    public void Sampler_maps_ids_to_native_indexes_in_insertion_order_and_relays_events()
+    {
+        var sampler = Engine().GetSamplerUnit();
+        var disk = Path.Combine(_dir, "mine.opus");
+        File.WriteAllText(disk, "");
+        var configuration = new SamplerConfiguration();
+        configuration.AddExternal("mine", disk);
+        configuration.AddInternal("click", "SamplesBRAROTIA/pianoLearn_click");
+        configuration.AddInternal("up", "SamplesBRAROTIA/pianoLearn_scoreUp");
+        Assert.True(Wait(done => sampler.Load(configuration, done)).IsSuccess());
+        var events = new List<string>();
+        sampler.SampleStarted += id => events.Add("+" + id);
+        sampler.SampleStopped += id => events.Add("-" + id);
+        Audio();
+
+        sampler.Start("up");
+        sampler.Start("mine");
+        Assert.Empty(events);
+        StandIn.Step();
+        sampler.StopAll();
+        StandIn.Step();
+
+        Assert.Equal(new[] { "+up", "+mine", "-up", "-mine" }, events);
+        Assert.Equal(new[]
+        {
+            "sample 1 started: SamplesBRAROTIA/pianoLearn_scoreUp.opus", "sample 2 started: " + disk,
+            "sample 1 stopped: SamplesBRAROTIA/pianoLearn_scoreUp.opus", "sample 2 stopped: " + disk
+        }, Audio());
+        Assert.Throws<AndroidJavaException>(() => sampler.Start("unknown"));
+    }
+
+    [Fact]
+    public void Extraction_copies_requested_files_and_removes_the_unit_s_earlier_ones()
+    {
+        var engine = Engine();
+        Assert.True(Wait(done => engine.GetSamplingSynthUnit().LoadInternal("Guitars/Electric", done)).IsSuccess());
+        var first = new SamplerConfiguration();
+        first.AddInternal("1", "SamplesBRAROTIA/pianoLearn_applause");
+        first.AddInternal("2", "SamplesBRAROTIA/pianoLearn_click");
+        Assert.True(Wait(done => engine.GetSamplerUnit().Load(first, done)).IsSuccess());
+        Assert.True(File.Exists(Extracted("sampler", "SamplesBRAROTIA/pianoLearn_applause.opus")));
+
+        var second = new SamplerConfiguration();
+        second.AddInternal("2", "SamplesBRAROTIA/pianoLearn_click");
+        Assert.True(Wait(done => engine.GetSamplerUnit().Load(second, done)).IsSuccess());
+        Assert.False(File.Exists(Extracted("sampler", "SamplesBRAROTIA/pianoLearn_applause.opus")));
+        Assert.True(File.Exists(Extracted("sampler", "SamplesBRAROTIA/pianoLearn_click.opus")));
+        Assert.True(File.Exists(Extracted("sampling_synth", "Guitars/Electric/note_40.opus")));
+
+        Assert.True(Wait(done => engine.GetSamplingSynthUnit().LoadInternal("Guitars/Folk", done)).IsSuccess());
+        Assert.False(File.Exists(Extracted("sampling_synth", "Guitars/Electric/note_40.opus")));
+        Assert.Equal(16, Directory.GetFiles(Extracted("sampling_synth", "Guitars/Folk")).Length);
+    }
+
+    [Fact]
+    public void A_missing_packaged_file_fails_the_load_with_a_result()
+    {
+        var sampler = Engine().GetSamplerUnit();
+        var configuration = new SamplerConfiguration();
+        configuration.AddInternal("1", "SamplesBRAROTIA/missing");
+        var result = Wait(done => sampler.Load(configuration, done));
+        Assert.False(result.IsSuccess());
+        Assert.Equal("Extraction failed", result.GetDescription());
+        Assert.Contains(_lines, l => l.StartsWith("[error] Extraction failed"));
+        Assert.Throws<AndroidJavaException>(() => sampler.Start("1"));
+    }
+
+    [Fact]
+    public void Notes_pedal_and_stop_all_reach_the_sdk_with_track_note_and_velocity()
+    {
+        var synth = Engine().GetSamplingSynthUnit();
+        Assert.True(Wait(done => synth.LoadInternal("Guitars/Classic", done)).IsSuccess());
+        Audio();
+
+        synth.NoteOn(0, 52, 63);
+        synth.NoteOn(1, 40, 100);
+        synth.NoteOff(0, 52);
+        synth.NoteOff(0, 52);
+        synth.PedalOn(1);
+        synth.PedalOff(1);
+        synth.StopAllNotes(true);
+        Assert.Equal(new[]
+        {
+            "note on track 0 note 52 velocity 63", "note on track 1 note 40 velocity 100", "note off track 0 note 52",
+            "pedal on track 1", "pedal off track 1", "all notes off track 0", "all notes off track 1"
+        }, Audio());
+
+        Assert.Throws<AndroidJavaException>(() => synth.NoteOn(2, 60, 63));
+        synth.SetNumberTracks(3);
+        synth.NoteOn(2, 60, 63);
+        synth.StopAllNotes(false);
+        Assert.Equal(new[] { "note on track 2 note 60 velocity 63", "all notes off track 0", "all notes off track 1", "all notes off track 2" }, Audio());
+        Assert.Throws<AndroidJavaException>(() => synth.LoadInternal("Guitars/Missing", _ => { }));
+    }
+
+    [Fact]
+    public void Guitar_preview_loads_on_player_0_plays_and_stops()
+    {
+        var player = Engine().GetMultiPlayerUnit().GetPlayer(0);
+        var states = new List<bool>();
+        player.PlayingStateChanged += (p, playing) => states.Add(playing);
+        var guitar = ScriptableObject.CreateInstance<Guitar>(g => StandIn.Set(g, "previewName", "FolkPreview"));
+        var preview = new GuitarPreviewPlayer(player);
+        Audio();
+
+        preview.PlayPreviewForGuitar(guitar);
+        Assert.False(player.IsPlaying());
+        StandIn.Step();
+        Assert.True(player.IsPlaying());
+        preview.StopPreview();
+        StandIn.Step();
+
+        Assert.False(player.IsPlaying());
+        Assert.Equal(new[] { true, false }, states);
+        Assert.Equal(new[] { "player 0 loaded: AllMusic/FolkPreview.mp3", "player 0 started: AllMusic/FolkPreview.mp3", "player 0 stopped: AllMusic/FolkPreview.mp3" }, Audio());
+    }
+
+    [Fact]
+    public void Player_refuses_a_load_while_loading_and_reports_a_missing_file()
+    {
+        var player = Engine().GetMultiPlayerUnit().GetPlayer(0);
+        LoadingResult first = null, second = null;
+        player.LoadInternal("AllMusic/ClassicPreview", r => first = r);
+        player.LoadInternal("AllMusic/ElectricPreview", r => second = r);
+        Assert.Null(first);
+        Assert.False(second.IsSuccess());
+        Assert.StartsWith("Already loading", second.GetDescription());
+        StandIn.Step();
+        Assert.True(first.IsSuccess());
+
+        var missing = Wait(done => player.LoadInternal("AllMusic/NoPreview", done));
+        Assert.False(missing.IsSuccess());
+        Assert.Equal("File not found: AllMusic/NoPreview.mp3", missing.GetDescription());
+        Assert.Throws<AndroidJavaException>(() => player.Play());
+    }
+
+    [Fact]
+    public void Rendering_and_destroy_reach_the_sdk_and_absent_units_are_refused()
+    {
+        var engine = Engine(players: 0, samples: 0);
+        engine.SetAudioRendering(true);
+        engine.SetAudioRendering(false);
+        engine.Destroy();
+        Assert.Equal(new[] { "engine created: 2 channels, 0 players, 0 samples, 2 tracks", "rendering on", "rendering off", "engine destroyed" }, Audio());
+        Assert.Throws<ApplicationException>(() => engine.GetSamplerUnit());
+        Assert.Throws<ApplicationException>(() => engine.GetMultiPlayerUnit());
+    }
+}

@@ -1,0 +1,151 @@
+// Choosing a guitar: the configuration screen's tiles, selection rules, loading and its failures; the older list.
+using System;
+using System.IO;
+using System.Linq;
+using AssetBundles.GuitarSkin;
+using GuitarApplication;
+using GuitarHost;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using Xunit;
+
+[Collection("engine")]
+public class GuitarChoiceTests : IDisposable
+{
+    const string Config = "Canvas/GuitarConfiguration/";
+    readonly string _dir = Directory.CreateTempSubdirectory("guitarchoice").FullName;
+    HostApp _app;
+
+    public void Dispose()
+    {
+        _app?.Dispose();
+        StandIn.Reset(_dir);
+        Directory.Delete(_dir, true);
+    }
+
+    void OpenConfiguration()
+    {
+        _app = HostApp.Start(_dir);
+        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        _app.Click("Canvas/FreeMode/GuitarButton");
+    }
+
+    string Label(string guitar) => _app.Find(Config + "Guitars/" + guitar + "/Status/State").GetComponent<Text>().text;
+    bool Highlighted(string guitar) => _app.Find(Config + "Guitars/" + guitar + "/TitleSelected").activeSelf;
+    bool StoreShown => _app.Find("Canvas/Store").activeInHierarchy;
+    bool Shown => _app.Find(Config.TrimEnd('/')).GetComponent<Canvas>().enabled;
+    bool Played(string preview) => StandIn.RunUntil(() => _app.Printed("player 0 started: AllMusic/" + preview), 2f);
+
+    void Subscribe()
+    {
+        _app.Click(Config + "UnlockAllButton");
+        Assert.True(StoreShown);
+        var token = StandInStore.MarkPaid(ApplicationGraph.GetSubscriptionManager().GetSku());
+        _app.WebServices.MarkTokenValid(token);
+        _app.Click("Canvas/Store/Buy");
+        Assert.True(StandIn.RunUntil(() => ApplicationGraph.GetInappManager().IsSubscribe(), 30f));
+        _app.Run(1f);
+        if (StoreShown) _app.Click("Canvas/Store/Close");
+    }
+
+    [Fact]
+    public void Tiles_show_the_subscription_state_and_a_premium_tap_opens_the_store()
+    {
+        OpenConfiguration();
+        Assert.Equal(new[] { "FREE", "PREMIUM", "PREMIUM" }, new[] { Label("Classic"), Label("Electric"), Label("Folk") });
+        Assert.True(Highlighted("Classic"));
+        Assert.False(Highlighted("Electric"));
+        Assert.True(_app.Find(Config + "UnlockAllButton").activeSelf);
+
+        _app.Click(Config + "Guitars/Electric");
+        Assert.True(StoreShown);
+        Assert.True(Played("ElectricPreview"));
+        Assert.True(Highlighted("Classic"));
+        Assert.False(Highlighted("Electric"));
+        _app.Click("Canvas/Store/Close");
+
+        Subscribe();
+        Assert.Equal(new[] { "FREE", "UNLOCKED", "UNLOCKED" }, new[] { Label("Classic"), Label("Electric"), Label("Folk") });
+        Assert.False(_app.Find(Config + "UnlockAllButton").activeSelf);
+    }
+
+    [Fact]
+    public void Close_loads_and_saves_a_new_choice_and_a_failed_load_reverts_the_highlight()
+    {
+        OpenConfiguration();
+        Subscribe();
+        _app.Output.Clear();
+        _app.Click(Config + "CloseButton");
+        Assert.False(Shown);
+        Assert.False(_app.Printed("instrument loaded"));
+
+        _app.Click("Canvas/FreeMode/GuitarButton");
+        _app.Click(Config + "Guitars/Electric");
+        Assert.False(StoreShown);
+        Assert.True(Highlighted("Electric"));
+        Assert.False(Highlighted("Classic"));
+        _app.Click(Config + "CloseButton");
+        Assert.True(StandIn.RunUntil(() => _app.Printed("[audio] instrument loaded: Guitars/Electric"), 10f));
+        _app.Run(0.5f);
+        Assert.Equal("1", File.ReadAllText(Path.Combine(_dir, "GuitarHolder.dat")));
+
+        var holder = (GuitarHolder)StandIn.Get(_app.Find(Config.TrimEnd('/')).GetComponent<GuitarConfiguration.GuitarConfigurationScreen>(), "_guitarHolder");
+        holder.Items[2].SetupSkinProxy(new FailingSkinProxy());
+        _app.Click("Canvas/FreeMode/GuitarButton");
+        foreach (var (online, message) in new[] { (false, "No internet connection | Connect to internet and try again."), (true, "Error | An error occurred") })
+        {
+            _app.Execute(online ? "online" : "offline");
+            _app.Click(Config + "Guitars/Folk");
+            Assert.True(Highlighted("Folk"));
+            _app.Click(Config + "CloseButton");
+            _app.Run(0.5f);
+            Assert.Contains(_app.Output, l => l.StartsWith("[popup] " + message + " |"));
+            _app.Execute("popup OK");
+            Assert.True(Highlighted("Electric"));
+            Assert.False(Highlighted("Folk"));
+        }
+        Assert.Equal("1", File.ReadAllText(Path.Combine(_dir, "GuitarHolder.dat")));
+        _app.Click(Config + "CloseButton");
+        Assert.False(Shown);
+    }
+
+    [Fact]
+    public void The_older_list_pages_previews_selects_and_blurs_its_cells()
+    {
+        OpenConfiguration();
+        _app.Click(Config + "CloseButton");
+        _app.Click("Canvas/FreeMode/GuitarListButton");
+        _app.Run(0.5f);
+        var cells = _app.Find("Canvas/GuitarList/Carousel").GetComponentsInChildren<GuitarCell>();
+        Assert.Equal(new[] { "Classic", "Electric", "Folk" }, cells.Select(c => c.transform.Find("Name").GetComponent<Text>().text));
+        Assert.Equal(new[] { "FREE", "PREMIUM", "PREMIUM" }, cells.Select(c => c.transform.Find("Status/State").GetComponent<Text>().text));
+        Assert.Equal(3, _app.Find("Canvas/GuitarList/Pages").transform.childCount);
+        Assert.True(Played("ClassicPreview"));
+
+        _app.Find("Canvas/GuitarList/Carousel").GetComponent<HorizontalScrollSnap>().GoToScreen(2);
+        Assert.True(Played("FolkPreview"));
+
+        cells[1].OnGuitarClicked();
+        Assert.True(StoreShown);
+        _app.Click("Canvas/Store/Close");
+
+        Texture blurred = null;
+        ApplicationGraph.GetApplicationRouter().GetBlurObject().cameraBlur.onCameraBlurRenderImage += (plain, blur, on) => blurred = blur;
+        _app.Run(0.1f);
+        Assert.NotNull(blurred);
+        Assert.Same(blurred, _app.Find("Canvas/GuitarList").GetComponent<GuitarList>().cellBackgroundBlurMaterial.GetTexture("_ScreenTexture"));
+
+        _app.Click("Canvas/GuitarList/UnlockAllButton");
+        Assert.True(StoreShown);
+        _app.Click("Canvas/Store/Close");
+        _app.Click("Canvas/GuitarList/CloseButton");
+        Assert.False(_app.Find("Canvas/GuitarList").activeSelf);
+    }
+
+    sealed class FailingSkinProxy : IGuitarSkinProxy
+    {
+        public void GetSkin(Action<IGuitarSkin, bool> callback) => callback(null, false);
+    }
+}

@@ -1,0 +1,317 @@
+// Store, subscription and splash store rules through the app's own classes on the engine stand-in.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Async;
+using BRAROTIA.GameEvent;
+using Config;
+using Devices;
+using GuitarHost;
+using InAppOptimization;
+using Splashstore;
+using Store;
+using Subscription;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("engine")]
+public class StoreTests : IDisposable
+{
+    static readonly string Weekly = InAppConst.GetSubscriptionVariationSku("subscription.weekly.07.07.99", DeviceTarget.Android);
+    readonly string _dir = Path.Combine(Path.GetTempPath(), "store-tests-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> _out = new List<string>();
+    readonly GameEventSender _sender;
+    WebServicesStandIn _web;
+    InAppManagerImpl _iap;
+    InAppManager _store;
+    SubscriptionManagerImpl _subscription;
+    StoreScreen _screen;
+    StoreRouterImpl _router;
+    bool _loader;
+
+    public StoreTests()
+    {
+        Directory.CreateDirectory(_dir);
+        StandIn.Reset(_dir);
+        StandIn.Print = line => { lock (_out) _out.Add(line); };
+        _sender = GameEventSender.Instance();
+    }
+
+    public void Dispose()
+    {
+        StandIn.Print = Console.WriteLine;
+        _web?.Dispose();
+    }
+
+    void Start(bool online = true)
+    {
+        if (online && _web == null) _web = WebServicesStandIn.Start();
+        _iap = new InAppManagerImpl(_sender, new ConfigStoragePersistent(), new DeviceManagerImpl());
+        _subscription = new SubscriptionManagerImpl(_iap, new DeviceManagerImpl(), Weekly);
+        _store = new InAppManagerWrapperWithLoader(_iap, visible => _loader = visible);
+        _screen = (StoreScreen)StoreScreens.BuildStore(new GameObject("Canvas").transform);
+        var presenter = new StorePresenterImpl(_screen, _store, _sender, _subscription, new i18n.LocalizationManager());
+        _screen.SetPresenter(presenter);
+        _router = new StoreRouterImpl(presenter, _sender);
+    }
+
+    void Click(string button) => _screen.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+    string Text(string name) => _screen.transform.Find(name).GetComponent<Text>().text;
+    bool Printed(string text) { lock (_out) return _out.Any(l => l.Contains(text)); }
+    string SavedUnlocks => File.ReadAllText(Path.Combine(_dir, "iapData.dat"));
+
+    [Fact]
+    public void APaidPurchaseWithAValidTokenUnlocksIsSavedAndClosesTheStoreBackToItsOpener()
+    {
+        Start();
+        bool? subscribedOnReturn = null;
+        _router.ShowGuitarSelectionMenuInterface += () => subscribedOnReturn = _store.IsSubscribe();
+        _router.ShowStoreFromSelectLockedGuitar();
+        Assert.True(_screen.gameObject.activeSelf);
+        Assert.Equal("Start your 7-day free trial", Text("CardTitle"));
+        Assert.Equal("then $7.99 per week", Text("CardDescription"));
+        Assert.True(Printed("[event] StoreDisplay CLICK_LOCKED_GUITAR"));
+
+        _web.MarkTokenValid(StandInStore.MarkPaid(Weekly));
+        Click("Buy");
+        Assert.True(StandIn.RunUntil(() => subscribedOnReturn != null, 5));
+
+        Assert.True(subscribedOnReturn);
+        Assert.False(_loader);
+        Assert.False(_screen.gameObject.activeSelf);
+        Assert.True(Printed("[store] confirm " + Weekly));
+        Assert.True(Printed("[event] StoreDismiss " + Weekly));
+        Assert.Contains(Weekly, SavedUnlocks);
+
+        // The next start delivers the receipt again, and the service still validates it.
+        var unlocked = new List<string>();
+        var restarted = new InAppManagerImpl(_sender, new ConfigStoragePersistent(), new DeviceManagerImpl());
+        restarted.OnInAppsUnlockedDelegate += unlocked.Add;
+        Assert.True(restarted.IsSubscribe());
+        Assert.True(StandIn.RunUntil(() => unlocked.Contains(Weekly), 5));
+        Assert.True(restarted.IsSubscribe());
+        Assert.Contains(Weekly, SavedUnlocks);
+    }
+
+    [Fact]
+    public void UnpaidOrUnvalidatedPurchasesStayLockedWithTheLoaderHiddenAndTheStoreOpen()
+    {
+        Start();
+        var returned = false;
+        _router.ShowGuitarSelectionMenuInterface += () => returned = true;
+        _router.ShowStoreFromClickUnlockAllOnGuitarList();
+        Assert.True(Printed("[event] StoreDisplay GUITAR_STORE_NAV_BAR"));
+
+        Click("Buy");
+        Assert.True(Printed("[store] result " + Weekly + ": unpaid"));
+        Assert.True(Printed("[event] ClickBuy"));
+        Assert.False(_loader);
+        StandIn.Run(1);
+        Assert.False(_store.IsSubscribe());
+        Assert.True(_screen.gameObject.activeSelf);
+
+        // Paid at the store, but the validation service refuses a token no test marked valid.
+        StandInStore.MarkPaid(Weekly);
+        Click("Buy");
+        Assert.True(_loader);
+        Assert.True(StandIn.RunUntil(() => !_loader, 5));
+        Assert.False(_store.IsSubscribe());
+        Assert.False(Printed("[store] confirm"));
+        Assert.True(_screen.gameObject.activeSelf);
+
+        // No answer from the validation service: the purchase fails instead of waiting for good.
+        Environment.SetEnvironmentVariable("WEB_SERVICES_URL", "http://127.0.0.1:9");
+        StandInStore.MarkPaid(Weekly);
+        Click("Buy");
+        Environment.SetEnvironmentVariable("WEB_SERVICES_URL", _web.Url);
+        Assert.True(StandIn.RunUntil(() => !_loader, 5));
+        Assert.True(Printed("/android -> 0 ("));
+        Assert.False(_store.IsSubscribe());
+        Assert.False(returned);
+    }
+
+    [Fact]
+    public void BuyingWithNoNetworkShowsThePopupAndBuysNothing()
+    {
+        Start();
+        _router.ShowStoreFromFreeModeInterface();
+        Application.internetReachability = NetworkReachability.NotReachable;
+        Click("Buy");
+
+        Assert.Equal("No internet connection", MNPopup.Last.title);
+        Assert.Equal(new[] { "OK" }, MNPopup.Last.buttons);
+        Assert.True(Printed("[popup] No internet connection | Connect to internet and try again. | [OK]"));
+        Assert.False(Printed("[store] purchase"));
+        Assert.False(Printed("[event] ClickBuy"));
+        Assert.False(_loader);
+        Assert.True(MNPopup.Press("OK"));
+        Assert.True(_screen.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void RestoreAnswersAtOnceAndHidesTheLoader()
+    {
+        Start();
+        _router.ShowStoreFromFreeModeInterface();
+        Click("Restore");
+
+        Assert.False(_loader);
+        Assert.True(_screen.gameObject.activeSelf);
+        Assert.False(Printed("[event] StoreDismiss"));
+
+        bool? answer = null;
+        _store.Restore(b => answer = b);
+        Assert.False(answer);
+    }
+
+    [Fact]
+    public void AtStartSavedUnlocksAreCheckedAgainstTheStoreReceipts()
+    {
+        // No receipt at all: everything is locked at once.
+        File.WriteAllText(Path.Combine(_dir, "iapData.dat"), "[\"" + Weekly + "\"]");
+        Start();
+        Assert.False(_store.IsSubscribe());
+        Assert.Equal("[]", SavedUnlocks);
+        Assert.True(Printed("[store] init 11 products, 0 with a receipt"));
+
+        // A receipt the service refuses: the saved unlock goes once the answer is in.
+        StandInStore.MarkPaid(Weekly);
+        _router.ShowStoreFromFreeModeInterface();
+        Click("Buy");
+        Assert.True(StandIn.RunUntil(() => !_loader, 5));
+        File.WriteAllText(Path.Combine(_dir, "iapData.dat"), "[\"" + Weekly + "\"]");
+        var locked = new List<string>();
+        var restarted = new InAppManagerImpl(_sender, new ConfigStoragePersistent(), new DeviceManagerImpl());
+        restarted.OnInAppsLockedDelegate += locked.Add;
+        Assert.True(Printed("[store] init 11 products, 1 with a receipt"));
+        Assert.True(restarted.IsSubscribe());
+        Assert.True(StandIn.RunUntil(() => locked.Contains(Weekly), 5));
+        Assert.False(restarted.IsSubscribe());
+        Assert.Equal("[]", SavedUnlocks);
+    }
+
+    [Fact]
+    public void TheOptimizationVariationPicksTheSkuThatTheStoreShows()
+    {
+        _web = WebServicesStandIn.Start();
+        var storage = new MemoryStorage();
+        var optimization = new InAppOptimizationManagerImpl(new DeviceManagerImpl(), new AsyncJobExecutor(_sender), storage);
+        string sku = null;
+        optimization.RequestVariation(v => sku = InAppOptimizationVariationConverter.ExtractSku(v, DeviceTarget.Android));
+        Assert.True(StandIn.RunUntil(() => sku != null, 5));
+        Assert.Equal(InAppConst.GetSubscriptionVariationSku(_web.Variations["test_0001"], DeviceTarget.Android), sku);
+        Assert.Contains(sku, InAppConst.GetSubscriptionAbTestSkus(DeviceTarget.Android));
+        Assert.False(storage.Saved.IsLocal());
+
+        Start();
+        _subscription.SetSku(sku);
+        _router.ShowStoreFromFreeModeInterface();
+        Assert.Equal("then $19.99 per month", Text("CardDescription"));
+        Click("Buy");
+        Assert.True(Printed("[store] purchase " + sku + " $19.99"));
+
+        // The stored variation is used again without a request.
+        string again = null;
+        new InAppOptimizationManagerImpl(new DeviceManagerImpl(), new AsyncJobExecutor(_sender), storage)
+            .RequestVariation(v => again = v.GetVariation());
+        Assert.Equal("subscription.monthly.07.19.99", again);
+
+        // With no network and nothing stored, the default variation is used.
+        Application.internetReachability = NetworkReachability.NotReachable;
+        InAppOptimizationVariation offline = null;
+        new InAppOptimizationManagerImpl(new DeviceManagerImpl(), new AsyncJobExecutor(_sender), new MemoryStorage())
+            .RequestVariation(v => offline = v);
+        Assert.True(StandIn.RunUntil(() => offline != null, 5));
+        Assert.True(offline.IsLocal());
+        Assert.Equal(Weekly, InAppOptimizationVariationConverter.ExtractSku(offline, DeviceTarget.Android));
+    }
+
+    [Theory]
+    [InlineData("subscription.weekly.07.04.99", SubscriptionDuration.Weekly, "$4.99", "4.99$")]
+    [InlineData("subscription.monthly.07.29.99", SubscriptionDuration.Monthly, "$29.99", "29.99$")]
+    [InlineData("subscription.annually.07.99.99", SubscriptionDuration.Annually, "$99.99", "99.99$")]
+    public void SkuFieldsGiveDurationTrialAndPrice(string variation, SubscriptionDuration duration, string price, string skuPrice)
+    {
+        Start(online: false);
+        var sku = InAppConst.GetSubscriptionVariationSku(variation, DeviceTarget.Android);
+        _subscription.SetSku(sku);
+        var details = _subscription.GetSubscriptionDetails();
+        Assert.Equal(duration, details.GetSubscriptionDuration());
+        Assert.Equal(7, details.GetFreeTrialPeriod());
+        Assert.Equal(price, details.GetPrice());
+        Assert.Equal(skuPrice, SkuUtils.GetPriceFromSku(sku, DeviceTarget.Android, "none"));
+
+        _subscription.SetSku("googleplay.com.brarotia.guitar.weeklypremiumsub");
+        Assert.Equal(SubscriptionDuration.Unknown, _subscription.GetSubscriptionDetails().GetSubscriptionDuration());
+        Assert.Equal(0, _subscription.GetSubscriptionDetails().GetFreeTrialPeriod());
+        Assert.Equal("none", SkuUtils.GetPriceFromSku("googleplay.com.brarotia.guitar.weeklypremiumsub", DeviceTarget.Android, "none"));
+
+        var skus = InAppConst.GetSubscriptionAbTestSkus(DeviceTarget.Android).ToList();
+        Assert.Equal(9, skus.Distinct().Count());
+        Assert.All(skus, s => Assert.NotNull(_iap.ProductDetailsForId(s)));
+        Assert.False("googleplay.com.brarotia.guitar.weeklypremiumsub".StartsWith(InAppConst.GetSubscriptionAbTestSkuPrefix(DeviceTarget.Android)));
+    }
+
+    [Fact]
+    public void CloseAndNoThanksSendTheSameDismissReason()
+    {
+        Start(online: false);
+        var returned = false;
+        _router.ShowFreeModeInterface += () => returned = true;
+        _router.ShowStoreFromOpeningApp();
+        Click("Close");
+        Assert.True(returned);
+        Assert.False(_screen.gameObject.activeSelf);
+        Assert.True(Printed("[event] StoreDisplay OPENING_APP"));
+        Assert.True(Printed("[event] StoreDismiss CLOSE_BUTTON"));
+
+        var view = new SplashView();
+        var splash = new SplashstorePresenter(view, _store, _sender, new DeviceManagerImpl(), new i18n.LocalizationManager(), _subscription);
+        splash.ShowScreen();
+        splash.OnBackButtonClicked();
+        Assert.True(view.Hidden);
+        Assert.True(Printed("[event] SplashStoreDismiss CLOSE_BUTTON"));
+
+        var values = Enum.GetValues(typeof(StoreDisplaySource)).Cast<StoreDisplaySource>().Select(s => s.StringValue());
+        Assert.Equal(9, values.Distinct().Count());
+        Assert.NotEqual(StoreDismissReason.CloseButton.StringValue(), StoreDismissReason.Restore.StringValue());
+    }
+
+    [Fact]
+    public void TheSplashStoreShowsTheOfferWithTheUndiscountedPriceStruckThrough()
+    {
+        Start(online: false);
+        var view = new SplashView();
+        var splash = new SplashstorePresenter(view, _store, _sender, new DeviceManagerImpl(), new i18n.LocalizationManager(), _subscription);
+        splash.ShowScreen();
+        Assert.True(Printed("[event] SplashStoreDisplay"));
+        Assert.Equal("No thanks", view.NoThanks);
+        Assert.Equal("<color=#FF0000><s><b>$15.98</b></s></color> $7.99 per week", view.Price);
+        Assert.Equal("$9.98", SplashstorePresenter.CreateSubscriptionRealInitialPriceText(4.99m, "USD", 0.5m));
+
+        splash.OnBuyButtonClicked();
+        Assert.True(Printed("[store] result " + Weekly + ": unpaid"));
+        Assert.False(view.Hidden);
+        Assert.False(_loader);
+    }
+
+    class SplashView : SplashstoreView
+    {
+        public string Price, NoThanks;
+        public bool Hidden;
+        public void DisplayiOSPrice(string price) => Price = price;
+        public void DisplayiOSView(string tos, string noThanksText) => NoThanks = noThanksText;
+        public void DisplayAndroidView(string noThanksText) => NoThanks = noThanksText;
+        public void HideView() => Hidden = true;
+    }
+
+    class MemoryStorage : InAppOptimizationStorage
+    {
+        public InAppOptimizationVariationData Saved;
+        public void Save(InAppOptimizationVariationData v) => Saved = v;
+        public InAppOptimizationVariationData Load() => Saved;
+    }
+}
