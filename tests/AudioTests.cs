@@ -54,8 +54,8 @@ public class AudioTests : IDisposable
     public void Launch_builds_the_engine_loads_samples_and_guitar_and_turns_rendering_on()
     {
         using var app = HostApp.Start(_dir);
-        Assert.True(StandIn.RunUntil(() => GuitarApplication.ApplicationGraph.GetMusicGamingAudioEngine() != null, 30f));
-        app.Run(1f);
+        app.Click("Canvas/IntroCarousel/CloseButton");
+        app.Run(2f);
         var audio = app.Output.Where(l => l.StartsWith("[audio] ")).ToList();
         Assert.Equal("[audio] engine created: 2 channels, 1 players, 5 samples, 2 tracks", audio[0]);
         Assert.Contains("[audio] sample 0 loaded: SamplesBRAROTIA/pianoLearn_applause.opus", audio);
@@ -64,6 +64,8 @@ public class AudioTests : IDisposable
         Assert.Equal("[audio] rendering on", audio.Last());
         Assert.True(File.Exists(Extracted("sampler", "SamplesBRAROTIA/pianoLearn_scoreUp.opus")));
         Assert.True(File.Exists(Extracted("sampling_synth", "Guitars/Classic/note_85.opus")));
+        Assert.NotNull(GuitarApplication.ApplicationGraph.GetMusicGamingAudioEngine());
+        Assert.True(app.Find("Canvas/FreeMode").activeInHierarchy);
     }
 
     [Fact]

@@ -135,7 +135,7 @@ public class GuitarChoiceTests : IDisposable
         ApplicationGraph.GetApplicationRouter().GetBlurObject().cameraBlur.onCameraBlurRenderImage += (plain, blur, on) => blurred = blur;
         _app.Run(0.1f);
         Assert.NotNull(blurred);
-        Assert.Same(blurred, _app.Find("Canvas/GuitarList").GetComponent<GuitarList>().cellBackgroundBlurMaterial.GetTexture("_ScreenTexture"));
+        Assert.Same(blurred, _app.Find("Canvas/GuitarList").GetComponent<GuitarList>().cellBackgroundBlurMaterial.GetTexture(Shader.PropertyToID("_ScreenTexture")));
 
         _app.Click("Canvas/GuitarList/UnlockAllButton");
         Assert.True(StoreShown);

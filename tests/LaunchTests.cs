@@ -37,6 +37,7 @@ public class LaunchTests : IDisposable
         return new GameObject("Runner").AddComponent<Runner>();
     }
 
+    // The data folder is kept: some app classes fix their file paths once per process.
     public void Dispose()
     {
         _web?.Dispose();

@@ -21,6 +21,11 @@ namespace GuitarHost
         {
             var app = new HostApp();
             StandIn.Reset(dataDir);
+            // A start is a new process: the app's singletons begin empty.
+            ClearStatic(typeof(SelectedChordsList), "_default");
+            ClearStatic(typeof(GuitarApplication.ApplicationStatusHolderBehaviour), "_instance");
+            ClearStatic(typeof(BRAROTIA.GameEvent.GameEventSender), "_instance");
+            ClearStatic(typeof(BRAROTIA.Ads.BRAROTIAMoPubWrapper), "_instance");
             StandIn.Print = line =>
             {
                 lock (app.Output) app.Output.Add(line);
@@ -36,6 +41,10 @@ namespace GuitarHost
             app.Run(seconds);
             return app;
         }
+
+        private static void ClearStatic(Type type, string field) =>
+            type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, null);
 
         public void Run(float seconds) => StandIn.Run(seconds);
 

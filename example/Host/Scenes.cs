@@ -46,7 +46,6 @@ namespace GuitarHost
             var carousel = LaunchScreens.BuildCarousel(canvas);
             var loaderOverlay = LaunchScreens.BuildLoaderOverlay(canvas);
             AdsObjects.Build();
-            MiscObjects.Build(canvas);
 
             // The free-mode buttons open the other screens, as the scene's button events do.
             Button(freeMode.transform, "GuitarButton", () => configuration.Show());
@@ -67,6 +66,7 @@ namespace GuitarHost
             StandIn.Set(graph, "_storeView", store);
             StandIn.Set(graph, "_introCarouselScreen", carousel);
             application.SetActive(true);
+            MiscObjects.Build(canvas);
         }
 
         private static void Button(Transform parent, string name, System.Action onClick)

@@ -111,7 +111,7 @@ namespace GuitarApplication
 
             _launchFlowController = new LaunchFlowController(
                 this,
-                new LoadSoundSystemStep(this, new AudioEngineFactory(), _guitarHolder),
+                new LoadSoundSystemStep(this, gameObject.AddComponent<AudioEngineFactory>(), _guitarHolder),
                 _additionalContent,
                 new DisplayCarouselStep(_introCarouselScreen, _inAppManager, _applicationRouter, _weeklyFeaturedTrackManager, this),
                 _applicationRouter,

@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal readonly Stack<int> pushFrames = new Stack<int>();
         internal object waiting;
         internal int yieldFrame;
         internal double resumeAt;
@@ -96,11 +97,12 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!owner || !owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
+                Debug.LogError($"Coroutine couldn't be started because the the game object '{(ReferenceEquals(owner, null) ? "null" : owner.name)}' is inactive!");
                 return null;
             }
             var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
+            co.pushFrames.Push(-1);
             running.Add(co);
             Advance(co);
             return co;
@@ -116,9 +118,20 @@ namespace UnityEngine
                 try { more = top.MoveNext(); }
                 catch (Exception e) { co.done = true; Debug.LogException(e); break; }
                 if (co.done) break;
-                if (!more) { co.stack.Pop(); continue; }
+                if (!more)
+                {
+                    co.stack.Pop();
+                    // As in Unity, a parent waiting on a nested routine resumes no sooner than the next frame.
+                    if (co.pushFrames.Pop() == Engine.frameCount && co.stack.Count > 0)
+                    {
+                        co.waiting = null;
+                        co.yieldFrame = Engine.frameCount;
+                        break;
+                    }
+                    continue;
+                }
                 var y = top.Current;
-                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { co.stack.Push(nested); co.pushFrames.Push(Engine.frameCount); continue; }
                 co.waiting = y;
                 co.yieldFrame = Engine.frameCount;
                 if (y is WaitForSeconds w) co.resumeAt = Engine.time + w.seconds;
