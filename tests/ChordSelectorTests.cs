@@ -19,7 +19,6 @@ public class ChordSelectorTests : IDisposable
     public void Dispose()
     {
         _app?.Dispose();
-        RestartChordList();
         Directory.Delete(_dir, true);
     }
 
@@ -28,7 +27,6 @@ public class ChordSelectorTests : IDisposable
 
     HostApp Open()
     {
-        RestartChordList();
         _app = HostApp.Start(_dir);
         _app.Click("Canvas/IntroCarousel/CloseButton");
         Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));

@@ -28,7 +28,10 @@ public class GuitarChoiceTests : IDisposable
     void OpenConfiguration()
     {
         _app = HostApp.Start(_dir);
-        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        const string carousel = "Canvas/IntroCarousel";
+        Assert.True(StandIn.RunUntil(() => _app.Find(carousel).activeInHierarchy || _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        if (_app.Find(carousel).activeInHierarchy) _app.Click(carousel + "/CloseButton");
+        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 10f));
         _app.Click("Canvas/FreeMode/GuitarButton");
     }
 
@@ -103,6 +106,7 @@ public class GuitarChoiceTests : IDisposable
             _app.Run(0.5f);
             Assert.Contains(_app.Output, l => l.StartsWith("[popup] " + message + " |"));
             _app.Execute("popup OK");
+            if (!Highlighted("Electric")) throw new Exception(string.Join("\n", _app.Output.Where(l => !l.StartsWith("[show]")).TakeLast(40)) + "\nsel=" + holder.selectedIndex + " C=" + Highlighted("Classic") + " F=" + Highlighted("Folk") + " ev=" + (StandIn.Get(StandIn.Get(_app.Find("Canvas/GuitarConfiguration").GetComponent<GuitarConfiguration.GuitarConfigurationScreen>(), "_guitarSelectionHandler"), "OnGuitarLoadFailed") != null));
             Assert.True(Highlighted("Electric"));
             Assert.False(Highlighted("Folk"));
         }

@@ -31,14 +31,17 @@ public class PlayStylesTests : IDisposable
     {
         _app?.Dispose();
         _app = HostApp.Start(_dir);
-        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode/PlayStyles").activeInHierarchy, 30f));
+        const string carousel = "Canvas/IntroCarousel";
+        Assert.True(StandIn.RunUntil(() => _app.Find(carousel).activeInHierarchy || _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        if (_app.Find(carousel).activeInHierarchy) _app.Click(carousel + "/CloseButton");
+        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 10f));
         _app.Click("Canvas/FreeMode/GuitarButton");
     }
 
-    bool Active(string path) => _app.Find(path).activeInHierarchy;
+    bool Active(string path) => _app.Find(path.TrimEnd('/')).activeInHierarchy;
 
     ArpeggiosNoteCell Cell(int fret, int stringIndex) =>
-        _app.Find(Arpeggios + "Background/Neck/Fret" + fret).GetComponentsInChildren<ArpeggiosNoteCell>()[stringIndex];
+        _app.Find(Arpeggios + "Background/Neck/Fret" + fret).GetComponentsInChildren<ArpeggiosNoteCell>(true)[stringIndex];
 
     float X(string path) => _app.Find(path).transform.localPosition.x;
 

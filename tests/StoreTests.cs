@@ -298,6 +298,38 @@ public class StoreTests : IDisposable
         Assert.False(_loader);
     }
 
+    [Fact]
+    public void ThroughTheHostTheStoreAndTheSplashStoreOpenStayLockedAndClose()
+    {
+        using (var first = HostApp.Start(_dir))
+        {
+            first.Click("Canvas/IntroCarousel/CloseButton");
+            first.Run(3);
+            first.Click("Canvas/FreeMode/GuitarButton");
+            first.Click("Canvas/GuitarConfiguration/Guitars/Electric");
+            Assert.True(first.Printed("[event] StoreDisplay CLICK_LOCKED_GUITAR"));
+            Assert.Equal("then $19.99 per month", first.Find("Canvas/Store/CardDescription").GetComponent<Text>().text);
+            first.Click("Canvas/Store/Buy");
+            Assert.True(first.Printed(": unpaid"));
+            Assert.True(first.Find("Canvas/Store").activeSelf);
+            first.Click("Canvas/Store/Close");
+            Assert.True(first.Printed("[event] StoreDismiss CLOSE_BUTTON"));
+            Assert.False(first.Find("Canvas/Store").activeSelf);
+        }
+
+        using var app = HostApp.Start(_dir);
+        app.Click("Canvas/IntroCarousel/CloseButton");
+        Assert.True(StandIn.RunUntil(() => app.Printed("[event] SplashStoreDisplay"), 5));
+        Assert.Equal("<color=#FF0000><s><b>$39.98</b></s></color> $19.99 per month",
+            app.Find("Canvas/SplashStore/Screen/Price").GetComponent<TMPro.TMP_Text>().text);
+        app.Click("Canvas/SplashStore/Screen/Buy");
+        Assert.True(app.Printed(": unpaid"));
+        Assert.True(app.Find("Canvas/SplashStore/Screen").activeSelf);
+        app.Click("Canvas/SplashStore/Screen/AndroidView/NoThanks");
+        Assert.True(app.Printed("[event] SplashStoreDismiss CLOSE_BUTTON"));
+        Assert.False(app.Find("Canvas/SplashStore/Screen").activeSelf);
+    }
+
     class SplashView : SplashstoreView
     {
         public string Price, NoThanks;

@@ -46,7 +46,6 @@ namespace GuitarHost
         {
             var go = Child("ArpeggiosScreen", parent);
             go.SetActive(false);
-            var screen = go.AddComponent<ArpeggiosScreen>();
             var background = Child("Background", go.transform);
             var neck = Child("Neck", background.transform);
             var cellPrefab = BuildNoteCellPrefab();
@@ -73,6 +72,9 @@ namespace GuitarHost
             for (int i = 0; i < 6; i++)
                 guitarStrings[i] = BuildString(strings.transform, i);
 
+            var hud = BuildHud(go.transform);
+            // Last child: the fretboards (disabled, as the screen enables them) wake before the screen.
+            var screen = Child("Screen", go.transform).AddComponent<ArpeggiosScreen>();
             StandIn.Set(screen, "_guitarHolder", holder);
             StandIn.Set(screen, "_backgroundContainer", background);
             StandIn.Set(screen, "_backgroundRenderer", Child("Guitar", background.transform).AddComponent<SpriteRenderer>());
@@ -83,7 +85,7 @@ namespace GuitarHost
             StandIn.Set(screen, "_neckMaxDistance4By3", (Frets - 4) * FretWidth);
             StandIn.Set(screen, "_fretboards", fretboards);
             StandIn.Set(screen, "_guitarStrings", guitarStrings);
-            BuildHud(go.transform, screen);
+            StandIn.Set(hud, "_arpeggiosScreen", screen);
             return go;
         }
 
@@ -109,7 +111,7 @@ namespace GuitarHost
             return cell;
         }
 
-        private static void BuildHud(Transform parent, ArpeggiosScreen screen)
+        private static ArpeggiosHud BuildHud(Transform parent)
         {
             var hud = Child("Hud", parent);
             var scaler = hud.AddComponent<CanvasScaler>();
@@ -129,8 +131,8 @@ namespace GuitarHost
 
             var arpeggiosHud = hud.AddComponent<ArpeggiosHud>();
             StandIn.Set(arpeggiosHud, "_neckSlider", slider);
-            StandIn.Set(arpeggiosHud, "_arpeggiosScreen", screen);
             StandIn.Set(arpeggiosHud, "_bottomBarLayout", layout);
+            return arpeggiosHud;
         }
 
         private static GuitarString BuildString(Transform parent, int index)

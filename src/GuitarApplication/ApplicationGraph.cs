@@ -26,7 +26,7 @@ namespace GuitarApplication
     {
         [SerializeField] private GuitarHolder _guitarHolder = null;
         [SerializeField] private ApplicationRouter _applicationRouter = null;
-        [SerializeField] private MonoBehaviour _storeView = null;
+        [SerializeField] private StoreScreen _storeView = null;
         [SerializeField] private IntroCarouselScreen _introCarouselScreen = null;
 
         private static ApplicationGraph _instance;
@@ -95,8 +95,9 @@ namespace GuitarApplication
             _weeklyFeaturedTrackManager = new WeeklyFeaturedTrackManagerWeb(this, _configStorage, (Utils.IDeviceInfoProvider) _deviceManager);
             _localizationManager = new LocalizationManager();
 
-            _storePresenter = new StorePresenterImpl((StoreView) _storeView, _inAppManager, gameEventSender,
+            _storePresenter = new StorePresenterImpl(_storeView, _inAppManager, gameEventSender,
                 _subscriptionManager, _localizationManager);
+            _storeView.SetPresenter(_storePresenter);
             _storeRouter = new StoreRouterImpl(_storePresenter, gameEventSender);
             _applicationRouter.SetupStoreRouter(_storeRouter);
 

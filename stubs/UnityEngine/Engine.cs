@@ -447,7 +447,7 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var n) ? n : o;
                 case string _: return v;
-                case UnityEngine.Events.UnityEventBase e: return e.Copy();
+                case UnityEngine.Events.UnityEventBase e: return e.Copy(o => map.TryGetValue(o, out var m) ? m : o);
                 case Array a:
                     var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) na.SetValue(CloneValue(a.GetValue(i), map), i);

@@ -27,7 +27,8 @@ public sealed class WebServicesStandIn : IDisposable
     }
 
     readonly HttpListener listener;
-    readonly HashSet<string> validTokens = new HashSet<string>();
+    // The server's record outlives one start of the app.
+    static readonly HashSet<string> validTokens = new HashSet<string>();
 
     public string Url { get; }
     /// <summary>"deployed" or "dev"; any other value reads as not deployed in the app.</summary>
