@@ -106,7 +106,6 @@ public class GuitarChoiceTests : IDisposable
             _app.Run(0.5f);
             Assert.Contains(_app.Output, l => l.StartsWith("[popup] " + message + " |"));
             _app.Execute("popup OK");
-            if (!Highlighted("Electric")) throw new Exception(string.Join("\n", _app.Output.Where(l => !l.StartsWith("[show]")).TakeLast(40)) + "\nsel=" + holder.selectedIndex + " C=" + Highlighted("Classic") + " F=" + Highlighted("Folk") + " ev=" + (StandIn.Get(StandIn.Get(_app.Find("Canvas/GuitarConfiguration").GetComponent<GuitarConfiguration.GuitarConfigurationScreen>(), "_guitarSelectionHandler"), "OnGuitarLoadFailed") != null));
             Assert.True(Highlighted("Electric"));
             Assert.False(Highlighted("Folk"));
         }
