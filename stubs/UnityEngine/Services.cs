@@ -30,6 +30,8 @@ namespace UnityEngine
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
 
         public static string persistentDataPath { get; set; }
+        // The packaged files of the build: this repository's Resources folder.
+        public static string streamingAssetsPath => StandIn.ResourcesRoot;
         public static string version { get; set; }
         public static string identifier { get; set; }
         public static NetworkReachability internetReachability { get; set; }

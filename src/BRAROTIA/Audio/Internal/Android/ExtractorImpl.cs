@@ -75,7 +75,7 @@ namespace BRAROTIA.Audio.Internal.Android
             {
                 foreach (var resourceFile in request.ResourceFiles)
                 {
-                    var source = new FileInfo(Path.Combine(StandIn.ResourcesRoot, resourceFile));
+                    var source = new FileInfo(Path.Combine(Application.streamingAssetsPath, resourceFile));
                     var target = new FileInfo(Path.Combine(request.TargetDirectory, resourceFile));
                     if (target.Exists && target.Length == source.Length) continue;
                     Directory.CreateDirectory(target.DirectoryName);
