@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -111,12 +112,6 @@ namespace GuitarHost
             return drawer;
         }
 
-        static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
-        }
 
         static void Rect(GameObject go, float x, float y, float width, float height)
         {

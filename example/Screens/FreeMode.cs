@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using AssetBundles.GuitarSkin;
 using UnityEngine;
 using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -57,7 +58,7 @@ namespace GuitarHost
             return scene;
         }
 
-        private static GuitarString BuildString(Transform parent, int index)
+        internal static GuitarString BuildString(Transform parent, int index)
         {
             var go = Child("String" + index, parent);
             var rect = (RectTransform)go.transform;
@@ -93,11 +94,5 @@ namespace GuitarHost
             StandIn.Set(displayer, "_container", chords.transform);
         }
 
-        private static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
-        }
     }
 }

@@ -5,6 +5,7 @@ using GuitarConfiguration;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -112,11 +113,5 @@ namespace GuitarHost
             return button;
         }
 
-        private static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
-        }
     }
 }

@@ -7,6 +7,7 @@ using GuitarApplication;
 using LaunchFlow;
 using UnityEngine;
 using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -54,11 +55,5 @@ namespace GuitarHost
             return root;
         }
 
-        static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
-        }
     }
 }

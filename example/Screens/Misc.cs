@@ -4,6 +4,7 @@ using Common;
 using FirstUseIndicator;
 using UnityEngine;
 using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -57,11 +58,5 @@ namespace GuitarHost
             return go;
         }
 
-        static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
-        }
     }
 }

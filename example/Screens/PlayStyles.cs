@@ -4,6 +4,7 @@ using BRAROTIA.Guitar.FreeMode;
 using BRAROTIA.Guitar.GuitarStyle;
 using UnityEngine;
 using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -31,7 +32,7 @@ namespace GuitarHost
             var cells = new ChordsStringCell[6];
             for (int i = 0; i < 6; i++)
             {
-                var guitarString = BuildString(go.transform, i);
+                var guitarString = FreeModeScreens.BuildString(go.transform, i);
                 cells[i] = guitarString.gameObject.AddComponent<ChordsStringCell>();
                 StandIn.Set(cells[i], "_guitarString", guitarString);
                 StandIn.Set(cells[i], "_stringIndex", i);
@@ -70,7 +71,7 @@ namespace GuitarHost
             var strings = Child("Strings", background.transform);
             var guitarStrings = new GuitarString[6];
             for (int i = 0; i < 6; i++)
-                guitarStrings[i] = BuildString(strings.transform, i);
+                guitarStrings[i] = FreeModeScreens.BuildString(strings.transform, i);
 
             var hud = BuildHud(go.transform);
             // Last child: the fretboards (disabled, as the screen enables them) wake before the screen.
@@ -133,28 +134,6 @@ namespace GuitarHost
             StandIn.Set(arpeggiosHud, "_neckSlider", slider);
             StandIn.Set(arpeggiosHud, "_bottomBarLayout", layout);
             return arpeggiosHud;
-        }
-
-        private static GuitarString BuildString(Transform parent, int index)
-        {
-            var go = Child("String" + index, parent);
-            var rect = (RectTransform)go.transform;
-            rect.localPosition = new Vector3(0f, 2.5f - index, 0f);
-            rect.rect = new Rect(-9.6f, -0.2f, 19.2f, 0.4f);
-            var guitarString = go.AddComponent<GuitarString>();
-            StandIn.Set(guitarString, "_string", Child("Image", go.transform).AddComponent<Image>());
-            StandIn.Set(guitarString, "_shadow", Child("Shadow", go.transform).AddComponent<Image>());
-            var mute = Child("Mute", go.transform);
-            mute.SetActive(false);
-            StandIn.Set(guitarString, "_muteIndicator", mute);
-            return guitarString;
-        }
-
-        private static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
         }
     }
 }

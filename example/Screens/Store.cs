@@ -5,6 +5,7 @@ using Store;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -67,12 +68,6 @@ namespace GuitarHost
             return splash;
         }
 
-        static GameObject Child(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
-        }
 
         static Button Button(string name, Transform parent) => Child(name, parent).AddComponent<Button>();
     }

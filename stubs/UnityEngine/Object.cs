@@ -103,7 +103,7 @@ namespace UnityEngine
                 if (gameObject != null && gameObject.activeInHierarchy && awoken) Engine.SetEnabled(this, value);
             }
         }
-        public bool isActiveAndEnabled => _enabled && gameObject != null && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => _enabled && enabledNow && gameObject != null && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
