@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using ABTest;
 using AssetBundles;
 using Async;
@@ -43,8 +44,29 @@ public class LaunchTests : IDisposable
         _web?.Dispose();
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void A_first_start_runs_its_steps_in_order_and_free_mode_plays(bool online)
+    {
+        Directory.CreateDirectory(_dir);
+        using var app = HostApp.Start(_dir, online);
+        app.Click("Canvas/IntroCarousel/CloseButton");
+        app.Run(3f);
+        var steps = online
+            ? new[] { "[event] ApplicationStart", "loaded MainScene", "engine created", "remote-config", "featured-tracks", "resolve-variation", "Intro carousel", "rendering on" }
+            : new[] { "[event] ApplicationStart", "loaded MainScene", "engine created", "Intro carousel", "rendering on" };
+        var at = Array.ConvertAll(steps, step => app.Output.FindIndex(line => line.Contains(step)));
+        Assert.DoesNotContain(-1, at);
+        Assert.Equal(at, at.OrderBy(i => i));
+        Assert.False(StandIn.Find("Canvas/LoaderOverlay").activeSelf);
+        Assert.True(StandIn.Find("Canvas/FreeMode").activeInHierarchy);
+        app.Strum(960, 800, 280);
+        Assert.True(app.Printed("[audio] note on track 0"));
+    }
+
     [Fact]
-    public void LaunchCounterIsKeptAcrossStarts()
+    public void Launch_counter_is_kept_across_starts()
     {
         StartEngine();
         var first = new StatisticsPersistent();
@@ -59,7 +81,7 @@ public class LaunchTests : IDisposable
     [InlineData("dev", true, true)]
     [InlineData("retired", true, false)]
     [InlineData("deployed", false, false)]
-    public void StatusRequestDecidesWhetherTheAppIsDeployed(string status, bool online, bool deployed)
+    public void Status_request_decides_whether_the_app_is_deployed(string status, bool online, bool deployed)
     {
         var runner = StartEngine(online);
         _web.Status = status;
@@ -74,7 +96,7 @@ public class LaunchTests : IDisposable
     }
 
     [Fact]
-    public void JobThatThrowsReportsFailure()
+    public void Job_that_throws_reports_failure()
     {
         var runner = StartEngine();
         bool? succeeded = null;
@@ -96,7 +118,7 @@ public class LaunchTests : IDisposable
     }
 
     [Fact]
-    public void FeaturedTrackIsReadIntoTheConstructorlessTypeAndStored()
+    public void Featured_track_is_read_into_the_constructorless_type_and_stored()
     {
         var runner = StartEngine();
         _web.WeeklyFeaturedTrack.DisplayName = "Blues in A";
@@ -115,7 +137,7 @@ public class LaunchTests : IDisposable
     }
 
     [Fact]
-    public void FeaturedTrackOfflineGivesNullAndResetsTheStoredFlags()
+    public void Featured_track_offline_gives_null_and_resets_the_stored_flags()
     {
         var runner = StartEngine(online: false);
         var storage = new MemoryConfigStorage();
@@ -135,7 +157,7 @@ public class LaunchTests : IDisposable
     [InlineData("carousel_image_9", true, IntroCarouselRessourceKind.android_control, "carousel_image_9")]
     [InlineData(null, true, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
     [InlineData("carousel_image_2", false, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
-    public void CarouselVariantFollowsTheABTest(string served, bool online, IntroCarouselRessourceKind kind, string key)
+    public void Carousel_variant_follows_the_a_b_test(string served, bool online, IntroCarouselRessourceKind kind, string key)
     {
         var runner = StartEngine(online);
         if (served == null) _web.Variations.TryRemove(ABTest.Constantes.IntroCarousel.ABTestCarouselKey_Android, out _);
@@ -156,7 +178,7 @@ public class LaunchTests : IDisposable
     [InlineData("deployed", true, true)]
     [InlineData("retired", true, false)]
     [InlineData("deployed", false, false)]
-    public void SplashStoreShowsHalfASecondAfterFreeModeOnASecondStart(string status, bool online, bool splash)
+    public void Splash_store_shows_half_a_second_after_free_mode_on_a_second_start(string status, bool online, bool splash)
     {
         Directory.CreateDirectory(_dir);
         using (var first = HostApp.Start(_dir, online: true, status: status))

@@ -64,7 +64,7 @@ public class StoreTests : IDisposable
     string SavedUnlocks => File.ReadAllText(Path.Combine(_dir, "iapData.dat"));
 
     [Fact]
-    public void APaidPurchaseWithAValidTokenUnlocksIsSavedAndClosesTheStoreBackToItsOpener()
+    public void A_paid_purchase_with_a_valid_token_unlocks_is_saved_and_closes_the_store_back_to_its_opener()
     {
         Start();
         bool? subscribedOnReturn = null;
@@ -97,7 +97,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void UnpaidOrUnvalidatedPurchasesStayLockedWithTheLoaderHiddenAndTheStoreOpen()
+    public void Unpaid_or_unvalidated_purchases_stay_locked_with_the_loader_hidden_and_the_store_open()
     {
         Start();
         var returned = false;
@@ -134,7 +134,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void BuyingWithNoNetworkShowsThePopupAndBuysNothing()
+    public void Buying_with_no_network_shows_the_popup_and_buys_nothing()
     {
         Start();
         _router.ShowStoreFromFreeModeInterface();
@@ -152,7 +152,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void RestoreAnswersAtOnceAndHidesTheLoader()
+    public void Restore_answers_at_once_and_hides_the_loader()
     {
         Start();
         _router.ShowStoreFromFreeModeInterface();
@@ -168,7 +168,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void AtStartSavedUnlocksAreCheckedAgainstTheStoreReceipts()
+    public void At_start_saved_unlocks_are_checked_against_the_store_receipts()
     {
         // No receipt at all: everything is locked at once.
         File.WriteAllText(Path.Combine(_dir, "iapData.dat"), "[\"" + Weekly + "\"]");
@@ -194,7 +194,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void TheOptimizationVariationPicksTheSkuThatTheStoreShows()
+    public void The_optimization_variation_picks_the_sku_that_the_store_shows()
     {
         _web = WebServicesStandIn.Start();
         var storage = new MemoryStorage();
@@ -233,7 +233,7 @@ public class StoreTests : IDisposable
     [InlineData("subscription.weekly.07.04.99", SubscriptionDuration.Weekly, "$4.99", "4.99$")]
     [InlineData("subscription.monthly.07.29.99", SubscriptionDuration.Monthly, "$29.99", "29.99$")]
     [InlineData("subscription.annually.07.99.99", SubscriptionDuration.Annually, "$99.99", "99.99$")]
-    public void SkuFieldsGiveDurationTrialAndPrice(string variation, SubscriptionDuration duration, string price, string skuPrice)
+    public void Sku_fields_give_duration_trial_and_price(string variation, SubscriptionDuration duration, string price, string skuPrice)
     {
         Start(online: false);
         var sku = InAppConst.GetSubscriptionVariationSku(variation, DeviceTarget.Android);
@@ -256,7 +256,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void CloseAndNoThanksSendTheSameDismissReason()
+    public void Close_and_no_thanks_send_the_same_dismiss_reason()
     {
         Start(online: false);
         var returned = false;
@@ -281,7 +281,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void TheSplashStoreShowsTheOfferWithTheUndiscountedPriceStruckThrough()
+    public void The_splash_store_shows_the_offer_with_the_undiscounted_price_struck_through()
     {
         Start(online: false);
         var view = new SplashView();
@@ -299,7 +299,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void ThroughTheHostTheStoreAndTheSplashStoreOpenStayLockedAndClose()
+    public void Through_the_host_the_store_and_the_splash_store_open_stay_locked_and_close()
     {
         using (var first = HostApp.Start(_dir))
         {
