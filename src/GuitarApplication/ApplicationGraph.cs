@@ -81,9 +81,9 @@ namespace GuitarApplication
             _qualityManager = new QualityManager();
             _charSprites = CharSprites.Load();
 
+            _inAppOptimizationManager = new InAppOptimizationModule().CreateInAppOptimizationManager();
             // The subscription manager listens to the inner manager before the wrapper attaches its
             // forwarder, so the presenters below see the subscription details on initialization.
-            _inAppOptimizationManager = new InAppOptimizationModule().CreateInAppOptimizationManager();
             _inAppManagerImpl = new InAppManagerImpl(this, _configStorage, _deviceManager);
             _subscriptionManager = new SubscriptionManagerImpl(_inAppManagerImpl, _deviceManager,
                 InAppOptimizationVariationConverter.ExtractSku(_inAppOptimizationManager.GetVariation(), _deviceManager.GetDeviceTarget()));
