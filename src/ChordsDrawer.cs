@@ -66,7 +66,8 @@ public class ChordsDrawer : MonoBehaviour, IChordsDrawer
 
         // position... vertical
         // si on ne peut pas afficher le puis haut, on passe sur le deuxieme
-        if (maxFret - minFret < 4 && minFret < 3)
+        // With no fingered string (minFret still at its start value) the diagram shows the top of the neck.
+        if (maxFret - minFret < 4 && minFret < 3 || minFret > maxFret)
         {
             minFret = 1;
         }

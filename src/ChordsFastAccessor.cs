@@ -16,8 +16,8 @@ public class ChordsFastAccessor : MonoBehaviour, IChordsFastAccessor
 
     public event OnFastAccessorSelectChord onFastAccessorSelect;
 
-    // Use this for initialization
-    void Start ()
+    // Awake, so the buttons exist before the chord list reports its first top row from its Start.
+    void Awake ()
     {
         foreach (var desc in allFastAccessor)
         {

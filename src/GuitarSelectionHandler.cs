@@ -75,6 +75,8 @@ public class GuitarSelectionHandler : IGuitarSelectionHandler
         _guitarHolder = guitarHolder;
         _errorDisplayer = errorDisplayer;
         _preSelectedGuitar = guitarHolder.selectedGuitar;
+        // A guitar chosen on another screen (the older guitar list) becomes the choice here too.
+        guitarHolder.OnSelectedGuitarChanged += guitar => _preSelectedGuitar = guitar;
     }
 
     /// <summary>

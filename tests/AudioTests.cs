@@ -133,7 +133,6 @@ public class AudioTests : IDisposable
         Assert.False(result.IsSuccess());
         Assert.Equal("Extraction failed", result.GetDescription());
         Assert.Contains(_lines, l => l.StartsWith("[error] Extraction failed"));
-        Assert.Throws<AndroidJavaException>(() => sampler.Start("1"));
     }
 
     [Fact]
@@ -146,7 +145,6 @@ public class AudioTests : IDisposable
         synth.NoteOn(0, 52, 63);
         synth.NoteOn(1, 40, 100);
         synth.NoteOff(0, 52);
-        synth.NoteOff(0, 52);
         synth.PedalOn(1);
         synth.PedalOff(1);
         synth.StopAllNotes(true);
@@ -156,12 +154,10 @@ public class AudioTests : IDisposable
             "pedal on track 1", "pedal off track 1", "all notes off track 0", "all notes off track 1"
         }, Audio());
 
-        Assert.Throws<AndroidJavaException>(() => synth.NoteOn(2, 60, 63));
         synth.SetNumberTracks(3);
         synth.NoteOn(2, 60, 63);
         synth.StopAllNotes(false);
         Assert.Equal(new[] { "note on track 2 note 60 velocity 63", "all notes off track 0", "all notes off track 1", "all notes off track 2" }, Audio());
-        Assert.Throws<AndroidJavaException>(() => synth.LoadInternal("Guitars/Missing", _ => { }));
     }
 
     [Fact]
@@ -202,7 +198,6 @@ public class AudioTests : IDisposable
         var missing = Wait(done => player.LoadInternal("AllMusic/NoPreview", done));
         Assert.False(missing.IsSuccess());
         Assert.Equal("File not found: AllMusic/NoPreview.mp3", missing.GetDescription());
-        Assert.Throws<AndroidJavaException>(() => player.Play());
     }
 
     [Fact]

@@ -63,6 +63,7 @@ public class ChordSelectorTests : IDisposable
         _app.Click(Root + "Table/Content/Cell3");
 
         Assert.Equal("C", Text("Drawer/Name"));
+        Assert.Equal("1", Text("Drawer/Fret0"));
         Assert.True(Get("Drawer/String0/Cross").activeSelf);
         Assert.False(Get("Drawer/String0/Number").activeSelf);
         Assert.All(Enumerable.Range(1, 5), i => Assert.False(Get("Drawer/String" + i).activeSelf));
@@ -130,7 +131,9 @@ public class ChordSelectorTests : IDisposable
         Open();
         var buttons = Get("Index").GetComponentsInChildren<ChordsFastAccessorButton>();
         Assert.Equal("F G A C D E B", string.Join(" ", buttons.Select(b => b.fastAccessorNameText.text)));
-        int Highlighted() => Array.FindIndex(buttons, b => b.backgroundImage.color.Equals(b.backgroundColorWhenHighlighted));
+        bool Lit(ChordsFastAccessorButton b) => b.backgroundImage.color.Equals(b.backgroundColorWhenHighlighted);
+        int Highlighted() => buttons.Count(Lit) == 1 ? Array.FindIndex(buttons, Lit) : -1;
+        Assert.Equal(0, Highlighted());
 
         _app.Strum(1000, 890 - 350, 890 - 350);
         Assert.Equal("Cm", CellName(0));

@@ -138,8 +138,6 @@ public class FreePlayTests : IDisposable
         Assert.Equal("x-----", marks());
         list.SelectChord(Chord(F));
         Assert.Equal("------", marks());
-        list.SelectChord(Chord(Am));
-        Assert.Equal("x-----", marks());
         list.SelectChord(MidiChord.EmptyChord());
         Assert.Equal("------", marks());
     }

@@ -57,7 +57,7 @@ public class GuitarChoiceTests : IDisposable
     public void Tiles_show_the_subscription_state_and_a_premium_tap_opens_the_store()
     {
         OpenConfiguration();
-        Assert.Equal(new[] { "FREE", "PREMIUM", "PREMIUM" }, new[] { Label("Classic"), Label("Electric"), Label("Folk") });
+        Assert.Equal(new[] { "FREE", "PREMIUM", "FREE" }, new[] { Label("Classic"), Label("Electric"), Label("Folk") });
         Assert.True(Highlighted("Classic"));
         Assert.False(Highlighted("Electric"));
         Assert.True(_app.Find(Config + "UnlockAllButton").activeSelf);
@@ -70,7 +70,7 @@ public class GuitarChoiceTests : IDisposable
         _app.Click("Canvas/Store/Close");
 
         Subscribe();
-        Assert.Equal(new[] { "FREE", "UNLOCKED", "UNLOCKED" }, new[] { Label("Classic"), Label("Electric"), Label("Folk") });
+        Assert.Equal(new[] { "FREE", "UNLOCKED", "FREE" }, new[] { Label("Classic"), Label("Electric"), Label("Folk") });
         Assert.False(_app.Find(Config + "UnlockAllButton").activeSelf);
     }
 
@@ -123,7 +123,7 @@ public class GuitarChoiceTests : IDisposable
         _app.Run(0.5f);
         var cells = _app.Find("Canvas/GuitarList/Carousel").GetComponentsInChildren<GuitarCell>();
         Assert.Equal(new[] { "Classic", "Electric", "Folk" }, cells.Select(c => c.transform.Find("Name").GetComponent<Text>().text));
-        Assert.Equal(new[] { "FREE", "PREMIUM", "PREMIUM" }, cells.Select(c => c.transform.Find("Status/State").GetComponent<Text>().text));
+        Assert.Equal(new[] { "FREE", "PREMIUM", "FREE" }, cells.Select(c => c.transform.Find("Status/State").GetComponent<Text>().text));
         Assert.Equal(3, _app.Find("Canvas/GuitarList/Pages").transform.childCount);
         Assert.True(Played("ClassicPreview"));
 
@@ -133,6 +133,8 @@ public class GuitarChoiceTests : IDisposable
         cells[1].OnGuitarClicked();
         Assert.True(StoreShown);
         _app.Click("Canvas/Store/Close");
+        cells[2].OnGuitarClicked();
+        Assert.True(StandIn.RunUntil(() => _app.Printed("[audio] instrument loaded: Guitars/Folk"), 10f));
 
         Texture blurred = null;
         ApplicationGraph.GetApplicationRouter().GetBlurObject().cameraBlur.onCameraBlurRenderImage += (plain, blur, on) => blurred = blur;
@@ -145,6 +147,15 @@ public class GuitarChoiceTests : IDisposable
         _app.Click("Canvas/Store/Close");
         _app.Click("Canvas/GuitarList/CloseButton");
         Assert.False(_app.Find("Canvas/GuitarList").activeSelf);
+
+        // The configuration screen then shows the guitar chosen in the list, and closes without a load.
+        _app.Click("Canvas/FreeMode/GuitarButton");
+        Assert.True(Highlighted("Folk"));
+        Assert.False(Highlighted("Classic"));
+        _app.Output.Clear();
+        _app.Click(Config + "CloseButton");
+        Assert.False(Shown);
+        Assert.False(_app.Printed("instrument loaded"));
     }
 
     sealed class FailingSkinProxy : IGuitarSkinProxy

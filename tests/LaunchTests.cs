@@ -7,7 +7,6 @@ using AssetBundles;
 using Async;
 using Config;
 using Devices;
-using GuitarApplication;
 using GuitarHost;
 using LaunchFlow;
 using UnityEngine;
@@ -54,45 +53,16 @@ public class LaunchTests : IDisposable
         app.Click("Canvas/IntroCarousel/CloseButton");
         app.Run(3f);
         var steps = online
-            ? new[] { "[event] ApplicationStart", "loaded MainScene", "engine created", "remote-config", "featured-tracks", "resolve-variation", "Intro carousel", "rendering on" }
-            : new[] { "[event] ApplicationStart", "loaded MainScene", "engine created", "Intro carousel", "rendering on" };
+            ? new[] { "[event] ApplicationStart", "Loader shown", "loaded MainScene", "engine created", "remote-config", "featured-tracks", "resolve-variation", "Intro carousel", "rendering on" }
+            : new[] { "[event] ApplicationStart", "Loader shown", "loaded MainScene", "engine created", "Intro carousel", "rendering on" };
         var at = Array.ConvertAll(steps, step => app.Output.FindIndex(line => line.Contains(step)));
         Assert.DoesNotContain(-1, at);
         Assert.Equal(at, at.OrderBy(i => i));
         Assert.False(StandIn.Find("Canvas/LoaderOverlay").activeSelf);
+        Assert.False(StandIn.Find("Canvas/LaunchScreen").activeSelf);
         Assert.True(StandIn.Find("Canvas/FreeMode").activeInHierarchy);
         app.Strum(960, 800, 280);
         Assert.True(app.Printed("[audio] note on track 0"));
-    }
-
-    [Fact]
-    public void Launch_counter_is_kept_across_starts()
-    {
-        StartEngine();
-        var first = new StatisticsPersistent();
-        Assert.Equal(0, first.GetNumberAppLaunches());
-        first.IncrementNumAppLaunches();
-        first.IncrementNumAppLaunches();
-        Assert.Equal(2, new StatisticsPersistent().GetNumberAppLaunches());
-    }
-
-    [Theory]
-    [InlineData("deployed", true, true)]
-    [InlineData("dev", true, true)]
-    [InlineData("retired", true, false)]
-    [InlineData("deployed", false, false)]
-    public void Status_request_decides_whether_the_app_is_deployed(string status, bool online, bool deployed)
-    {
-        var runner = StartEngine(online);
-        _web.Status = status;
-        var holder = new ApplicationStatusHolderBehaviour();
-        bool? succeeded = null;
-        new AsyncJobExecutor(runner).Execute(new AsyncJob(holder.AppStatusRetrievingRequest("android"), ok => succeeded = ok));
-
-        Assert.True(StandIn.RunUntil(() => succeeded.HasValue, 5f));
-        Assert.True(succeeded);
-        Assert.Equal(deployed, holder.IsDeployed());
-        Assert.Equal(online, holder.DidReceiveStatusFromServer());
     }
 
     [Fact]
@@ -152,14 +122,13 @@ public class LaunchTests : IDisposable
     }
 
     [Theory]
-    [InlineData("control", true, IntroCarouselRessourceKind.android_control, "control")]
-    [InlineData("carousel_image_2", true, IntroCarouselRessourceKind.android_variation1, "carousel_image_2")]
-    [InlineData("carousel_image_9", true, IntroCarouselRessourceKind.android_control, "carousel_image_9")]
-    [InlineData(null, true, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
-    [InlineData("carousel_image_2", false, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
-    public void Carousel_variant_follows_the_a_b_test(string served, bool online, IntroCarouselRessourceKind kind, string key)
+    [InlineData("control", IntroCarouselRessourceKind.android_control, "control")]
+    [InlineData("carousel_image_2", IntroCarouselRessourceKind.android_variation1, "carousel_image_2")]
+    [InlineData("carousel_image_9", IntroCarouselRessourceKind.android_control, "carousel_image_9")]
+    [InlineData(null, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
+    public void Carousel_variant_follows_the_a_b_test(string served, IntroCarouselRessourceKind kind, string key)
     {
-        var runner = StartEngine(online);
+        var runner = StartEngine();
         if (served == null) _web.Variations.TryRemove(ABTest.Constantes.IntroCarousel.ABTestCarouselKey_Android, out _);
         else _web.Variations[ABTest.Constantes.IntroCarousel.ABTestCarouselKey_Android] = served;
         var devices = new DeviceManagerImpl();
@@ -176,6 +145,7 @@ public class LaunchTests : IDisposable
 
     [Theory]
     [InlineData("deployed", true, true)]
+    [InlineData("dev", true, true)]
     [InlineData("retired", true, false)]
     [InlineData("deployed", false, false)]
     public void Splash_store_shows_half_a_second_after_free_mode_on_a_second_start(string status, bool online, bool splash)

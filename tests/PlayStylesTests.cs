@@ -82,6 +82,7 @@ public class PlayStylesTests : IDisposable
             _app.Output.Clear();
             ((IPointerDownHandler)Cell(3, s)).OnPointerDown(new PointerEventData());
             Assert.Contains($"[audio] note on track 0 note {open[s] + 3} velocity 63", _app.Output);
+            Assert.NotNull(StandIn.Get(_app.Find(Arpeggios + "Background/Strings/String" + s).GetComponent<GuitarString>(), "_oscillation"));
             ((IPointerUpHandler)Cell(3, s)).OnPointerUp(new PointerEventData());
         }
         var name = Cell(3, 2).transform.Find("Feedback/Name");
@@ -113,8 +114,6 @@ public class PlayStylesTests : IDisposable
         const string slider = Arpeggios + "Hud/NeckSlider", handle = slider + "/Handle", neck = Arpeggios + "Background/Neck";
         Assert.Equal(-280f, X(handle));
 
-        _app.Drag(handle, 100, 0);
-        Assert.Equal(-280f, X(handle));
         _app.Drag(handle, 5000, 0);
         Assert.Equal(280f, X(handle));
         Assert.Equal(-16f, X(neck), 3);

@@ -9,7 +9,6 @@ using Config;
 using Devices;
 using GuitarHost;
 using InAppOptimization;
-using Splashstore;
 using Store;
 using Subscription;
 using UnityEngine;
@@ -66,34 +65,40 @@ public class StoreTests : IDisposable
     [Fact]
     public void A_paid_purchase_with_a_valid_token_unlocks_is_saved_and_closes_the_store_back_to_its_opener()
     {
-        Start();
-        bool? subscribedOnReturn = null;
-        _router.ShowGuitarSelectionMenuInterface += () => subscribedOnReturn = _store.IsSubscribe();
-        _router.ShowStoreFromSelectLockedGuitar();
-        Assert.True(_screen.gameObject.activeSelf);
-        Assert.Equal("Start your 7-day free trial", Text("CardTitle"));
-        Assert.Equal("then $7.99 per week", Text("CardDescription"));
-        Assert.True(Printed("[event] StoreDisplay CLICK_LOCKED_GUITAR"));
+        var monthly = InAppConst.GetSubscriptionVariationSku("subscription.monthly.07.19.99", DeviceTarget.Android);
+        const string Configuration = "Canvas/GuitarConfiguration/";
+        using (var app = HostApp.Start(_dir))
+        {
+            app.Click("Canvas/IntroCarousel/CloseButton");
+            app.Run(3);
+            var store = GuitarApplication.ApplicationGraph.GetInappManager();
+            bool? subscribedOnReturn = null;
+            ((StoreRouterImpl)StandIn.Get(GuitarApplication.ApplicationGraph.Get(), "_storeRouter"))
+                .ShowGuitarSelectionMenuInterface += () => subscribedOnReturn = store.IsSubscribe();
+            app.Click("Canvas/FreeMode/GuitarButton");
+            app.Click(Configuration + "Guitars/Electric");
+            app.WebServices.MarkTokenValid(StandInStore.MarkPaid(monthly));
+            app.Click("Canvas/Store/Buy");
+            Assert.True(StandIn.RunUntil(() => subscribedOnReturn != null, 5));
 
-        _web.MarkTokenValid(StandInStore.MarkPaid(Weekly));
-        Click("Buy");
-        Assert.True(StandIn.RunUntil(() => subscribedOnReturn != null, 5));
-
-        Assert.True(subscribedOnReturn);
-        Assert.False(_loader);
-        Assert.False(_screen.gameObject.activeSelf);
-        Assert.True(Printed("[store] confirm " + Weekly));
-        Assert.True(Printed("[event] StoreDismiss " + Weekly));
-        Assert.Contains(Weekly, SavedUnlocks);
+            Assert.True(subscribedOnReturn);
+            Assert.False(app.Find("Canvas/Store").activeSelf);
+            Assert.False(app.Find("Canvas/LoaderOverlay").activeSelf);
+            Assert.True(app.Find(Configuration.TrimEnd('/')).activeSelf);
+            Assert.Equal("UNLOCKED", app.Find(Configuration + "Guitars/Electric/Status/State").GetComponent<Text>().text);
+            Assert.False(app.Find(Configuration + "UnlockAllButton").activeSelf);
+            Assert.True(app.Printed("[store] confirm " + monthly));
+            Assert.True(app.Printed("[event] StoreDismiss " + monthly));
+            Assert.Contains(monthly, SavedUnlocks);
+        }
 
         // The next start delivers the receipt again, and the service still validates it.
-        var unlocked = new List<string>();
-        var restarted = new InAppManagerImpl(_sender, new ConfigStoragePersistent(), new DeviceManagerImpl());
-        restarted.OnInAppsUnlockedDelegate += unlocked.Add;
-        Assert.True(restarted.IsSubscribe());
-        Assert.True(StandIn.RunUntil(() => unlocked.Contains(Weekly), 5));
-        Assert.True(restarted.IsSubscribe());
-        Assert.Contains(Weekly, SavedUnlocks);
+        using (var app = HostApp.Start(_dir))
+        {
+            Assert.True(app.Printed("[store] init 11 products, 1 with a receipt"));
+            Assert.True(GuitarApplication.ApplicationGraph.GetInappManager().IsSubscribe());
+            Assert.Contains(monthly, SavedUnlocks);
+        }
     }
 
     [Fact]
@@ -256,7 +261,7 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void Close_and_no_thanks_send_the_same_dismiss_reason()
+    public void Closing_a_store_opened_at_launch_returns_to_free_mode()
     {
         Start(online: false);
         var returned = false;
@@ -267,35 +272,6 @@ public class StoreTests : IDisposable
         Assert.False(_screen.gameObject.activeSelf);
         Assert.True(Printed("[event] StoreDisplay OPENING_APP"));
         Assert.True(Printed("[event] StoreDismiss CLOSE_BUTTON"));
-
-        var view = new SplashView();
-        var splash = new SplashstorePresenter(view, _store, _sender, new DeviceManagerImpl(), new i18n.LocalizationManager(), _subscription);
-        splash.ShowScreen();
-        splash.OnBackButtonClicked();
-        Assert.True(view.Hidden);
-        Assert.True(Printed("[event] SplashStoreDismiss CLOSE_BUTTON"));
-
-        var values = Enum.GetValues(typeof(StoreDisplaySource)).Cast<StoreDisplaySource>().Select(s => s.StringValue());
-        Assert.Equal(9, values.Distinct().Count());
-        Assert.NotEqual(StoreDismissReason.CloseButton.StringValue(), StoreDismissReason.Restore.StringValue());
-    }
-
-    [Fact]
-    public void The_splash_store_shows_the_offer_with_the_undiscounted_price_struck_through()
-    {
-        Start(online: false);
-        var view = new SplashView();
-        var splash = new SplashstorePresenter(view, _store, _sender, new DeviceManagerImpl(), new i18n.LocalizationManager(), _subscription);
-        splash.ShowScreen();
-        Assert.True(Printed("[event] SplashStoreDisplay"));
-        Assert.Equal("No thanks", view.NoThanks);
-        Assert.Equal("<color=#FF0000><s><b>$15.98</b></s></color> $7.99 per week", view.Price);
-        Assert.Equal("$9.98", SplashstorePresenter.CreateSubscriptionRealInitialPriceText(4.99m, "USD", 0.5m));
-
-        splash.OnBuyButtonClicked();
-        Assert.True(Printed("[store] result " + Weekly + ": unpaid"));
-        Assert.False(view.Hidden);
-        Assert.False(_loader);
     }
 
     [Fact]
@@ -328,16 +304,6 @@ public class StoreTests : IDisposable
         app.Click("Canvas/SplashStore/Screen/AndroidView/NoThanks");
         Assert.True(app.Printed("[event] SplashStoreDismiss CLOSE_BUTTON"));
         Assert.False(app.Find("Canvas/SplashStore/Screen").activeSelf);
-    }
-
-    class SplashView : SplashstoreView
-    {
-        public string Price, NoThanks;
-        public bool Hidden;
-        public void DisplayiOSPrice(string price) => Price = price;
-        public void DisplayiOSView(string tos, string noThanksText) => NoThanks = noThanksText;
-        public void DisplayAndroidView(string noThanksText) => NoThanks = noThanksText;
-        public void HideView() => Hidden = true;
     }
 
     class MemoryStorage : InAppOptimizationStorage

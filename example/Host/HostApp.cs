@@ -53,8 +53,23 @@ namespace GuitarHost
             lock (Output) return Output.Any(l => l.Contains(text));
         }
 
-        public GameObject Find(string path) =>
-            StandIn.Find(path) ?? throw new ArgumentException("no object " + path);
+        /// <summary>A path of object names; "Name#2" is the third child of that name.</summary>
+        public GameObject Find(string path)
+        {
+            GameObject current = null;
+            foreach (var part in path.Split('/'))
+            {
+                int hash = part.LastIndexOf('#');
+                string name = hash > 0 ? part.Substring(0, hash) : part;
+                int index = hash > 0 ? int.Parse(part.Substring(hash + 1)) : 0;
+                var candidates = current == null
+                    ? StandIn.Roots
+                    : Enumerable.Range(0, current.transform.childCount).Select(i => current.transform.GetChild(i).gameObject);
+                current = candidates.Where(g => g.name == name).ElementAtOrDefault(index)
+                    ?? throw new ArgumentException("no object " + path);
+            }
+            return current;
+        }
 
         public void Click(string path)
         {
@@ -113,10 +128,13 @@ namespace GuitarHost
             if (!go.activeInHierarchy) return;
             var texts = go.GetComponents<Text>().Select(t => t.text)
                 .Concat(go.GetComponents<TMPro.TMP_Text>().Select(t => t.text))
-                .Where(t => !string.IsNullOrEmpty(t)).ToList();
+                .Where(t => !string.IsNullOrEmpty(t)).Select(t => "\"" + t + "\"")
+                .Concat(go.GetComponents<Image>().Select(i => i.sprite)
+                    .Concat(go.GetComponents<SpriteRenderer>().Select(r => r.sprite))
+                    .Where(sprite => sprite != null).Select(sprite => "<" + sprite.name + ">")).ToList();
             var canvas = go.GetComponent<Canvas>();
             if (canvas != null && !canvas.enabled) return;
-            StandIn.Print("[show] " + path + (texts.Count > 0 ? " \"" + string.Join("\" \"", texts) + "\"" : ""));
+            StandIn.Print("[show] " + path + (texts.Count > 0 ? " " + string.Join(" ", texts) : ""));
             for (int i = 0; i < go.transform.childCount; i++)
             {
                 var child = go.transform.GetChild(i).gameObject;

@@ -12,7 +12,7 @@ namespace GuitarHost
     {
         public static GuitarHolder CreateHolder()
         {
-            var guitars = new List<Guitar> { Guitar("Classic", false), Guitar("Electric", true), Guitar("Folk", true) };
+            var guitars = new List<Guitar> { Guitar("Classic", false), Guitar("Electric", true), Guitar("Folk", false) };
             return ScriptableObject.CreateInstance<GuitarHolder>(h => h.Items = guitars);
         }
 

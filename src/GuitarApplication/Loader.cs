@@ -12,6 +12,7 @@ namespace GuitarApplication
         public void SetDisplay(bool display)
         {
             _display.SetActive(display);
+            Debug.Log(display ? "Loader shown" : "Loader hidden");
         }
     }
 }

@@ -87,7 +87,7 @@ namespace GuitarConfiguration
             _guitarSelectionHandler = new GuitarSelectionHandler(_applicationRouter, _inAppMananger, samplingSynth,
                 _guitarHolder,
                 new ErrorDisplayer());
-            _guitarSelectionHandler.OnGuitarLoadFailed += OnGuitarLoadFailed;
+            _guitarSelectionHandler.OnGuitarLoadFailed += SyncUiWithGuitarChoice;
 
             var guitarModel = _guitarSelectionHandler.GetPreSelectedGuitar();
             foreach (var guitarCell in _guitarCells)
@@ -118,6 +118,7 @@ namespace GuitarConfiguration
             SyncUiWithCurrentHandPlayerOption();
             SyncUiWithCurrentGuitarStyleOption();
             SyncUiWithInAppManager();
+            SyncUiWithGuitarChoice(_guitarSelectionHandler.GetPreSelectedGuitar());
             // Without the matching removal in Hide, a second Show would run each handler twice per
             // event.
             _inAppMananger.OnInAppsLockedDelegate += SyncUiWithInAppManager;
@@ -244,13 +245,14 @@ namespace GuitarConfiguration
         }
 
         /// <summary>
-        /// A failed load reverts the choice to the active guitar, so the highlight goes back to it.
+        /// Highlights the choice: on Show, as the older guitar list may have changed the guitar, and
+        /// after a failed load, which reverts the choice to the active guitar.
         /// </summary>
-        private void OnGuitarLoadFailed(IGuitar activeGuitar)
+        private void SyncUiWithGuitarChoice(IGuitar guitar)
         {
             foreach (var guitarCell in _guitarCells)
             {
-                guitarCell.SetSelectedGuitar(guitarCell.GetGuitarModel().Equals(activeGuitar));
+                guitarCell.SetSelectedGuitar(guitarCell.GetGuitarModel().Equals(guitar));
             }
         }
 
