@@ -71,9 +71,16 @@ namespace GuitarHost
             return current;
         }
 
+        // A user reaches only what is shown.
+        private GameObject Shown(string path)
+        {
+            var go = Find(path);
+            return go.activeInHierarchy ? go : throw new ArgumentException("not shown " + path);
+        }
+
         public void Click(string path)
         {
-            var button = Find(path).GetComponent<Button>() ?? throw new ArgumentException("no button " + path);
+            var button = Shown(path).GetComponent<Button>() ?? throw new ArgumentException("no button " + path);
             button.onClick.Invoke();
             StandIn.Step();
         }
@@ -81,7 +88,7 @@ namespace GuitarHost
         public void Pointer(string kind, string path)
         {
             var data = new PointerEventData();
-            foreach (var c in Find(path).GetComponents<Component>())
+            foreach (var c in Shown(path).GetComponents<Component>())
             {
                 switch (kind)
                 {
@@ -99,7 +106,7 @@ namespace GuitarHost
         public void Drag(string path, float dx, float dy)
         {
             var data = new PointerEventData { delta = new Vector2(dx, dy) };
-            foreach (var c in Find(path).GetComponents<Component>())
+            foreach (var c in Shown(path).GetComponents<Component>())
                 (c as IDragHandler)?.OnDrag(data);
             StandIn.Step();
         }
