@@ -34,8 +34,7 @@ public class AdsTests : IDisposable
     {
         _app?.Dispose();
         _app = HostApp.Start(_dir);
-        if (_app.Find("Canvas/IntroCarousel").activeInHierarchy) _app.Click("Canvas/IntroCarousel/CloseButton");
-        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        Assert.True(_app.ReachFreeMode());
     }
 
     int Count(string text) => _app.Output.Count(l => l.Contains(text));

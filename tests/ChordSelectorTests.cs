@@ -28,8 +28,7 @@ public class ChordSelectorTests : IDisposable
     HostApp Open()
     {
         _app = HostApp.Start(_dir);
-        _app.Click("Canvas/IntroCarousel/CloseButton");
-        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        Assert.True(_app.ReachFreeMode());
         _app.Click("Canvas/FreeMode/ChordsButton");
         return _app;
     }

@@ -31,10 +31,7 @@ public class PlayStylesTests : IDisposable
     {
         _app?.Dispose();
         _app = HostApp.Start(_dir);
-        const string carousel = "Canvas/IntroCarousel";
-        Assert.True(StandIn.RunUntil(() => _app.Find(carousel).activeInHierarchy || _app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
-        if (_app.Find(carousel).activeInHierarchy) _app.Click(carousel + "/CloseButton");
-        Assert.True(StandIn.RunUntil(() => _app.Find("Canvas/FreeMode").activeInHierarchy, 10f));
+        Assert.True(_app.ReachFreeMode());
         _app.Click("Canvas/FreeMode/GuitarButton");
     }
 

@@ -48,28 +48,22 @@ namespace GuitarHost
 
         public void Run(float seconds) => StandIn.Run(seconds);
 
+        /// <summary>Closes the intro carousel if it shows, then runs until free mode shows.</summary>
+        public bool ReachFreeMode(float maxSeconds = 30f)
+        {
+            const string carousel = "Canvas/IntroCarousel";
+            StandIn.RunUntil(() => Find(carousel).activeInHierarchy || Find("Canvas/FreeMode").activeInHierarchy, maxSeconds);
+            if (Find(carousel).activeInHierarchy) Click(carousel + "/CloseButton");
+            return StandIn.RunUntil(() => Find("Canvas/FreeMode").activeInHierarchy, maxSeconds);
+        }
+
         public bool Printed(string text)
         {
             lock (Output) return Output.Any(l => l.Contains(text));
         }
 
-        /// <summary>A path of object names; "Name#2" is the third child of that name.</summary>
-        public GameObject Find(string path)
-        {
-            GameObject current = null;
-            foreach (var part in path.Split('/'))
-            {
-                int hash = part.LastIndexOf('#');
-                string name = hash > 0 ? part.Substring(0, hash) : part;
-                int index = hash > 0 ? int.Parse(part.Substring(hash + 1)) : 0;
-                var candidates = current == null
-                    ? StandIn.Roots
-                    : Enumerable.Range(0, current.transform.childCount).Select(i => current.transform.GetChild(i).gameObject);
-                current = candidates.Where(g => g.name == name).ElementAtOrDefault(index)
-                    ?? throw new ArgumentException("no object " + path);
-            }
-            return current;
-        }
+        public GameObject Find(string path) =>
+            StandIn.Find(path) ?? throw new ArgumentException("no object " + path);
 
         // A user reaches only what is shown.
         private GameObject Shown(string path)

@@ -63,16 +63,22 @@ namespace UnityEngine
             return p.GetValue(target);
         }
 
+        /// <summary>A path of object names; "Name#2" is the third sibling of that name.</summary>
         public static GameObject Find(string path)
         {
-            var parts = path.Split(new[] { '/' }, 2);
-            foreach (var root in Roots.Where(r => r.name == parts[0]))
+            GameObject current = null;
+            foreach (var part in path.Split('/'))
             {
-                if (parts.Length == 1) return root;
-                var t = root.transform.Find(parts[1]);
-                if (t != null) return t.gameObject;
+                int hash = part.LastIndexOf('#');
+                string name = hash > 0 ? part.Substring(0, hash) : part;
+                int index = hash > 0 ? int.Parse(part.Substring(hash + 1)) : 0;
+                var candidates = current == null
+                    ? Roots
+                    : Enumerable.Range(0, current.transform.childCount).Select(i => current.transform.GetChild(i).gameObject);
+                current = candidates.Where(g => g.name == name).ElementAtOrDefault(index);
+                if (current == null) return null;
             }
-            return null;
+            return current;
         }
 
         public static IEnumerable<GameObject> Roots => Engine.AllGameObjects().Where(g => g.transform.parent == null && !g.isPrefab);
