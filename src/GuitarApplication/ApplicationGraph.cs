@@ -114,7 +114,7 @@ namespace GuitarApplication
                 this,
                 new LoadSoundSystemStep(this, gameObject.AddComponent<AudioEngineFactory>(), _guitarHolder),
                 _additionalContent,
-                new DisplayCarouselStep(_introCarouselScreen, _inAppManager, _applicationRouter, _weeklyFeaturedTrackManager, this),
+                new DisplayCarouselStep(_introCarouselScreen, _applicationRouter, _weeklyFeaturedTrackManager, this),
                 _applicationRouter,
                 new LoadGuitarSkinStep(_guitarHolder, this),
                 new StatisticsPersistent(),
