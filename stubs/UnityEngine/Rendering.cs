@@ -121,12 +121,6 @@ namespace UnityEngine
             var p = transform.position;
             return new Vector3((position.x - Screen.width / 2f) / pixelsPerUnit + p.x, (position.y - Screen.height / 2f) / pixelsPerUnit + p.y, position.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var p = transform.position;
-            return new Vector3((position.x - p.x) * pixelsPerUnit + Screen.width / 2f, (position.y - p.y) * pixelsPerUnit + Screen.height / 2f, position.z);
-        }
     }
 
     public static class RectTransformUtility
