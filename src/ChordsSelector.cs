@@ -39,8 +39,6 @@ public class ChordsSelector : MonoBehaviour, IChordSelectionCellUIValuesProvider
 
     public ChordsSelectorPresenter presenter { get; private set; }
 
-    private bool _blurHandlerAdded;
-
     // Use this for initialization
     void Start ()
     {
@@ -66,15 +64,12 @@ public class ChordsSelector : MonoBehaviour, IChordSelectionCellUIValuesProvider
             this.chordsDrawerBackground.material = this.cellBackgroundBlurMaterial;
             int screentTextureId = Shader.PropertyToID("_ScreenTexture");
             GuitarApplication.ApplicationRouter applicationRouter = ApplicationGraph.GetApplicationRouter();
-            // The handler is added once, on the first enable.
-            if (!_blurHandlerAdded)
+            // A new handler is added on each enable and none is removed, so repeated enables add
+            // more handlers.
+            applicationRouter.GetBlurObject().cameraBlur.onCameraBlurRenderImage += (originalTex, blurTex, blurActive) =>
             {
-                _blurHandlerAdded = true;
-                applicationRouter.GetBlurObject().cameraBlur.onCameraBlurRenderImage += (originalTex, blurTex, blurActive) =>
-                {
-                    this.cellBackgroundBlurMaterial.SetTexture(screentTextureId, blurActive ? blurTex : originalTex);
-                };
-            }
+                this.cellBackgroundBlurMaterial.SetTexture(screentTextureId, blurActive ? blurTex : originalTex);
+            };
         }
         else
         {

@@ -80,8 +80,6 @@ public class GuitarCellHandlerPresenter : IGuitarCellPresenterInstantiator
 
     public IGuitarCellPresenter[] cellPresenters { get; private set; }
 
-    private GuitarSelectionHandler selectionHandler;
-
     public void Initialize(IGuitarCellPresenterInstantiator presenterInstantiator)
     {
         // Cell order follows allGuitars; page lookups by index rely on that.
@@ -123,11 +121,10 @@ public class GuitarCellHandlerPresenter : IGuitarCellPresenterInstantiator
     {
         IGuitarCell cell = cellInstantiator.InstantiateCell();
 
-        // The cells share one selection handler, so each tap compares with the latest choice.
-        if (selectionHandler == null)
-            selectionHandler = new GuitarSelectionHandler(router, inAppManager, samplingSynth, guitarHolder, new ErrorDisplayer());
+        // Each cell gets its own selection handler.
+        GuitarSelectionHandler handler = new GuitarSelectionHandler(router, inAppManager, samplingSynth, guitarHolder, new ErrorDisplayer());
 
-        GuitarCellPresenter cellPresenter = new GuitarCellPresenter(cell, selectionHandler, inAppManager);
+        GuitarCellPresenter cellPresenter = new GuitarCellPresenter(cell, handler, inAppManager);
         cellPresenter.SetGuitar(guitar);
 
         return cellPresenter;

@@ -12,7 +12,6 @@ public interface IGuitarCellPresenter
 
 public interface IGuitarSelectionHandler
 {
-    event System.Action<IGuitar> OnGuitarLoadFailed;
     bool HandleGuitarSelection(IGuitar guitar);
     void CloseAndLoadGuitarIfNeeded();
     IGuitar GetPreSelectedGuitar();

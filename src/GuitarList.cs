@@ -10,9 +10,6 @@ public class GuitarList : MonoBehaviour
 {
 	public Material cellBackgroundBlurMaterial;
 	public Button unlockAllButton;
-
-	private CameraBlur _cameraBlur;
-	private OnCameraBlurRenderImage _blurHandler;
 	
 	// Use this for initialization
 	void Start () {
@@ -28,15 +25,14 @@ public class GuitarList : MonoBehaviour
 			
 			ApplicationRouter router = ApplicationGraph.GetApplicationRouter();
 
-			// The handler is removed in OnDestroy, so the blur object does not keep this component.
-			_cameraBlur = router.GetBlurObject().cameraBlur;
-			_blurHandler = (originalTex, blurTex, blurActive) =>
+			// The handler is added and never removed, so it outlives this component while the blur
+			// object lives.
+			router.GetBlurObject().cameraBlur.onCameraBlurRenderImage += (originalTex, blurTex, blurActive) =>
 			{
 				// When blur is inactive the unblurred frame is used, so the cell background still
 				// tracks the screen.
 				cellBackgroundBlurMaterial.SetTexture(screentTextureId, blurActive ? blurTex : originalTex);
 			};
-			_cameraBlur.onCameraBlurRenderImage += _blurHandler;
 		}
 
 		InAppManager inappMananger = ApplicationGraph.GetInappManager();
@@ -60,12 +56,6 @@ public class GuitarList : MonoBehaviour
 				unlockAllButton.gameObject.SetActive(false);
 			}
 		};
-	}
-
-	void OnDestroy()
-	{
-		if (_cameraBlur != null)
-			_cameraBlur.onCameraBlurRenderImage -= _blurHandler;
 	}
 
 	/// <summary>

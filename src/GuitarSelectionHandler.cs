@@ -55,11 +55,6 @@ public class GuitarSelectionHandler : IGuitarSelectionHandler
     private readonly IErrorDisplayer _errorDisplayer;
     private IGuitar _preSelectedGuitar;
 
-    /// <summary>
-    /// Raised with the reverted choice (the active guitar) when the chosen guitar fails to load.
-    /// </summary>
-    public event System.Action<IGuitar> OnGuitarLoadFailed;
-
     public GuitarSelectionHandler(ApplicationRouter applicationRouter, InAppManager inAppManager, 
         SamplingSynthUnit samplingSynch, IGuitarHolder guitarHolder, IErrorDisplayer errorDisplayer)
     {
@@ -142,7 +137,6 @@ public class GuitarSelectionHandler : IGuitarSelectionHandler
                 {
                     _errorDisplayer.Display("Error", "An error occurred");
                 }
-                if (OnGuitarLoadFailed != null) OnGuitarLoadFailed(_preSelectedGuitar);
                 return;
             }
 
@@ -158,7 +152,6 @@ public class GuitarSelectionHandler : IGuitarSelectionHandler
                 {
                     _errorDisplayer.Display("Error", "An error occurred. " + result.GetDescription());
                     _preSelectedGuitar = _guitarHolder.selectedGuitar;
-                    if (OnGuitarLoadFailed != null) OnGuitarLoadFailed(_preSelectedGuitar);
                 }
 
                 // The loader is hidden on both branches of the sample load.

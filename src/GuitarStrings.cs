@@ -45,10 +45,6 @@ public class GuitarStrings : MonoBehaviour
         GetComponent<StringsTouchDetector>().OnStringTouchedDelegate -= HandleStringTouched;
 
         guitarHolder.OnSelectedGuitarChanged -= OnSelectedGuitarChanged;
-        if (chordProvider != null)
-        {
-            chordProvider.OnCurrentChodeDidChange -= OnCurrentChodeDidChangeCallback;
-        }
     }
 
     public void SetupChordProvider(ICurrentChordProvider chordProvider)
@@ -193,11 +189,10 @@ public class GuitarStrings : MonoBehaviour
     /// Guitar Selection
     private void OnSelectedGuitarChanged( IGuitar selectedGuitar )
     {
-        // Assumes the skin supplies at least one string sprite per string; a failed load keeps the
-        // current sprites.
+        // Assumes the skin supplies at least one string sprite per string; the success flag is not
+        // checked.
         selectedGuitar.GetSkinProxy().GetSkin((IGuitarSkin guitarSkin, bool success) =>
         {
-            if (!success) return;
             Sprite[] strings = guitarSkin.GetStrings();
             Sprite shadow = guitarSkin.GetStringShadow();
 

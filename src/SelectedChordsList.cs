@@ -176,7 +176,8 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
         bool removeSelectedCurrentChord = false;
 
         // Removal is refused at the minimum size, so the list never becomes empty through this
-        // method. RemoveAll removes every equal entry, so duplicates are counted below.
+        // method. RemoveAll removes every equal entry, so removing duplicates can still leave the
+        // list below the minimum.
         if (listSize <= minimumChords) { return false; }
 
         // The current chord is captured before removal so that its new index can be found
@@ -184,7 +185,6 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
         var currentChord = GetCurrentMidiChord();
         Predicate<IMidiChord> compare = c => c.IsEqual(chord);
         List<int> indexesWhichContainsChord = persistance._playableChords.IndexesWhere(compare);
-        if (listSize - indexesWhichContainsChord.Count < minimumChords) { return false; }
 
         persistance._playableChords.RemoveAll(compare);
         persistance.saveToFile();
@@ -228,13 +228,9 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
                 break;
             }
         }
-        // Selecting an empty chord that is not in the list adds one first, if there is room, and
-        // then selects it.
-        if (!selected && chord.IsEmptyChord() && persistance._playableChords.Count < maxChordListSize)
-        {
-            AddChord(MidiChord.EmptyChord());
-            SelectChord(chord);
-        }
+        // Selecting an empty chord that is not in the list adds one instead, if there is room. The
+        // add does not select it.
+        if (!selected && chord.IsEmptyChord()) { AddChord(MidiChord.EmptyChord()); }
     }
 
     public IMidiChord GetCurrentMidiChord()

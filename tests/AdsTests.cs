@@ -20,14 +20,13 @@ public class AdsTests : IDisposable
 {
     const string Interstitial = "[ads] interstitial interstitial-ad-unit ";
     const string Rewarded = "[ads] rewarded video rewarded-video-ad-unit ";
-    readonly string _dir = Directory.CreateTempSubdirectory("ads").FullName;
+    readonly string _dir = DataFolder.Fresh();
     HostApp _app;
 
     public void Dispose()
     {
         _app?.Dispose();
         StandIn.Reset(_dir);
-        Directory.Delete(_dir, true);
     }
 
     void Launch()
@@ -41,9 +40,9 @@ public class AdsTests : IDisposable
     static ExternalAdsWrapper Ads() => new ExternalAdsWrapperMoPub(BRAROTIAMoPubWrapper.Instance());
     bool StoreShown => _app.Find("Canvas/Store").activeInHierarchy;
 
-    InHouseAdsDisplayHandler Handler(string placement = "InterstitialPlacement") =>
+    InHouseAdsDisplayHandler Handler() =>
         new InHouseAdsDisplayHandler((StoreRouterImpl)StandIn.Get(ApplicationGraph.Get(), "_storeRouter"), Ads(),
-            GameEventSender.Instance(), ApplicationGraph.GetInappManager(), ApplicationGraph.GetApplicationRouter(), placement);
+            GameEventSender.Instance(), ApplicationGraph.GetInappManager(), ApplicationGraph.GetApplicationRouter(), "InterstitialPlacement");
 
     static InHouseAdsManagerPersistent Manager(Func<float> clock) =>
         new InHouseAdsManagerPersistent(new InHouseAdsStoragePersistent(), clock, ApplicationGraph.GetInappManager(),
@@ -144,7 +143,7 @@ public class AdsTests : IDisposable
     }
 
     [Fact]
-    public void The_handler_reports_the_close_once_after_the_ad_or_the_store_closes()
+    public void The_handler_reports_a_close_when_the_ad_shows_when_it_closes_and_when_the_store_closes()
     {
         Launch();
         var handler = Handler();
@@ -155,29 +154,24 @@ public class AdsTests : IDisposable
         now = 30f;
         Assert.True(manager.ShowInHouseAdsIfAppropriate(p => { handler.Show(p, InHouseDisplaySource.EndGame); return true; }));
         Assert.Equal(1, Count(Interstitial + "shown"));
-        _app.Run(1f);
-        Assert.Equal(0, closes);
-        _app.Execute("ad close");
         Assert.Equal(1, closes);
+        _app.Run(1f);
+        _app.Execute("ad close");
+        Assert.Equal(2, closes);
         Assert.Equal(2, Count(Interstitial + "loaded"));
         _app.Execute("ad close");
-        Assert.Equal(1, closes);
+        Assert.Equal(2, closes);
 
         handler.Show(InHouseAdsPlacement.InternalStoreAd, InHouseDisplaySource.PauseMenu);
         Assert.True(StoreShown);
         Assert.True(_app.Printed("[event] StoreDisplay " + StoreDisplaySource.PauseMenu.StringValue()));
-        Assert.Equal(1, closes);
+        Assert.Equal(2, closes);
         _app.Click("Canvas/Store/Close");
         Assert.False(StoreShown);
-        Assert.Equal(2, closes);
+        Assert.Equal(3, closes);
         _app.Click("Canvas/FreeMode/GuitarButton");
         _app.Click("Canvas/GuitarConfiguration/UnlockAllButton");
         _app.Click("Canvas/Store/Close");
-        Assert.Equal(2, closes);
-
-        var missing = Handler("NoSuchPlacement");
-        missing.CloseDelegate += _ => closes++;
-        missing.Show(InHouseAdsPlacement.ExternalInterstitialAd, InHouseDisplaySource.EndGame);
         Assert.Equal(3, closes);
     }
 

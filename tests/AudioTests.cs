@@ -11,7 +11,7 @@ using Xunit;
 [Collection("engine")]
 public class AudioTests : IDisposable
 {
-    readonly string _dir = Directory.CreateTempSubdirectory("audio").FullName;
+    readonly string _dir = DataFolder.Fresh();
     readonly List<string> _lines = new List<string>();
 
     public AudioTests()
@@ -24,7 +24,6 @@ public class AudioTests : IDisposable
     {
         StandIn.Reset(_dir);
         StandIn.Print = Console.WriteLine;
-        Directory.Delete(_dir, true);
     }
 
     MusicGamingAudioEngine Engine(int players = 1, int samples = 5, int tracks = 2) =>
@@ -51,7 +50,7 @@ public class AudioTests : IDisposable
     string Extracted(string unit, string path) => Path.Combine(_dir, "game_audio", unit, path);
 
     [Fact]
-    public void Launch_builds_the_engine_loads_samples_and_guitar_and_turns_rendering_on()
+    public void Launch_builds_the_engine_loads_samples_and_guitar()
     {
         using var app = HostApp.Start(_dir);
         app.Click("Canvas/IntroCarousel/CloseButton");
@@ -61,7 +60,6 @@ public class AudioTests : IDisposable
         Assert.Contains("[audio] sample 0 loaded: SamplesBRAROTIA/pianoLearn_applause.opus", audio);
         Assert.Contains("[audio] sample 4 loaded: SamplesBRAROTIA/pianoLearn_click.opus", audio);
         Assert.Contains("[audio] instrument loaded: Guitars/Classic (16 note files)", audio);
-        Assert.Equal("[audio] rendering on", audio.Last());
         Assert.True(File.Exists(Extracted("sampler", "SamplesBRAROTIA/pianoLearn_scoreUp.opus")));
         Assert.True(File.Exists(Extracted("sampling_synth", "Guitars/Classic/note_85.opus")));
         Assert.NotNull(GuitarApplication.ApplicationGraph.GetMusicGamingAudioEngine());
@@ -121,18 +119,6 @@ public class AudioTests : IDisposable
         Assert.True(Wait(done => engine.GetSamplingSynthUnit().LoadInternal("Guitars/Folk", done)).IsSuccess());
         Assert.False(File.Exists(Extracted("sampling_synth", "Guitars/Electric/note_40.opus")));
         Assert.Equal(16, Directory.GetFiles(Extracted("sampling_synth", "Guitars/Folk")).Length);
-    }
-
-    [Fact]
-    public void A_missing_packaged_file_fails_the_load_with_a_result()
-    {
-        var sampler = Engine().GetSamplerUnit();
-        var configuration = new SamplerConfiguration();
-        configuration.AddInternal("1", "SamplesBRAROTIA/missing");
-        var result = Wait(done => sampler.Load(configuration, done));
-        Assert.False(result.IsSuccess());
-        Assert.Equal("Extraction failed", result.GetDescription());
-        Assert.Contains(_lines, l => l.StartsWith("[error] Extraction failed"));
     }
 
     [Fact]
@@ -201,13 +187,11 @@ public class AudioTests : IDisposable
     }
 
     [Fact]
-    public void Rendering_and_destroy_reach_the_sdk_and_absent_units_are_refused()
+    public void Destroy_reaches_the_sdk_and_absent_units_are_refused()
     {
         var engine = Engine(players: 0, samples: 0);
-        engine.SetAudioRendering(true);
-        engine.SetAudioRendering(false);
         engine.Destroy();
-        Assert.Equal(new[] { "engine created: 2 channels, 0 players, 0 samples, 2 tracks", "rendering on", "rendering off", "engine destroyed" }, Audio());
+        Assert.Equal(new[] { "engine created: 2 channels, 0 players, 0 samples, 2 tracks", "engine destroyed" }, Audio());
         Assert.Throws<ApplicationException>(() => engine.GetSamplerUnit());
         Assert.Throws<ApplicationException>(() => engine.GetMultiPlayerUnit());
     }

@@ -13,13 +13,12 @@ public class ChordSelectorTests : IDisposable
 {
     const string Root = "Canvas/ChordsSelector/";
     static readonly int[] Cm = { 60, 55, 60, 63, 55, 60 };
-    readonly string _dir = Directory.CreateTempSubdirectory("chords").FullName;
+    readonly string _dir = DataFolder.Fresh();
     HostApp _app;
 
     public void Dispose()
     {
         _app?.Dispose();
-        Directory.Delete(_dir, true);
     }
 
     static void RestartChordList() =>

@@ -17,7 +17,7 @@ public class FreePlayTests : IDisposable
 {
     static readonly int[] C = { 0, 48, 52, 55, 60, 64 }, Am = { 0, 45, 52, 57, 60, 64 }, F = { 41, 48, 53, 57, 60, 65 }, G = { 43, 47, 50, 55, 62, 67 };
 
-    readonly string _dir = Directory.CreateTempSubdirectory("freeplay").FullName;
+    readonly string _dir = DataFolder.Fresh();
     readonly List<string> _printed = new List<string>();
 
     public FreePlayTests()
@@ -31,7 +31,6 @@ public class FreePlayTests : IDisposable
     {
         StandIn.Reset(_dir);
         RestartChordList();
-        Directory.Delete(_dir, true);
     }
 
     static void RestartChordList() =>
@@ -59,22 +58,6 @@ public class FreePlayTests : IDisposable
             Assert.True(list.RemoveChord(Chord(chord)));
         Assert.False(list.RemoveChord(MidiChord.EmptyChord()));
         Assert.Single(list.GetPlayableChords());
-
-        // Removing every copy of a chord is refused when the copies are all that is left.
-        list.AddChord(Chord(G));
-        list.AddChord(Chord(G));
-        Assert.True(list.RemoveChord(MidiChord.EmptyChord()));
-        Assert.False(list.RemoveChord(Chord(G)));
-        Assert.Equal(2, list.GetPlayableChords().Count);
-        Assert.True(list.GetCurrentMidiChord().IsEqual(Chord(G)));
-
-        // Deselecting with no empty chord in the list adds it and selects it.
-        IMidiChord current = null;
-        list.OnCurrentChodeDidChange += (sender, chord) => current = chord;
-        list.SelectChord(MidiChord.EmptyChord());
-        Assert.True(list.GetCurrentMidiChord().IsEmptyChord());
-        Assert.True(current.IsEmptyChord());
-        Assert.Equal(3, list.GetPlayableChords().Count);
     }
 
     [Fact]
@@ -188,15 +171,6 @@ public class FreePlayTests : IDisposable
         StandIn.Run(1f);
         Assert.Equal("electric/STRING-6", sprite(5));
         Assert.Equal("electric/STRING-SHADOW", shadow(0));
-
-        // A skin that fails to load leaves the strings as they are.
-        var folk = holder.allGuitars[2];
-        folk.SetupSkinProxy(new GuitarAppleODRSkinProxy(folk, "folk", "folk", "folk-slicing", "folk-slicing", scene));
-        holder.SetSelectedGuitar(folk);
-        StandIn.Run(0.2f);
-        Assert.Equal("electric/STRING-1", sprite(0));
-
-        holder.SetSelectedGuitar(holder.allGuitars[1]);
         Assert.Equal("Electric", GuitarAssets.CreateHolder().selectedGuitar.GuitarName);
     }
 

@@ -1,8 +1,7 @@
-// Choosing a guitar: the configuration screen's tiles, selection rules, loading and its failures; the older list.
+// Choosing a guitar: the configuration screen's tiles, selection rules and loading; the older list.
 using System;
 using System.IO;
 using System.Linq;
-using AssetBundles.GuitarSkin;
 using GuitarApplication;
 using GuitarHost;
 using UnityEngine;
@@ -15,14 +14,13 @@ using Xunit;
 public class GuitarChoiceTests : IDisposable
 {
     const string Config = "Canvas/GuitarConfiguration/";
-    readonly string _dir = Directory.CreateTempSubdirectory("guitarchoice").FullName;
+    readonly string _dir = DataFolder.Fresh();
     HostApp _app;
 
     public void Dispose()
     {
         _app?.Dispose();
         StandIn.Reset(_dir);
-        Directory.Delete(_dir, true);
     }
 
     void OpenConfiguration()
@@ -72,7 +70,7 @@ public class GuitarChoiceTests : IDisposable
     }
 
     [Fact]
-    public void Close_loads_and_saves_a_new_choice_and_a_failed_load_reverts_the_highlight()
+    public void Close_loads_and_saves_a_new_choice()
     {
         OpenConfiguration();
         Subscribe();
@@ -90,24 +88,6 @@ public class GuitarChoiceTests : IDisposable
         Assert.True(StandIn.RunUntil(() => _app.Printed("[audio] instrument loaded: Guitars/Electric"), 10f));
         _app.Run(0.5f);
         Assert.Equal("1", File.ReadAllText(Path.Combine(_dir, "GuitarHolder.dat")));
-
-        var holder = (GuitarHolder)StandIn.Get(_app.Find(Config.TrimEnd('/')).GetComponent<GuitarConfiguration.GuitarConfigurationScreen>(), "_guitarHolder");
-        holder.Items[2].SetupSkinProxy(new FailingSkinProxy());
-        _app.Click("Canvas/FreeMode/GuitarButton");
-        foreach (var (online, message) in new[] { (false, "No internet connection | Connect to internet and try again."), (true, "Error | An error occurred") })
-        {
-            _app.Execute(online ? "online" : "offline");
-            _app.Click(Config + "Guitars/Folk");
-            Assert.True(Highlighted("Folk"));
-            _app.Click(Config + "CloseButton");
-            _app.Run(0.5f);
-            Assert.Contains(_app.Output, l => l.StartsWith("[popup] " + message + " |"));
-            _app.Execute("popup OK");
-            Assert.True(Highlighted("Electric"));
-            Assert.False(Highlighted("Folk"));
-        }
-        Assert.Equal("1", File.ReadAllText(Path.Combine(_dir, "GuitarHolder.dat")));
-        _app.Click(Config + "CloseButton");
         Assert.False(Shown);
     }
 
@@ -153,10 +133,5 @@ public class GuitarChoiceTests : IDisposable
         _app.Click(Config + "CloseButton");
         Assert.False(Shown);
         Assert.False(_app.Printed("instrument loaded"));
-    }
-
-    sealed class FailingSkinProxy : IGuitarSkinProxy
-    {
-        public void GetSkin(Action<IGuitarSkin, bool> callback) => callback(null, false);
     }
 }

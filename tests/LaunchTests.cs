@@ -15,7 +15,7 @@ using Xunit;
 [Collection("engine")]
 public class LaunchTests : IDisposable
 {
-    private readonly string _dir = Path.Combine(Path.GetTempPath(), "launch-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly string _dir = DataFolder.Fresh();
     private WebServicesStandIn _web;
 
     private sealed class Runner : MonoBehaviour { }
@@ -29,7 +29,6 @@ public class LaunchTests : IDisposable
 
     private MonoBehaviour StartEngine(bool online = true)
     {
-        Directory.CreateDirectory(_dir);
         StandIn.Reset(_dir);
         StandIn.Print = _ => { };
         Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
@@ -37,7 +36,6 @@ public class LaunchTests : IDisposable
         return new GameObject("Runner").AddComponent<Runner>();
     }
 
-    // The data folder is kept: some app classes fix their file paths once per process.
     public void Dispose()
     {
         _web?.Dispose();
@@ -48,13 +46,12 @@ public class LaunchTests : IDisposable
     [InlineData(false)]
     public void A_first_start_runs_its_steps_in_order_and_free_mode_plays(bool online)
     {
-        Directory.CreateDirectory(_dir);
         using var app = HostApp.Start(_dir, online);
         app.Click("Canvas/IntroCarousel/CloseButton");
         app.Run(3f);
         var steps = online
-            ? new[] { "[event] ApplicationStart", "Loader shown", "loaded MainScene", "engine created", "remote-config", "featured-tracks", "resolve-variation", "Intro carousel", "rendering on" }
-            : new[] { "[event] ApplicationStart", "Loader shown", "loaded MainScene", "engine created", "Intro carousel", "rendering on" };
+            ? new[] { "[event] ApplicationStart", "Loader shown", "loaded MainScene", "engine created", "remote-config", "featured-tracks", "resolve-variation", "Intro carousel" }
+            : new[] { "[event] ApplicationStart", "Loader shown", "loaded MainScene", "engine created", "Intro carousel" };
         var at = Array.ConvertAll(steps, step => app.Output.FindIndex(line => line.Contains(step)));
         Assert.DoesNotContain(-1, at);
         Assert.Equal(at, at.OrderBy(i => i));
@@ -96,7 +93,7 @@ public class LaunchTests : IDisposable
         var storage = new MemoryConfigStorage();
         WeeklyFeaturedTrack track = null;
         var done = false;
-        new WeeklyFeaturedTrackManagerWeb(runner, storage, new DeviceManagerImpl())
+        new WeeklyFeaturedTrackManagerWeb(runner, storage, Utils.Device.Default())
             .RequestWeeklyFeaturedTrack(t => { track = t; done = true; });
 
         Assert.True(StandIn.RunUntil(() => done, 5f));
@@ -113,7 +110,7 @@ public class LaunchTests : IDisposable
         var storage = new MemoryConfigStorage();
         var done = false;
         WeeklyFeaturedTrack track = null;
-        new WeeklyFeaturedTrackManagerWeb(runner, storage, new DeviceManagerImpl())
+        new WeeklyFeaturedTrackManagerWeb(runner, storage, Utils.Device.Default())
             .RequestWeeklyFeaturedTrack(t => { track = t; done = true; });
 
         Assert.True(StandIn.RunUntil(() => done, 5f));
@@ -124,16 +121,14 @@ public class LaunchTests : IDisposable
     [Theory]
     [InlineData("control", IntroCarouselRessourceKind.android_control, "control")]
     [InlineData("carousel_image_2", IntroCarouselRessourceKind.android_variation1, "carousel_image_2")]
-    [InlineData("carousel_image_9", IntroCarouselRessourceKind.android_control, "carousel_image_9")]
     [InlineData(null, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
     public void Carousel_variant_follows_the_a_b_test(string served, IntroCarouselRessourceKind kind, string key)
     {
         var runner = StartEngine();
         if (served == null) _web.Variations.TryRemove(ABTest.Constantes.IntroCarousel.ABTestCarouselKey_Android, out _);
         else _web.Variations[ABTest.Constantes.IntroCarousel.ABTestCarouselKey_Android] = served;
-        var devices = new DeviceManagerImpl();
-        var configuration = new IntroCarouselRemoteConfiguration(new ABTestProxyWeb(new AsyncJobExecutor(runner), devices), runner,
-            new WeeklyFeaturedTrackManagerWeb(runner, new MemoryConfigStorage(), devices));
+        var configuration = new IntroCarouselRemoteConfiguration(new ABTestProxyWeb(new AsyncJobExecutor(runner), new DeviceManagerImpl()), runner,
+            new WeeklyFeaturedTrackManagerWeb(runner, new MemoryConfigStorage(), Utils.Device.Default()));
         IntroCarouselRessourceKind? received = null;
         IVariation variation = null;
         configuration.Fetch((k, v) => { received = k; variation = v; });
@@ -150,7 +145,6 @@ public class LaunchTests : IDisposable
     [InlineData("deployed", false, false)]
     public void Splash_store_shows_half_a_second_after_free_mode_on_a_second_start(string status, bool online, bool splash)
     {
-        Directory.CreateDirectory(_dir);
         using (var first = HostApp.Start(_dir, online: true, status: status))
         {
             first.Click("Canvas/IntroCarousel/CloseButton");

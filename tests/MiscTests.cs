@@ -15,13 +15,11 @@ using UnityEngine.UI;
 using Xunit;
 
 [Collection("engine")]
-public class MiscTests : IDisposable
+public class MiscTests
 {
     const string Misc = "Canvas/Misc/ScaledCanvas/";
-    readonly string _dir = Directory.CreateTempSubdirectory("misc").FullName;
+    readonly string _dir = DataFolder.Fresh();
     readonly List<string> _lines = new List<string>();
-
-    public void Dispose() => Directory.Delete(_dir, true);
 
     void Reset()
     {

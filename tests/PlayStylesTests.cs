@@ -17,14 +17,13 @@ public class PlayStylesTests : IDisposable
     const string Config = "Canvas/GuitarConfiguration/";
     const string Arpeggios = "Canvas/FreeMode/PlayStyles/ArpeggiosScreen/";
     const string Chords = "Canvas/FreeMode/PlayStyles/ChordsScreen/";
-    readonly string _dir = Directory.CreateTempSubdirectory("playstyles").FullName;
+    readonly string _dir = DataFolder.Fresh();
     HostApp _app;
 
     public void Dispose()
     {
         _app?.Dispose();
         StandIn.Reset(_dir);
-        Directory.Delete(_dir, true);
     }
 
     void Launch()

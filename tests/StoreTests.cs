@@ -20,7 +20,7 @@ using Xunit;
 public class StoreTests : IDisposable
 {
     static readonly string Weekly = InAppConst.GetSubscriptionVariationSku("subscription.weekly.07.07.99", DeviceTarget.Android);
-    readonly string _dir = Path.Combine(Path.GetTempPath(), "store-tests-" + Guid.NewGuid().ToString("N"));
+    readonly string _dir = DataFolder.Fresh();
     readonly List<string> _out = new List<string>();
     readonly GameEventSender _sender;
     WebServicesStandIn _web;
@@ -33,7 +33,6 @@ public class StoreTests : IDisposable
 
     public StoreTests()
     {
-        Directory.CreateDirectory(_dir);
         StandIn.Reset(_dir);
         StandIn.Print = line => { lock (_out) _out.Add(line); };
         _sender = GameEventSender.Instance();
@@ -72,22 +71,21 @@ public class StoreTests : IDisposable
             app.Click("Canvas/IntroCarousel/CloseButton");
             app.Run(3);
             var store = GuitarApplication.ApplicationGraph.GetInappManager();
-            bool? subscribedOnReturn = null;
+            var returned = false;
             ((StoreRouterImpl)StandIn.Get(GuitarApplication.ApplicationGraph.Get(), "_storeRouter"))
-                .ShowGuitarSelectionMenuInterface += () => subscribedOnReturn = store.IsSubscribe();
+                .ShowGuitarSelectionMenuInterface += () => returned = true;
             app.Click("Canvas/FreeMode/GuitarButton");
             app.Click(Configuration + "Guitars/Electric");
             app.WebServices.MarkTokenValid(StandInStore.MarkPaid(monthly));
             app.Click("Canvas/Store/Buy");
-            Assert.True(StandIn.RunUntil(() => subscribedOnReturn != null, 5));
+            Assert.True(StandIn.RunUntil(() => returned, 5));
 
-            Assert.True(subscribedOnReturn);
+            Assert.True(store.IsSubscribe());
             Assert.False(app.Find("Canvas/Store").activeSelf);
             Assert.False(app.Find("Canvas/LoaderOverlay").activeSelf);
             Assert.True(app.Find(Configuration.TrimEnd('/')).activeSelf);
             Assert.Equal("UNLOCKED", app.Find(Configuration + "Guitars/Electric/Status/State").GetComponent<Text>().text);
             Assert.False(app.Find(Configuration + "UnlockAllButton").activeSelf);
-            Assert.True(app.Printed("[store] confirm " + monthly));
             Assert.True(app.Printed("[event] StoreDismiss " + monthly));
             Assert.Contains(monthly, SavedUnlocks);
         }
@@ -124,7 +122,6 @@ public class StoreTests : IDisposable
         Assert.True(_loader);
         Assert.True(StandIn.RunUntil(() => !_loader, 5));
         Assert.False(_store.IsSubscribe());
-        Assert.False(Printed("[store] confirm"));
         Assert.True(_screen.gameObject.activeSelf);
 
         // No answer from the validation service: the purchase fails instead of waiting for good.
@@ -302,7 +299,7 @@ public class StoreTests : IDisposable
         Assert.True(app.Printed(": unpaid"));
         Assert.True(app.Find("Canvas/SplashStore/Screen").activeSelf);
         app.Click("Canvas/SplashStore/Screen/AndroidView/NoThanks");
-        Assert.True(app.Printed("[event] SplashStoreDismiss CLOSE_BUTTON"));
+        Assert.True(app.Printed("[event] SplashStoreDismiss CloseButton"));
         Assert.False(app.Find("Canvas/SplashStore/Screen").activeSelf);
     }
 

@@ -7,7 +7,7 @@ namespace Config
         /// <summary>
         /// File of exactly two bytes: HasWonSubscription, then FourthSlideDisabled.
         /// </summary>
-        private readonly string ConfigStorageDataPath = UnityEngine.Application.persistentDataPath + "/config-storage";
+        private static readonly string ConfigStorageDataPath = UnityEngine.Application.persistentDataPath + "/config-storage";
 
         private ConfigStorageContainer _isConfigActivated;
 

@@ -29,7 +29,7 @@ namespace Config
         {
             Precondition.CheckNotNull(coroutineExecutor);
             Precondition.CheckNotNull(configStorage);
-            Precondition.CheckNotNull(deviceManager);
+            Precondition.CheckNotNull(configStorage);
 
             _coroutineExecutor = coroutineExecutor;
             _configStorage = configStorage;

@@ -5,7 +5,7 @@ namespace Devices
     /// <summary>
     /// Always reports Android and a non-development build, whatever the real platform.
     /// </summary>
-    public class DeviceManagerImpl : DeviceManager, Utils.IDeviceInfoProvider
+    public class DeviceManagerImpl : DeviceManager
     {
         public RuntimeType GetRuntimeType()
         {
@@ -37,21 +37,6 @@ namespace Devices
         public bool IsDevelopmentBuild()
         {
             return false;
-        }
-
-        public string GetDevicePlatformName()
-        {
-            return GetRuntimeTypeName();
-        }
-
-        public string GetDeviceModel()
-        {
-            return Utils.Device.Default().GetDeviceModel();
-        }
-
-        public string GetCountryCode()
-        {
-            return Utils.Device.Default().GetCountryCode();
         }
     }
 }

@@ -92,7 +92,7 @@ namespace GuitarApplication
                 if (visible) _applicationRouter.ShowLoader();
                 else _applicationRouter.HideLoader();
             });
-            _weeklyFeaturedTrackManager = new WeeklyFeaturedTrackManagerWeb(this, _configStorage, (Utils.IDeviceInfoProvider) _deviceManager);
+            _weeklyFeaturedTrackManager = new WeeklyFeaturedTrackManagerWeb(this, _configStorage, Utils.Device.Default());
             _localizationManager = new LocalizationManager();
 
             _storePresenter = new StorePresenterImpl(_storeView, _inAppManager, gameEventSender,

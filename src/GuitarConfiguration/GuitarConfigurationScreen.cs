@@ -87,7 +87,6 @@ namespace GuitarConfiguration
             _guitarSelectionHandler = new GuitarSelectionHandler(_applicationRouter, _inAppMananger, samplingSynth,
                 _guitarHolder,
                 new ErrorDisplayer());
-            _guitarSelectionHandler.OnGuitarLoadFailed += SyncUiWithGuitarChoice;
 
             var guitarModel = _guitarSelectionHandler.GetPreSelectedGuitar();
             foreach (var guitarCell in _guitarCells)
@@ -245,8 +244,7 @@ namespace GuitarConfiguration
         }
 
         /// <summary>
-        /// Highlights the choice: on Show, as the older guitar list may have changed the guitar, and
-        /// after a failed load, which reverts the choice to the active guitar.
+        /// Highlights the choice on Show, as the older guitar list may have changed the guitar.
         /// </summary>
         private void SyncUiWithGuitarChoice(IGuitar guitar)
         {

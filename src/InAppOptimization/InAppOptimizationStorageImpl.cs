@@ -10,7 +10,7 @@ namespace InAppOptimization
         /// <summary>
         /// A single file; every Save overwrites it.
         /// </summary>
-        public static string InAppOptimizationStorageDataPath => Application.persistentDataPath + "/in-app-optimization-storage";
+        public static readonly string InAppOptimizationStorageDataPath = Application.persistentDataPath + "/in-app-optimization-storage";
 
         public void Save(InAppOptimizationVariationData inAppOptimizationVariation)
         {

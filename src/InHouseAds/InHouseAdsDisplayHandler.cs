@@ -102,11 +102,11 @@ namespace InHouseAds
 
         private void ShowAd()
         {
-            // Only a failed show closes and preloads here; a shown ad closes and preloads through
-            // the interaction callback, once it is dismissed.
+            // Only a Success result closes and preloads here; other results leave the handler
+            // open. The interaction callback also closes and preloads.
             _externalAdsWrapper.DisplayContent(PlacementType.Interstitial, adPlacementId, result =>
             {
-                if (result == PlacementShowHideResult.ShowHideFailed)
+                if (result == PlacementShowHideResult.ShowHideSucceeded)
                 {
                     Close();
                     PreloadAd();
@@ -128,7 +128,7 @@ namespace InHouseAds
         private void PreloadAd()
         {
             // The load state is ignored.
-            _externalAdsWrapper.LoadContent(PlacementType.Interstitial, adPlacementId, state =>
+            _externalAdsWrapper.LoadContent(PlacementType.Interstitial, "InterstitialPlacement", state =>
             {
             }, false);
         }

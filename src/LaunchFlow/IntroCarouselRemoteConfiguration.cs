@@ -67,14 +67,18 @@ namespace LaunchFlow {
 					case ABTest.Constantes.IntroCarousel.VariationControlKey_Android:
 					// A failed fetch reports this key and falls back to the control carousel.
 					case "failed_default_choice":
-					// Any other key falls back to the control carousel too.
-					default:
 						_ressourceKind = IntroCarouselRessourceKind.android_control;
 						break;
 
 					case ABTest.Constantes.IntroCarousel.VariationAKey_Android:
 						_ressourceKind = IntroCarouselRessourceKind.android_variation1;
 						break;
+
+					default:
+						// Any other key throws inside the fetch callback, and the flag below is
+						// then never set, so the coroutine keeps polling and the callback never
+						// runs.
+						throw new Exception("variation is not known in this context");
 				}
 
 				_didReceiveVariation = true;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Song = SongCatalog;
 
 namespace SongRepository
@@ -61,8 +60,8 @@ namespace SongRepository
                 return;
             }
             
-            // OrderBy is stable, so songs with equal rank keep their merge order.
-            var orderedSongs = notOrderedSongs.OrderBy(song => song, Comparer<Song.ISong>.Create((song1, song2) =>
+            // List.Sort is unstable, so songs with equal rank may come out in any relative order.
+            notOrderedSongs.Sort((song1, song2) =>
             {
                 var indexOfSong1 = songsOrder.IndexOf(song1.GetId());
                 var indexOfSong2 = songsOrder.IndexOf(song2.GetId());
@@ -73,9 +72,7 @@ namespace SongRepository
                 indexOfSong2 = indexOfSong2 != -1 ? indexOfSong2 : Int32.MaxValue;
 
                 return indexOfSong1.CompareTo(indexOfSong2);
-            })).ToList();
-            notOrderedSongs.Clear();
-            notOrderedSongs.AddRange(orderedSongs);
+            });
         }
     }
 }

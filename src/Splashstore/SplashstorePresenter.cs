@@ -68,7 +68,6 @@ namespace Splashstore
             }
             else
             {
-                _inAppManager.OnInAppInitializedDelegate -= OnInAppManagerInitialized;
                 _inAppManager.OnInAppInitializedDelegate += OnInAppManagerInitialized;
             }
             
@@ -121,7 +120,7 @@ namespace Splashstore
 
         public void OnBackButtonClicked()
         {
-            _event.SendEvent(EventType.SplashStoreDismiss, StoreDismissReason.CloseButton.StringValue());
+            _event.SendEvent(EventType.SplashStoreDismiss, StoreDismissReason.CloseButton.ToString());
             _view.HideView();
         }
 

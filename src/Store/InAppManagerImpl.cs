@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Config;
@@ -138,7 +137,7 @@ namespace Store
                 var skuWithoutPrefix = sku.Substring(subscriptionAbTestPrefix.Length);
                 var skuWithoutPrefixSplit = skuWithoutPrefix.Split(new char[] {'.'});
                 var editorPrice = ExtractEditorPrice(skuWithoutPrefixSplit, _premiumPassIds.Contains(sku));
-                decimal decimalEditorPrice = decimal.Parse(editorPrice, CultureInfo.InvariantCulture);
+                decimal decimalEditorPrice = decimal.Parse(editorPrice);
                 var localizedEditorPriceString = editorPrice + "$";
                 productMetadata = new ProductMetadata(localizedEditorPriceString, string.Empty, string.Empty, "USD",
                     decimalEditorPrice);
@@ -267,17 +266,15 @@ namespace Store
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
         {
-            var payment = default(Payment);
             try
             {
-                payment = _userProcessingPayments.First(c => e.purchasedProduct.definition.id == c.ProductId);
+                var payment = _userProcessingPayments.First(c => e.purchasedProduct.definition.id == c.ProductId);
                 _userProcessingPayments.Remove(payment);
                 payment.TransactionId = _inAppManagerExtension.GetTransactionId(e);
                 return ProcessUserInitiatedPurchase(payment);
             }
             catch
             {
-                payment.OnFailure();
                 return PurchaseProcessingResult.Complete;
             }
         }
@@ -405,17 +402,16 @@ namespace Store
             var verificator = CreateBrarotiaGooglePlaySubscriptionVerificator(_monoBehaviour);
             verificator.VerifySubscription(googlePlaySubInfosList, verificationResults =>
                 {
-                    completion(verificationResults);
                     bool verified;
                     if (verificationResults != null && verificationResults.TryGetValue(payment.ProductId, out verified) && verified)
                     {
-                        _controller.ConfirmPendingPurchase(_controller.products.WithID(payment.ProductId));
                         payment.OnSuccess();
                     }
                     else
                     {
                         payment.OnFailure();
                     }
+                    completion(verificationResults);
                 }
             );
         }

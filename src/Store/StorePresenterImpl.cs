@@ -61,7 +61,8 @@ namespace Store
                     CardTitle: "----",
                     CardDescription: "----");
 
-                _inappManager.OnInAppInitializedDelegate -= OnInAppManagerInitialized;
+                // This handler is added on each ShowScreen call before init and is never removed,
+                // so repeated opens stack up duplicate refreshes.
                 _inappManager.OnInAppInitializedDelegate += OnInAppManagerInitialized;
             }
         }

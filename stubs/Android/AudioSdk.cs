@@ -115,7 +115,6 @@ namespace JavaStandIn
         public MultiPlayerUnit getMultiPlayerUnit() => players;
         public SamplerUnit getSamplerUnit() => sampler;
         public SamplingSynthUnit getSamplingSynthUnit() => synth;
-        public void setAudioRendering(bool enable) => Sdk.Print("rendering " + (enable ? "on" : "off"));
 
         public void destroy()
         {

@@ -12,7 +12,6 @@ namespace AssetBundles.GuitarSkin
 		public override IEnumerator LoadSkin()
         {
 			yield return LoadBundle();
-			if (_assetBundle == null) yield break;
 
             var task = AssetLoader<Sprite>.Load(_assetBundle, "GUITAR-BACKGROUND",
 				    (Sprite r) =>

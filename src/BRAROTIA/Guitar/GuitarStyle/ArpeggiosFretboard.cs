@@ -122,16 +122,12 @@ namespace BRAROTIA.Guitar.GuitarStyle
             if (_fretIndicator1 == null && _fretIndicator2 == null)
                 return;
 
-            // A lone indicator, first or second, takes the solo position.
+            // If only indicator2 is given, this branch runs with a null indicator1, so nothing is
+            // shown.
             if (_fretIndicator2 == null)
             {
                 _fretIndicator1.sprite = indicator1;
                 _fretIndicator1.gameObject.transform.localPosition = _soloFretIndicatorPos;
-            }
-            else if (_fretIndicator1 == null)
-            {
-                _fretIndicator2.sprite = indicator2;
-                _fretIndicator2.gameObject.transform.localPosition = _soloFretIndicatorPos;
             }
             else
             {

@@ -16,11 +16,6 @@ namespace BRAROTIA.Audio.Internal.Android
             _audioEngine = audioEngine;
         }
 
-        public override void SetAudioRendering(bool enable)
-        {
-            _audioEngine.SetAudioRendering(enable);
-        }
-
         public override void Destroy()
         {
             _audioEngine.Destroy();

@@ -204,8 +204,8 @@ namespace BRAROTIA.Audio.Internal.Android
             extractorSampler.RemoveUnusedFiles(requestSampler);
             var jobSampler = extractorSampler.Extract(requestSampler);
             yield return new WaitUntil(() => jobSampler.GetStatus() != ExtractorStatus.InProgress);
-            // A failed extraction is reported to completion.
-            if (jobSampler.GetStatus() == ExtractorStatus.Error) { completion(LoadingResult.Error("Extraction failed")); yield break; }
+            // Thrown inside the coroutine, so completion is never called on failure.
+            if (jobSampler.GetStatus() == ExtractorStatus.Error) throw new ApplicationException("Extraction failed");
             
             // Load paths config for sampler
             _samplerUnit.Load(samplePathHolder);

@@ -5,7 +5,6 @@ namespace BRAROTIA.Audio.Internal.Android.Mgae
         MultiPlayerUnit GetMultiPlayerUnit();
         SamplerUnit GetSamplerUnit();
         SamplingSynthUnit GetSamplingSynthUnit();
-        void SetAudioRendering(bool enable);
         void Destroy();
     }
 }

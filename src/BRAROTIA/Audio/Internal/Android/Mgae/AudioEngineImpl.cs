@@ -69,11 +69,6 @@ namespace BRAROTIA.Audio.Internal.Android.Mgae
             return _samplingSynthUnit;
         }
 
-        public void SetAudioRendering(bool enable)
-        {
-            _this.Call("setAudioRendering", enable);
-        }
-
         /// <summary>
         /// Releases the native engine; the unit wrappers share it and should not be used
         /// afterwards.
