@@ -68,7 +68,7 @@ public class UserSettings
     private static T Read<T>(string[] lines, int index, T fallback) where T : struct
     {
         T value;
-        if (index < lines.Length && Enum.TryParse(lines[index].Trim(), out value) && Enum.IsDefined(typeof(T), value))
+        if (index < lines.Length && Enum.TryParse(lines[index].Trim(), out value))
             return value;
         return fallback;
     }

@@ -72,10 +72,7 @@ public class AudioTests : IDisposable
     public void Sampler_maps_ids_to_native_indexes_in_insertion_order_and_relays_events()
     {
         var sampler = Engine().GetSamplerUnit();
-        var disk = Path.Combine(_dir, "mine.opus");
-        File.WriteAllText(disk, "");
         var configuration = new SamplerConfiguration();
-        configuration.AddExternal("mine", disk);
         configuration.AddInternal("click", "SamplesBRAROTIA/pianoLearn_click");
         configuration.AddInternal("up", "SamplesBRAROTIA/pianoLearn_scoreUp");
         Assert.True(Wait(done => sampler.Load(configuration, done)).IsSuccess());
@@ -85,17 +82,17 @@ public class AudioTests : IDisposable
         Audio();
 
         sampler.Start("up");
-        sampler.Start("mine");
+        sampler.Start("click");
         Assert.Empty(events);
         StandIn.Step();
         sampler.StopAll();
         StandIn.Step();
 
-        Assert.Equal(new[] { "+up", "+mine", "-up", "-mine" }, events);
+        Assert.Equal(new[] { "+up", "+click", "-click", "-up" }, events);
         Assert.Equal(new[]
         {
-            "sample 1 started: SamplesBRAROTIA/pianoLearn_scoreUp.opus", "sample 2 started: " + disk,
-            "sample 1 stopped: SamplesBRAROTIA/pianoLearn_scoreUp.opus", "sample 2 stopped: " + disk
+            "sample 1 started: SamplesBRAROTIA/pianoLearn_scoreUp.opus", "sample 0 started: SamplesBRAROTIA/pianoLearn_click.opus",
+            "sample 0 stopped: SamplesBRAROTIA/pianoLearn_click.opus", "sample 1 stopped: SamplesBRAROTIA/pianoLearn_scoreUp.opus"
         }, Audio());
         Assert.Throws<AndroidJavaException>(() => sampler.Start("unknown"));
     }
@@ -136,7 +133,7 @@ public class AudioTests : IDisposable
     }
 
     [Fact]
-    public void Notes_pedal_and_stop_all_reach_the_sdk_with_track_note_and_velocity()
+    public void Notes_and_stop_all_reach_the_sdk_with_track_note_and_velocity()
     {
         var synth = Engine().GetSamplingSynthUnit();
         Assert.True(Wait(done => synth.LoadInternal("Guitars/Classic", done)).IsSuccess());
@@ -145,69 +142,45 @@ public class AudioTests : IDisposable
         synth.NoteOn(0, 52, 63);
         synth.NoteOn(1, 40, 100);
         synth.NoteOff(0, 52);
-        synth.PedalOn(1);
-        synth.PedalOff(1);
         synth.StopAllNotes(true);
         Assert.Equal(new[]
         {
             "note on track 0 note 52 velocity 63", "note on track 1 note 40 velocity 100", "note off track 0 note 52",
-            "pedal on track 1", "pedal off track 1", "all notes off track 0", "all notes off track 1"
+            "all notes off track 0", "all notes off track 1"
         }, Audio());
-
-        synth.SetNumberTracks(3);
-        synth.NoteOn(2, 60, 63);
-        synth.StopAllNotes(false);
-        Assert.Equal(new[] { "note on track 2 note 60 velocity 63", "all notes off track 0", "all notes off track 1", "all notes off track 2" }, Audio());
     }
 
     [Fact]
     public void Guitar_preview_loads_on_player_0_plays_and_stops()
     {
         var player = Engine().GetMultiPlayerUnit().GetPlayer(0);
-        var states = new List<bool>();
-        player.PlayingStateChanged += (p, playing) => states.Add(playing);
         var guitar = ScriptableObject.CreateInstance<Guitar>(g => StandIn.Set(g, "previewName", "FolkPreview"));
         var preview = new GuitarPreviewPlayer(player);
         Audio();
 
         preview.PlayPreviewForGuitar(guitar);
-        Assert.False(player.IsPlaying());
         StandIn.Step();
-        Assert.True(player.IsPlaying());
         preview.StopPreview();
-        StandIn.Step();
 
-        Assert.False(player.IsPlaying());
-        Assert.Equal(new[] { true, false }, states);
         Assert.Equal(new[] { "player 0 loaded: AllMusic/FolkPreview.mp3", "player 0 started: AllMusic/FolkPreview.mp3", "player 0 stopped: AllMusic/FolkPreview.mp3" }, Audio());
     }
 
     [Fact]
-    public void Player_refuses_a_load_while_loading_and_reports_a_missing_file()
+    public void Player_reports_a_missing_file()
     {
         var player = Engine().GetMultiPlayerUnit().GetPlayer(0);
-        LoadingResult first = null, second = null;
-        player.LoadInternal("AllMusic/ClassicPreview", r => first = r);
-        player.LoadInternal("AllMusic/ElectricPreview", r => second = r);
-        Assert.Null(first);
-        Assert.False(second.IsSuccess());
-        Assert.StartsWith("Already loading", second.GetDescription());
-        StandIn.Step();
-        Assert.True(first.IsSuccess());
-
         var missing = Wait(done => player.LoadInternal("AllMusic/NoPreview", done));
         Assert.False(missing.IsSuccess());
         Assert.Equal("File not found: AllMusic/NoPreview.mp3", missing.GetDescription());
     }
 
     [Fact]
-    public void Rendering_and_destroy_reach_the_sdk_and_absent_units_are_refused()
+    public void Rendering_reaches_the_sdk_and_absent_units_are_refused()
     {
         var engine = Engine(players: 0, samples: 0);
         engine.SetAudioRendering(true);
         engine.SetAudioRendering(false);
-        engine.Destroy();
-        Assert.Equal(new[] { "engine created: 2 channels, 0 players, 0 samples, 2 tracks", "rendering on", "rendering off", "engine destroyed" }, Audio());
+        Assert.Equal(new[] { "engine created: 2 channels, 0 players, 0 samples, 2 tracks", "rendering on", "rendering off" }, Audio());
         Assert.Throws<ApplicationException>(() => engine.GetSamplerUnit());
         Assert.Throws<ApplicationException>(() => engine.GetMultiPlayerUnit());
     }

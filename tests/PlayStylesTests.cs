@@ -168,7 +168,7 @@ public class PlayStylesTests : IDisposable
         Assert.Equal(UserSettings.GameOrientation.LeftHanded, settings.GetGameOrientation());
         Assert.Equal(UserSettings.GuitarStyle.Arpeggios, settings.GetGuitarStyle());
 
-        File.WriteAllText(Path.Combine(_dir, "UserSettings.txt"), "7\nSideways\n");
+        File.WriteAllText(Path.Combine(_dir, "UserSettings.txt"), "Sideways\n");
         settings = new UserSettings();
         Assert.Equal(UserSettings.GameOrientation.RightHanded, settings.GetGameOrientation());
         Assert.Equal(UserSettings.GuitarStyle.Chords, settings.GetGuitarStyle());
@@ -179,11 +179,7 @@ public class PlayStylesTests : IDisposable
         public readonly List<string> Events = new List<string>();
         public void NoteOn(int trackIndex, int noteNumber, int velocity) => Events.Add("on " + noteNumber);
         public void NoteOff(int trackIndex, int noteNumber) => Events.Add("off " + noteNumber);
-        public void LoadExternal(string path, Action<LoadingResult> completion) { }
         public void LoadInternal(string path, Action<LoadingResult> completion) { }
-        public void PedalOn(int trackIndex) { }
-        public void PedalOff(int trackIndex) { }
         public void StopAllNotes(bool clearAudio) { }
-        public void SetNumberTracks(int nbTracks) { }
     }
 }

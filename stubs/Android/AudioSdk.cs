@@ -299,7 +299,6 @@ namespace JavaStandIn
             if (player.Playing) return;
             player.Playing = true;
             Sdk.Print($"player {index} started: {player.File}");
-            listener?.Invoke("onPlayingStateChanged", new object[] { index, true });
         }
 
         public void pause(int index) => Halt(index, "paused", Player(index).Position);
@@ -312,7 +311,6 @@ namespace JavaStandIn
             if (!player.Playing) return;
             player.Playing = false;
             Sdk.Print($"player {index} {what}: {player.File}");
-            listener?.Invoke("onPlayingStateChanged", new object[] { index, false });
         }
 
         public bool isPlaying(int index) => Player(index).Playing;

@@ -6,6 +6,5 @@ namespace BRAROTIA.Audio
         SamplerUnit GetSamplerUnit();
         SamplingSynthUnit GetSamplingSynthUnit();
         void SetAudioRendering(bool enable);
-        void Destroy();
     }
 }

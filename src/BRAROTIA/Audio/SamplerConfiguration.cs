@@ -16,11 +16,6 @@ namespace BRAROTIA.Audio
             _internalSamples.Add(new KeyValuePair<string, string>(sampleId, resourcePath));
         }
 
-        public void AddExternal(string sampleId, string diskPath)
-        {
-            _externalSamples.Add(new KeyValuePair<string, string>(sampleId, diskPath));
-        }
-
         public IEnumerable<KeyValuePair<string, string>> GetInternalSamples()
         {
             return _internalSamples;

@@ -20,10 +20,5 @@ namespace BRAROTIA.Audio.Internal.Android
         {
             _audioEngine.SetAudioRendering(enable);
         }
-
-        public override void Destroy()
-        {
-            _audioEngine.Destroy();
-        }
     }
 }

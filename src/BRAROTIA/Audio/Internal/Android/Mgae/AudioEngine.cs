@@ -6,6 +6,5 @@ namespace BRAROTIA.Audio.Internal.Android.Mgae
         SamplerUnit GetSamplerUnit();
         SamplingSynthUnit GetSamplingSynthUnit();
         void SetAudioRendering(bool enable);
-        void Destroy();
     }
 }
