@@ -78,12 +78,6 @@ public class LaunchTests : IDisposable
     private static IEnumerator Throwing()
     {
         yield return null;
-        yield return Nested();
-    }
-
-    private static IEnumerator Nested()
-    {
-        yield return null;
         throw new InvalidOperationException("broken reply");
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Utils;
 
@@ -34,32 +33,23 @@ namespace Async
 
         private static IEnumerator Run(AsyncJob job)
         {
-            // Nested routines are stepped here too, so that an exception in any of them ends the job.
-            var routines = new Stack<IEnumerator>();
-            routines.Push(job.Routine);
-            while (routines.Count > 0)
+            var routine = job.Routine;
+            while (true)
             {
                 object current;
                 try
                 {
-                    if (!routines.Peek().MoveNext())
+                    if (!routine.MoveNext())
                     {
-                        routines.Pop();
-                        continue;
+                        break;
                     }
-                    current = routines.Peek().Current;
+                    current = routine.Current;
                 }
                 catch (Exception e)
                 {
                     Debug.LogException(e);
                     job.OnCompleted(false);
                     yield break;
-                }
-
-                if (current is IEnumerator nested)
-                {
-                    routines.Push(nested);
-                    continue;
                 }
                 yield return current;
             }
