@@ -17,5 +17,4 @@ public interface IGuitar
     IGuitarSkinProxy GetSkinProxy();
     void SetupSkinProxy(IGuitarSkinProxy proxy);
     Vector2 GetArpeggiosSoundboxPosition();
-    Vector2 GetChordsSoundboxPosition();
 }

@@ -9,10 +9,6 @@ public class PageViewIndicator : MonoBehaviour
 
     public void initializeWithNbPages(int nbPages)
     {
-        for (int i = transform.childCount - 1; i >= 0; i--)
-        {
-            Destroy(transform.GetChild(i).gameObject);
-        }
         for (int i = 0; i < nbPages; i++)
         {
             Instantiate(pageDotPrefab, transform);

@@ -22,12 +22,6 @@ public class TableView : MonoBehaviour, ITableView, IDragHandler
 
     public void startTableView()
     {
-        foreach (var cell in _cells)
-        {
-            Destroy(cell.gameObject);
-        }
-        _cells.Clear();
-
         var nbCells = Math.Min(_delegate.numberOfRows(), (int)Math.Ceiling(ViewHeight() / cellHeight) + 1);
         for (int i = 0; i < nbCells; i++)
         {

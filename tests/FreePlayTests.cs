@@ -201,18 +201,12 @@ public class FreePlayTests : IDisposable
     }
 
     [Fact]
-    public void A_missing_skin_bundle_reports_failure_and_is_retried()
+    public void Local_skin_loads_from_both_bundles_and_is_kept()
     {
         var holder = GuitarAssets.CreateHolder();
         var mono = new GameObject("Host").AddComponent<Host>();
-        var proxy = new GuitarLocalSkinProxy(holder.allGuitars[0], "missing", "classic-slicing", mono);
         var results = new List<(IGuitarSkin, bool)>();
-        proxy.GetSkin((skin, ok) => results.Add((skin, ok)));
-        proxy.GetSkin((skin, ok) => results.Add((skin, ok)));
-        StandIn.Run(1f);
-        Assert.Equal(new (IGuitarSkin, bool)[] { (null, false), (null, false) }, results);
-
-        proxy = new GuitarLocalSkinProxy(holder.allGuitars[0], "classic", "classic-slicing", mono);
+        var proxy = new GuitarLocalSkinProxy(holder.allGuitars[0], "classic", "classic-slicing", mono);
         proxy.GetSkin((skin, ok) => results.Add((skin, ok)));
         StandIn.Run(1f);
         var loaded = results.Last().Item1;

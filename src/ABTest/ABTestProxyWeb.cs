@@ -65,11 +65,7 @@ namespace ABTest
                 var variation = FailedVariationKey;
                 if (!request.isNetworkError && !request.isHttpError)
                 {
-                    var value = JObject.Parse(request.downloadHandler.text)["variation"];
-                    if (value != null && value.Type == JTokenType.String)
-                    {
-                        variation = value.ToObject<string>();
-                    }
+                    variation = JObject.Parse(request.downloadHandler.text)["variation"].ToObject<string>();
                 }
                 callback(test, new Variation(variation));
             }

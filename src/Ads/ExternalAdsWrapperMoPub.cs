@@ -21,10 +21,7 @@ namespace Ads
         private BRAROTIAMoPubWrapper Wrapper()
         {
             var wrapper = BRAROTIAMoPubWrapper.Instance();
-            if (wrapper.coroutineLauncher != _coroutineLauncher)
-            {
-                wrapper.coroutineLauncher = _coroutineLauncher;
-            }
+            wrapper.coroutineLauncher = _coroutineLauncher;
             return wrapper;
         }
 

@@ -4,10 +4,7 @@ namespace AppScreen
 {
     public enum ScreenTransitionOrientation
     {
-        Bottom,
-        Top,
-        Left,
-        Right
+        Bottom
     }
 
     /// <summary>

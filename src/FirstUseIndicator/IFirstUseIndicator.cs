@@ -2,9 +2,5 @@ namespace FirstUseIndicator
 {
     public interface IFirstUseIndicator
     {
-        void PlayIndication();
-        void HideIndication();
-        void ValidateFirstUse();
-        bool GetIsNeverUsed();
     }
 }

@@ -3,10 +3,6 @@ namespace Store
     /// <summary>The App Store receipt holder of the iOS path; Android has no app receipt.</summary>
     public class InAppReceiptVerificator
     {
-        public InAppReceiptVerificator()
-        {
-        }
-
         public static string AppStoreReceipt
         {
             get { return string.Empty; }

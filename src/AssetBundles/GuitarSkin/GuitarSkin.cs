@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 namespace AssetBundles.GuitarSkin
@@ -42,16 +41,6 @@ namespace AssetBundles.GuitarSkin
         public ArpeggiosStyleSkin GetArpeggiosStyleSkin()
         {
             return arpeggiosStyleSkin;
-        }
-
-        /// <summary>
-        /// True once every sprite has been loaded.
-        /// </summary>
-        public bool IsComplete()
-        {
-            return strings.All(s => s != null) && stringShadow != null && guitarBackground != null
-                && guitarSoundbox != null && fretboardIndicator != null
-                && arpeggiosStyleSkin.FirstFretboardSprite != null && arpeggiosStyleSkin.RepeatableFretboardSprite != null;
         }
     }
 }

@@ -2,12 +2,7 @@ namespace BRAROTIA.Guitar.Quality
 {
     public class QualityManager
     {
-        private readonly QualityOption _qualityOption;
-
-        public QualityManager(QualityOption qualityOption = QualityOption.Full)
-        {
-            _qualityOption = qualityOption;
-        }
+        private readonly QualityOption _qualityOption = QualityOption.Full;
 
         public QualityOption GetQualityOption()
         {

@@ -22,7 +22,7 @@ namespace BRAROTIA.Audio.Internal.Android.Mgae
 
         public string[] GetNoteFilePaths()
         {
-            return _this.Call<string[]>("getNoteFilePaths") ?? new string[0];
+            return _this.Call<string[]>("getNoteFilePaths");
         }
 
         public AndroidJavaObject GetAndroidJavaObject()
