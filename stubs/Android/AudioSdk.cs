@@ -266,8 +266,7 @@ namespace JavaStandIn
         class State
         {
             public string File;
-            public bool Playing, Repeat;
-            public float Volume = 1f, Speed = 1f, Position;
+            public bool Playing;
         }
 
         readonly State[] players;
@@ -279,16 +278,13 @@ namespace JavaStandIn
 
         public void setListener(AndroidJavaProxy proxy) => listener = Sdk.Listener(proxy, "MultiPlayerUnit");
 
-        public void loadInternalFile(int index, string path) => Load(index, Sdk.Packaged(path), path);
-        public void loadExternalFile(int index, string path) => Load(index, path, path);
-
-        void Load(int index, string file, string label)
+        public void loadInternalFile(int index, string path)
         {
             var player = Player(index);
             stop(index);
-            player.File = File.Exists(file) ? label : null;
-            Sdk.Print(player.File != null ? $"player {index} loaded: {label}" : $"player {index} failed to load: {label}");
-            listener?.Invoke("onLoadCompleted", new object[] { index, player.File != null, player.File != null ? "" : "File not found: " + label });
+            player.File = File.Exists(Sdk.Packaged(path)) ? path : null;
+            Sdk.Print(player.File != null ? $"player {index} loaded: {path}" : $"player {index} failed to load: {path}");
+            listener?.Invoke("onLoadCompleted", new object[] { index, player.File != null, player.File != null ? "" : "File not found: " + path });
         }
 
         public void play(int index)
@@ -298,32 +294,15 @@ namespace JavaStandIn
             if (player.Playing) return;
             player.Playing = true;
             Sdk.Print($"player {index} started: {player.File}");
-            listener?.Invoke("onPlayingStateChanged", new object[] { index, true });
         }
 
-        public void pause(int index) => Halt(index, "paused", Player(index).Position);
-        public void stop(int index) => Halt(index, "stopped", 0f);
-
-        void Halt(int index, string what, float position)
+        public void stop(int index)
         {
             var player = Player(index);
-            player.Position = position;
             if (!player.Playing) return;
             player.Playing = false;
-            Sdk.Print($"player {index} {what}: {player.File}");
-            listener?.Invoke("onPlayingStateChanged", new object[] { index, false });
+            Sdk.Print($"player {index} stopped: {player.File}");
         }
-
-        public bool isPlaying(int index) => Player(index).Playing;
-        public float getTotalTime(int index) { Player(index); return 0f; }
-        public float getCurrentTime(int index) => Player(index).Position;
-        public void seek(int index, float time) => Player(index).Position = time;
-        public void setVolume(int index, float volume) => Player(index).Volume = volume;
-        public float getVolume(int index) => Player(index).Volume;
-        public void setSpeed(int index, float speed) => Player(index).Speed = speed;
-        public float getSpeed(int index) => Player(index).Speed;
-        public void setRepeat(int index, bool enable) => Player(index).Repeat = enable;
-        public bool isRepeat(int index) => Player(index).Repeat;
 
         internal void StopAll()
         {

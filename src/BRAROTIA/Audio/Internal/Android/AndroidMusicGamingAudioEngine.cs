@@ -4,8 +4,6 @@ namespace BRAROTIA.Audio.Internal.Android
 {
     public class AndroidMusicGamingAudioEngine : MusicGamingAudioEngineImpl
     {
-        private readonly AudioEngine _audioEngine;
-
         public AndroidMusicGamingAudioEngine(
             AudioEngine audioEngine,
             MultiPlayerUnit multiPlayerUnit,
@@ -13,12 +11,6 @@ namespace BRAROTIA.Audio.Internal.Android
             SamplingSynthUnit samplingSynthUnit
         ) : base(multiPlayerUnit, samplerUnit, samplingSynthUnit)
         {
-            _audioEngine = audioEngine;
-        }
-
-        public override void Destroy()
-        {
-            _audioEngine.Destroy();
         }
     }
 }

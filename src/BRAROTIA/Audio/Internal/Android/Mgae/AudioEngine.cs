@@ -5,6 +5,5 @@ namespace BRAROTIA.Audio.Internal.Android.Mgae
         MultiPlayerUnit GetMultiPlayerUnit();
         SamplerUnit GetSamplerUnit();
         SamplingSynthUnit GetSamplingSynthUnit();
-        void Destroy();
     }
 }
