@@ -16,8 +16,8 @@ public class ChordsFastAccessor : MonoBehaviour, IChordsFastAccessor
 
     public event OnFastAccessorSelectChord onFastAccessorSelect;
 
-    // Awake, so the buttons exist before the chord list reports its first top row from its Start.
-    void Awake ()
+    // Use this for initialization
+    void Start ()
     {
         foreach (var desc in allFastAccessor)
         {

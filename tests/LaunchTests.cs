@@ -63,6 +63,15 @@ public class LaunchTests : IDisposable
         Assert.True(StandIn.Find("Canvas/FreeMode").activeInHierarchy);
         app.Strum(960, 800, 280);
         Assert.True(app.Printed("[audio] note on track 0"));
+        if (online) return;
+
+        // Offline, the store stays uninitialised; once online, it initialises and a Buy reaches it.
+        Assert.False(app.Printed("[store] init 11 products"));
+        app.Execute("online");
+        app.Click("Canvas/FreeMode/GuitarButton");
+        app.Click("Canvas/GuitarConfiguration/Guitars/Electric");
+        app.Click("Canvas/Store/Buy");
+        Assert.True(app.Printed(": unpaid (PaymentDeclined)"));
     }
 
     [Fact]

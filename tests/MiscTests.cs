@@ -3,9 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BRAROTIA.Core.Demo;
-using BRAROTIA.Core.StartApplication;
-using BRAROTIA.Core.StartApplication.Demo;
 using FirstUseIndicator;
 using GuitarHost;
 using i18n;
@@ -37,19 +34,18 @@ public class MiscTests : IDisposable
     });
 
     [Fact]
-    public void Texts_are_translated_with_English_fallback_and_upper_cased_on_request()
+    public void Texts_are_translated_to_the_phones_language_with_English_fallback_and_upper_cased_on_request()
     {
-        using (var app = HostApp.Start(_dir))
+        using (var app = HostApp.Start(_dir, language: SystemLanguage.French))
         {
-            Assert.Equal("CHOOSE YOUR CHORDS", app.Find(Misc + "Title").GetComponent<Text>().text);
-            Assert.Equal("Tap here to pick your chords", app.Find(Misc + "FirstUseHint/Label").GetComponent<Text>().text);
+            Assert.Equal("CHOISISSEZ VOS ACCORDS", app.Find(Misc + "Title").GetComponent<Text>().text);
+            Assert.Equal("Touchez ici pour choisir vos accords", app.Find(Misc + "FirstUseHint/Label").GetComponent<Text>().text);
         }
 
         Reset();
         Application.systemLanguage = SystemLanguage.French;
         var french = new LocalizationManager();
-        Assert.Equal("Choisissez vos accords", french.GetLocalizedValue("chords_selector_title"));
-        Assert.Equal("Tap here to pick your chords", french.GetLocalizedValue("first_use_hint"));
+        Assert.Equal("then {0} per month", french.GetLocalizedValue("store_button_subtitle_price_per_month"));
         Assert.Equal("no_such_key", french.GetLocalizedValue("no_such_key"));
 
         Application.systemLanguage = SystemLanguage.German;
@@ -145,33 +141,18 @@ public class MiscTests : IDisposable
     [Fact]
     public void The_core_demo_loads_its_resources_then_opens_the_demo_scenes()
     {
-        Reset();
-        MainDemoSceen main = null;
-        StandIn.RegisterScene("BRAROTIA/Core/Demo/MainDemoScene", () => main = new GameObject("Main").AddComponent<MainDemoSceen>());
-        var start = new GameObject("Start");
-        start.SetActive(false);
-        var loader = start.AddComponent<RequiredResourceLoader>();
-        loader.InternalStatusText = start.AddComponent<Text>();
-        start.AddComponent<StartApplicationDemoController>().InternalResourceLoader = loader;
-        start.SetActive(true);
+        using var app = HostApp.Start(_dir, seconds: 0.5f, scene: CoreDemoScenes.StartScene);
+        Assert.Equal("Loading ID#1", app.Find("Canvas/Status").GetComponent<Text>().text);
+        Assert.False(app.Printed("[scene] loaded " + CoreDemoScenes.MainScene));
+        app.Run(1f);
+        Assert.True(app.Printed("[scene] loaded " + CoreDemoScenes.MainScene));
 
-        StandIn.Run(0.5f);
-        Assert.Equal("Loading ID#1", loader.InternalStatusText.text);
-        Assert.Null(main);
-        StandIn.Run(1f);
-        Assert.NotNull(main);
-        Assert.Contains("[scene] loaded BRAROTIA/Core/Demo/MainDemoScene", _lines);
-
-        foreach (var scene in new[] { "BRAROTIA/Audio/Demo/AudioDemoScene", "BRAROTIA/Ads/Demo/MoPubTestScene",
-                     "BRAROTIA/GameEvent/Demo/GameEventDemoScene", "BRAROTIA/InApp/Demo/InAppDemoScene", "BRAROTIA/Ui/SafeArea/Demo/SafeAreaDemoScene" })
-            StandIn.RegisterScene(scene, () => { });
-        var demo = main;
-        foreach (var click in new Action[] { demo.OnAudioDemoClicked, demo.OnAdsButtonClicked, demo.OnGameEventDemoClicked, demo.OnInAppDemoClicked, demo.OnSafeAreaDemoClicked })
+        foreach (var (button, scene) in new[] { ("AudioButton", "Audio/Demo/AudioDemoScene"), ("AdsButton", "Ads/Demo/MoPubTestScene"),
+                     ("GameEventButton", "GameEvent/Demo/GameEventDemoScene"), ("InAppButton", "InApp/Demo/InAppDemoScene"), ("SafeAreaButton", "Ui/SafeArea/Demo/SafeAreaDemoScene") })
         {
-            click();
-            StandIn.Step();
+            app.Click("Canvas/" + button);
+            Assert.True(app.Printed($"[error] Scene 'BRAROTIA/{scene}' couldn't be loaded"));
         }
-        Assert.Equal(6, _lines.Count(l => l.StartsWith("[scene] loaded BRAROTIA/")));
     }
 
     [Fact]

@@ -1,5 +1,7 @@
-// The host's part: the one helper the scene builders share.
+// The host's part: the helpers the scene builders share.
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace GuitarHost
 {
@@ -10,6 +12,16 @@ namespace GuitarHost
             var go = new GameObject(name);
             go.transform.SetParent(parent);
             return go;
+        }
+
+        /// <summary>A child with an Image and a Button whose onClick calls the given method, as a scene's button event does.</summary>
+        public static Button Button(Transform parent, string name, UnityAction onClick)
+        {
+            var go = Child(name, parent);
+            go.AddComponent<Image>();
+            var button = go.AddComponent<Button>();
+            button.onClick.AddListener(onClick);
+            return button;
         }
     }
 }

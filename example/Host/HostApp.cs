@@ -1,4 +1,4 @@
-// The host's part: starts the web services stand-in, opens ApplicationLoadingScene, runs the
+// The host's part: starts the web services stand-in, opens ApplicationLoadingScene (or the scene asked for), runs the
 // frames and carries out the commands of a user (taps, pointers, drags, strums, popups, ads).
 using System;
 using System.Collections.Generic;
@@ -17,10 +17,13 @@ namespace GuitarHost
         public WebServicesStandIn WebServices { get; private set; }
 
         public static HostApp Start(string dataDir, bool online = true, string status = "deployed",
-            Action<string> echo = null, float seconds = 15f)
+            Action<string> echo = null, float seconds = 15f, SystemLanguage language = SystemLanguage.English,
+            string scene = null)
         {
             var app = new HostApp();
             StandIn.Reset(dataDir);
+            // The phone's language setting.
+            Application.systemLanguage = language;
             // A start is a new process: the app's singletons begin empty.
             ClearStatic(typeof(SelectedChordsList), "_default");
             ClearStatic(typeof(GuitarApplication.ApplicationStatusHolderBehaviour), "_instance");
@@ -37,7 +40,7 @@ namespace GuitarHost
             app.WebServices = WebServicesStandIn.Start();
             app.WebServices.Status = status;
             Scenes.Register();
-            SceneManager.LoadScene(GuitarApplication.ApplicationConstant.ApplicationLoadingSceneName);
+            SceneManager.LoadScene(scene ?? GuitarApplication.ApplicationConstant.ApplicationLoadingSceneName);
             app.Run(seconds);
             return app;
         }

@@ -1,9 +1,9 @@
-// The host's part: builds the two scenes of the app as their scene files would (objects,
+// The host's part: builds the two scenes of the app (and registers the core demo's) as their scene files would (objects,
 // components and Inspector references); no app logic lives here.
 using BRAROTIA.GameEvent;
 using GuitarApplication;
 using UnityEngine;
-using UnityEngine.UI;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -13,6 +13,7 @@ namespace GuitarHost
         {
             StandIn.RegisterScene(ApplicationConstant.ApplicationLoadingSceneName, BuildApplicationLoadingScene);
             StandIn.RegisterScene(ApplicationConstant.MainSceneName, BuildMainScene);
+            CoreDemoScenes.Register();
         }
 
         private static void BuildApplicationLoadingScene()
@@ -67,13 +68,6 @@ namespace GuitarHost
             StandIn.Set(graph, "_introCarouselScreen", carousel);
             application.SetActive(true);
             MiscObjects.Build(canvas);
-        }
-
-        private static void Button(Transform parent, string name, System.Action onClick)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent);
-            go.AddComponent<Button>().onClick.AddListener(() => onClick());
         }
     }
 }

@@ -15,10 +15,12 @@ namespace GuitarHost
 
         public static ChordsSelector Build(Transform parent)
         {
-            var root = new GameObject("ChordsSelector");
+            var root = Child("ChordsSelector", parent);
             root.SetActive(false);
-            root.transform.SetParent(parent);
 
+            // The index comes first in the scene's object order: its Start makes its buttons before the
+            // selector's Start opens the table, which highlights the button of the top row.
+            var index = BuildIndex(root.transform);
             var selector = root.AddComponent<ChordsSelector>();
             selector.cellBackgroundBlurMaterial = new Material();
             selector.chordsSelectorTableBackground = Child("TableBackground", root.transform).AddComponent<Image>();
@@ -31,9 +33,9 @@ namespace GuitarHost
             selector.cellAddedTextColor = new Color(1f, 0.6f, 0f);
 
             selector.tableView = BuildTable(root.transform);
-            selector.chordsfastAccessor = BuildIndex(root.transform);
+            selector.chordsfastAccessor = index;
             selector.chordsDrawer = BuildDrawer(root.transform);
-            Child("BackButton", root.transform).AddComponent<Button>().onClick.AddListener(selector.OnBackButtonClick);
+            Button(root.transform, "BackButton", selector.OnBackButtonClick);
             return selector;
         }
 
@@ -50,11 +52,9 @@ namespace GuitarHost
             var cell = cellObject.AddComponent<ChordsSelectorTableViewCell>();
             cell.backgroundImage = cellObject.AddComponent<Image>();
             cell.chordNameText = Child("Name", cellObject.transform).AddComponent<Text>();
-            cell.addButton = Child("AddButton", cellObject.transform).AddComponent<Button>();
-            cell.removeButton = Child("RemoveButton", cellObject.transform).AddComponent<Button>();
+            cell.addButton = Button(cellObject.transform, "AddButton", cell.onAddButtonClick);
+            cell.removeButton = Button(cellObject.transform, "RemoveButton", cell.onRemoveButtonClick);
             cellObject.AddComponent<Button>().onClick.AddListener(cell.onSelectButtonClick);
-            cell.addButton.onClick.AddListener(cell.onAddButtonClick);
-            cell.removeButton.onClick.AddListener(cell.onRemoveButtonClick);
             table.cellPrefab = cell;
             return table;
         }

@@ -47,6 +47,8 @@ namespace GuitarHost
             var stringsObject = Child("Strings", root.transform);
             var detector = stringsObject.AddComponent<StringsTouchDetector>();
             detector.targetCamera = Child("Camera", stringsObject.transform).AddComponent<Camera>();
+            // 10.8 world units over the screen's 1080 pixels: 100 pixels a unit.
+            detector.targetCamera.orthographicSize = 5.4f;
             var strings = stringsObject.AddComponent<GuitarStrings>();
             strings.guitarHolder = holder;
             strings.guitarStrings = new GuitarString[6];

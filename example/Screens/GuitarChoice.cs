@@ -104,14 +104,5 @@ namespace GuitarHost
             return cell;
         }
 
-        private static Button Button(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
-        {
-            var go = Child(name, parent);
-            go.AddComponent<Image>();
-            var button = go.AddComponent<Button>();
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
     }
 }

@@ -17,16 +17,15 @@ namespace GuitarHost
         /// <summary>"Store" (inactive): CardTitle, CardDescription, Buy, Restore, Close, Legal.</summary>
         public static MonoBehaviour BuildStore(Transform parent)
         {
-            var root = new GameObject("Store");
+            var root = Child("Store", parent);
             root.SetActive(false);
-            root.transform.SetParent(parent);
             var screen = root.AddComponent<StoreScreen>();
             StandIn.Set(screen, "_screenRoot", root);
             StandIn.Set(screen, "_cardTitle", Child("CardTitle", root.transform).AddComponent<Text>());
             StandIn.Set(screen, "_cardDescription", Child("CardDescription", root.transform).AddComponent<Text>());
-            Button("Buy", root.transform).onClick.AddListener(screen.OnBuyButtonClicked);
-            Button("Restore", root.transform).onClick.AddListener(screen.OnRestoreButtonClicked);
-            Button("Close", root.transform).onClick.AddListener(screen.OnBackButtonClicked);
+            Button(root.transform, "Buy", screen.OnBuyButtonClicked);
+            Button(root.transform, "Restore", screen.OnRestoreButtonClicked);
+            Button(root.transform, "Close", screen.OnBackButtonClicked);
             var legal = Child("Legal", root.transform);
             var legalText = legal.AddComponent<TextMeshProUGUI>();
             legalText.text = LegalText;
@@ -43,32 +42,26 @@ namespace GuitarHost
         /// </summary>
         public static SplashstoreScreenBehavior BuildSplashStore(Transform parent)
         {
-            var root = new GameObject("SplashStore");
+            var root = Child("SplashStore", parent);
             root.SetActive(false);
-            root.transform.SetParent(parent);
             var screenRoot = Child("Screen", root.transform);
             screenRoot.SetActive(false);
             var splash = root.AddComponent<SplashstoreScreenBehavior>();
             StandIn.Set(splash, "_screenRoot", screenRoot);
             StandIn.Set(splash, "_iOSPriceText", Child("Price", screenRoot.transform).AddComponent<TextMeshProUGUI>());
-            Button("Buy", screenRoot.transform).onClick.AddListener(splash.OnBuyButtonClicked);
+            Button(screenRoot.transform, "Buy", splash.OnBuyButtonClicked);
 
             var android = Child("AndroidView", screenRoot.transform);
-            var androidNoThanks = Button("NoThanks", android.transform);
-            androidNoThanks.onClick.AddListener(splash.OnBackButtonClicked);
+            var androidNoThanks = Button(android.transform, "NoThanks", splash.OnBackButtonClicked);
             StandIn.Set(splash, "_androidView", android);
             StandIn.Set(splash, "_androidNoThanksButtonText", androidNoThanks.gameObject.AddComponent<TextMeshProUGUI>());
 
             var ios = Child("IOSView", screenRoot.transform);
-            var iosNoThanks = Button("NoThanks", ios.transform);
-            iosNoThanks.onClick.AddListener(splash.OnBackButtonClicked);
+            var iosNoThanks = Button(ios.transform, "NoThanks", splash.OnBackButtonClicked);
             StandIn.Set(splash, "_iOSView", ios);
             StandIn.Set(splash, "_iOSTosText", Child("Tos", ios.transform).AddComponent<TextMeshProUGUI>());
             StandIn.Set(splash, "_iosNoThanksButtonText", iosNoThanks.gameObject.AddComponent<TextMeshProUGUI>());
             return splash;
         }
-
-
-        static Button Button(string name, Transform parent) => Child(name, parent).AddComponent<Button>();
     }
 }

@@ -40,8 +40,23 @@ namespace UnityEngine.Purchasing
             return token;
         }
 
+        /// <summary>
+        /// As Google Play's store: with no network it stays uninitialised, with no callback, and
+        /// initialises at the first frame that the network is reachable.
+        /// </summary>
         internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                StandIn.Print("[store] init waits for the network");
+                Engine.WaitUntil(() =>
+                {
+                    if (Application.internetReachability == NetworkReachability.NotReachable) return false;
+                    Initialize(listener, builder);
+                    return true;
+                });
+                return;
+            }
             var account = Current;
             var products = builder.products.Select(d => new Product(d, Metadata(d.id))).ToArray();
             foreach (var p in products)

@@ -39,51 +39,9 @@ namespace UnityEngine
         public override bool keepWaiting => !predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) => waitTime = time;
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Engine.time + waitTime;
-                if (Engine.time < until) return true;
-                until = -1;
-                return false;
-            }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        bool _isDone;
-        Action<AsyncOperation> _completed;
-        public bool isDone
-        {
-            get => _isDone;
-            protected internal set
-            {
-                if (_isDone == value) return;
-                _isDone = value;
-                if (value) _completed?.Invoke(this);
-            }
-        }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { _completed += value; if (_isDone) value?.Invoke(this); }
-            remove => _completed -= value;
-        }
+        public bool isDone { get; protected internal set; }
     }
 
     internal static class Coroutines

@@ -47,26 +47,17 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) => Engine.scenes[name] = build;
 
-        public static void Set(object target, string field, object value)
-        {
-            var f = FindField(target.GetType(), field);
-            if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
-            var p = FindProperty(target.GetType(), field) ?? throw new MissingFieldException(target.GetType().FullName, field);
-            p.SetValue(target, Convert(value, p.PropertyType));
-        }
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
-        public static object Get(object target, string field)
-        {
-            var f = FindField(target.GetType(), field);
-            if (f != null) return f.GetValue(target);
-            var p = FindProperty(target.GetType(), field) ?? throw new MissingFieldException(target.GetType().FullName, field);
-            return p.GetValue(target);
-        }
+        public static object Get(object target, string field) => Field(target, field).GetValue(target);
 
         /// <summary>A path of object names; "Name#2" is the third sibling of that name.</summary>
-        public static GameObject Find(string path)
+        public static GameObject Find(string path) => Walk(null, path);
+
+        // The one path walker: from the scene's roots (from == null) or below an object.
+        internal static GameObject Walk(Transform from, string path)
         {
-            GameObject current = null;
+            GameObject current = from?.gameObject;
             foreach (var part in path.Split('/'))
             {
                 int hash = part.LastIndexOf('#');
@@ -86,42 +77,14 @@ namespace UnityEngine
         public static GameObject Prefab(string name) => new GameObject(name) { isPrefab = true };
 
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        static FieldInfo FindField(Type t, string name)
+        static FieldInfo Field(object target, string name)
         {
-            for (; t != null; t = t.BaseType)
+            for (var t = target.GetType(); t != null; t = t.BaseType)
             {
                 var f = t.GetField(name, All);
                 if (f != null) return f;
             }
-            return null;
-        }
-        static PropertyInfo FindProperty(Type t, string name)
-        {
-            for (; t != null; t = t.BaseType)
-            {
-                var p = t.GetProperty(name, All);
-                if (p != null && p.CanWrite) return p;
-            }
-            return null;
-        }
-        static object Convert(object value, Type type)
-        {
-            if (value == null || type.IsInstanceOfType(value)) return value;
-            if (type.IsArray && value is IEnumerable items)
-            {
-                var list = items.Cast<object>().ToList();
-                var a = Array.CreateInstance(type.GetElementType(), list.Count);
-                for (int i = 0; i < list.Count; i++) a.SetValue(Convert(list[i], type.GetElementType()), i);
-                return a;
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && value is IEnumerable elems)
-            {
-                var l = (IList)Activator.CreateInstance(type);
-                foreach (var e in elems) l.Add(Convert(e, type.GetGenericArguments()[0]));
-                return l;
-            }
-            if (type.IsEnum) return Enum.ToObject(type, value);
-            return System.Convert.ChangeType(value, type);
+            throw new MissingFieldException(target.GetType().FullName, name);
         }
     }
 
@@ -133,6 +96,8 @@ namespace UnityEngine
         static readonly List<Object> pendingDestroy = new List<Object>();
         static string pendingScene;
         static AsyncOperation pendingSceneOp;
+        // Other stand-ins' waits (the store's for the network): each is polled once a frame until it returns true.
+        static readonly List<Func<bool>> waits = new List<Func<bool>>();
         internal static int frameCount;
         internal static double time;
 
@@ -146,6 +111,7 @@ namespace UnityEngine
             gameObjects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
+            waits.Clear();
             scenes.Clear();
             pendingScene = null;
             pendingSceneOp = null;
@@ -155,6 +121,7 @@ namespace UnityEngine
         }
 
         internal static void Register(GameObject go) => gameObjects.Add(go);
+        internal static void WaitUntil(Func<bool> done) => waits.Add(done);
         internal static GameObject[] AllGameObjects() => gameObjects.Where(g => !g.destroyed).ToArray();
 
         internal static IEnumerable<GameObject> Subtree(GameObject g)
@@ -282,11 +249,6 @@ namespace UnityEngine
                     comp.destroyed = true;
                     comp.gameObject.components.Remove(comp);
                     break;
-                case ScriptableObject so:
-                    Send(so, "OnDisable");
-                    Send(so, "OnDestroy");
-                    so.destroyed = true;
-                    break;
                 default:
                     o.destroyed = true;
                     break;
@@ -309,6 +271,8 @@ namespace UnityEngine
                 if (!mb.started && mb.enabledNow && !mb.destroyed) { mb.started = true; Send(mb, "Start"); }
             foreach (var mb in behaviours.ToArray())
                 if (mb.started && mb.enabledNow && !mb.destroyed) Send(mb, "Update");
+            foreach (var done in waits.ToArray())
+                if (done()) waits.Remove(done);
             Coroutines.Tick();
             while (pendingDestroy.Count > 0)
             {
@@ -359,13 +323,6 @@ namespace UnityEngine
                     var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
                     CloneGameObject(c.gameObject, parent, map);
                     return (Object)map[c];
-                case ScriptableObject so:
-                    var copy = (ScriptableObject)Construct(so.GetType());
-                    CopyFields(so, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
-                    copy.name = so.name + "(Clone)";
-                    Send(copy, "Awake");
-                    Send(copy, "OnEnable");
-                    return copy;
                 default:
                     throw new NotSupportedException("Instantiate of " + original.GetType());
             }
@@ -427,23 +384,10 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Engine).Assembly;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (engineType ? engineState.Contains(f.Name) : !Serialized(f)) continue;
-                    if (!engineType && !SerializableType(f.FieldType)) continue;
+                    if (engineType ? engineState.Contains(f.Name) : !SerializerRule.Serialized(f)) continue;
                     f.SetValue(to, CloneValue(f.GetValue(from), map));
                 }
             }
-        }
-
-        static bool Serialized(FieldInfo f) =>
-            !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
-
-        static bool SerializableType(Type t)
-        {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
-            if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) return true;
-            if (t.IsArray) return SerializableType(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
-            return t.IsClass && !t.IsAbstract && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
         }
 
         static object CloneValue(object v, Dictionary<object, object> map)
@@ -467,11 +411,32 @@ namespace UnityEngine
                 foreach (var item in list) nl.Add(CloneValue(item, map));
                 return nl;
             }
-            if ((t.Attributes & TypeAttributes.Serializable) == 0) return v;
+            if (!SerializerRule.SerializableClass(t)) return v;
             var copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Construct(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             CopyFields(v, copy, map);
             return copy;
         }
+    }
+
+    // Unity's serializer rule, one for Instantiate and JsonUtility: a field is serialised when it is public or
+    // [SerializeField], not readonly or [NonSerialized], and of a primitive, string, enum, struct, UnityEngine.Object,
+    // UnityEvent or [Serializable] class, or an array or List<T> of these.
+    internal static class SerializerRule
+    {
+        internal static bool Serialized(FieldInfo f) =>
+            !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && SerializableType(f.FieldType);
+
+        static bool SerializableType(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
+            if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return SerializableType(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
+            return SerializableClass(t);
+        }
+
+        internal static bool SerializableClass(Type t) =>
+            t.IsClass && !t.IsAbstract && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.JsonUtility: public and [SerializeField] fields (no [Serializable] needed), nested classes, arrays and List<T>; System.Text.Json reads the text.
+// Stand-in for Unity's UnityEngine.JsonUtility: the fields of the engine's serializer rule (nested classes need [Serializable]), arrays and List<T>; System.Text.Json reads the text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,24 +56,8 @@ namespace UnityEngine
                  && t != typeof(ScriptableObject) && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 chain.Insert(0, t);
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            return chain.SelectMany(t => t.GetFields(flags)).Where(f =>
-                !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Supported(f.FieldType));
+            return chain.SelectMany(t => t.GetFields(flags)).Where(SerializerRule.Serialized);
         }
-
-        static bool Supported(Type t)
-        {
-            if (t.IsPrimitive || t == typeof(string) || t.IsEnum) return t != typeof(IntPtr) && t != typeof(UIntPtr);
-            if (t.IsArray) return t.GetArrayRank() == 1 && Element(t.GetElementType());
-            if (IsList(t)) return Element(t.GetGenericArguments()[0]);
-            return Custom(t);
-        }
-
-        static bool Element(Type t) => !t.IsArray && !IsList(t) && Supported(t);
-
-        static bool Custom(Type t) =>
-            !t.IsAbstract && !t.IsInterface && !t.IsPointer && !t.IsGenericTypeDefinition && t != typeof(decimal)
-            && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t)
-            && (t.IsClass || (t.IsValueType && !t.IsPrimitive));
 
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
@@ -125,7 +109,7 @@ namespace UnityEngine
                     foreach (var x in e.EnumerateArray()) list.Add(Read(x, type.GetGenericArguments()[0], null, depth + 1));
                     return list;
                 }
-                case JsonValueKind.Object when Custom(type) && depth <= MaxDepth:
+                case JsonValueKind.Object when depth <= MaxDepth && (SerializerRule.SerializableClass(type) || type.IsValueType && !type.IsPrimitive && !type.IsEnum):
                 {
                     var obj = existing ?? Create(type);
                     Fill(obj, e, depth);

@@ -76,8 +76,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
-        public readonly List<int> triggers = new List<int>();
-        public int rebinds;
 
         public static int StringToHash(string name)
         {
@@ -88,15 +86,13 @@ namespace UnityEngine
                 return h;
             }
         }
-        public void SetTrigger(int id) => triggers.Add(id);
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => triggers.Remove(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
+        // The app triggers and rebinds the feedback animation; nothing reads that back.
+        public void SetTrigger(int id) { }
         public void SetBool(int id, bool value) => bools[id] = value;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
         public bool GetBool(string name) => GetBool(StringToHash(name));
-        public void Rebind() { rebinds++; triggers.Clear(); }
+        public void Rebind() { }
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -112,14 +108,15 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float pixelsPerUnit = 100f;
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
 
+        // An orthographic camera shows 2 orthographicSize world units over the screen's height.
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             var p = transform.position;
-            return new Vector3((position.x - Screen.width / 2f) / pixelsPerUnit + p.x, (position.y - Screen.height / 2f) / pixelsPerUnit + p.y, position.z);
+            float unitsPerPixel = 2f * orthographicSize / Screen.height;
+            return new Vector3((position.x - Screen.width / 2f) * unitsPerPixel + p.x, (position.y - Screen.height / 2f) * unitsPerPixel + p.y, position.z);
         }
     }
 

@@ -9,13 +9,10 @@ namespace UnityEngine
     {
         public static float time => (float)Engine.time;
         public static float deltaTime => StandIn.FrameTime;
-        public static float unscaledTime => (float)Engine.time;
         public static float realtimeSinceStartup => (float)Engine.time;
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
 
     public enum SystemLanguage
     {
@@ -36,7 +33,6 @@ namespace UnityEngine
         public static string identifier { get; set; }
         public static NetworkReachability internetReachability { get; set; }
         public static SystemLanguage systemLanguage { get; set; }
-        public static RuntimePlatform platform { get; set; }
 
         static Application() => ResetDefaults();
         internal static void ResetDefaults()
@@ -45,7 +41,6 @@ namespace UnityEngine
             identifier = "com.brarotia.guitar";
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             systemLanguage = SystemLanguage.English;
-            platform = RuntimePlatform.Android;
             persistentDataPath ??= Path.Combine(Path.GetTempPath(), "standin-data");
         }
 
@@ -59,13 +54,9 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public int fingerId { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -75,11 +66,8 @@ namespace UnityEngine
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
 
-        public static void SetTouches(params Vector2[] screenPositions)
-        {
-            var before = touches.Length;
-            touches = screenPositions.Select((p, i) => new Touch { position = p, fingerId = i, phase = i < before ? TouchPhase.Moved : TouchPhase.Began }).ToArray();
-        }
+        public static void SetTouches(params Vector2[] screenPositions) =>
+            touches = screenPositions.Select(p => new Touch { position = p }).ToArray();
         public static void ClearTouches() => touches = new Touch[0];
     }
 
@@ -102,7 +90,6 @@ namespace UnityEngine
         public TextAsset(string text) { _bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes, string name) { _bytes = bytes; this.name = name; }
         public string text => System.Text.Encoding.UTF8.GetString(_bytes);
-        public byte[] bytes => _bytes;
         public override string ToString() => text;
     }
 

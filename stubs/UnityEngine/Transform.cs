@@ -35,16 +35,7 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform root => _parent == null ? this : _parent.root;
-        public Transform Find(string path)
-        {
-            var t = this;
-            foreach (var part in path.Split('/'))
-            {
-                t = t.children.Find(c => c.gameObject.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
+        public Transform Find(string path) => StandIn.Walk(this, path)?.transform;
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
     }
 
