@@ -105,11 +105,6 @@ namespace UnityEngine.Purchasing
                 var result = listener.ProcessPurchase(new PurchaseEventArgs(product));
                 StandIn.Print("[store] result " + id + ": paid, " + result);
             }
-
-            public void ConfirmPendingPurchase(Product product)
-            {
-                StandIn.Print("[store] confirm " + product.definition.id);
-            }
         }
 
         private class Extensions : IExtensionProvider
