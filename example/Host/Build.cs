@@ -14,6 +14,14 @@ namespace GuitarHost
             return go;
         }
 
+        /// <summary>A child saved inactive in the scene: its components wake when it is first shown.</summary>
+        public static GameObject Inactive(string name, Transform parent)
+        {
+            var go = Child(name, parent);
+            go.SetActive(false);
+            return go;
+        }
+
         /// <summary>A child with an Image and a Button whose onClick calls the given method, as a scene's button event does.</summary>
         public static Button Button(Transform parent, string name, UnityAction onClick)
         {

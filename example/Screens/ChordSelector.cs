@@ -15,8 +15,7 @@ namespace GuitarHost
 
         public static ChordsSelector Build(Transform parent)
         {
-            var root = Child("ChordsSelector", parent);
-            root.SetActive(false);
+            var root = Inactive("ChordsSelector", parent);
 
             // The index comes first in the scene's object order: its Start makes its buttons before the
             // selector's Start opens the table, which highlights the button of the top row.

@@ -40,8 +40,7 @@ namespace GuitarHost
         /// from screen y 800 to 280 crosses all six.</summary>
         public static FreeMode.FreeModeSceneImpl Build(Transform parent, GuitarHolder holder)
         {
-            var root = Child("FreeMode", parent);
-            root.SetActive(false);
+            var root = Inactive("FreeMode", parent);
             var scene = root.AddComponent<FreeMode.FreeModeSceneImpl>();
 
             var stringsObject = Child("Strings", root.transform);
@@ -69,8 +68,7 @@ namespace GuitarHost
             var guitarString = go.AddComponent<GuitarString>();
             StandIn.Set(guitarString, "_string", Child("Image", go.transform).AddComponent<Image>());
             StandIn.Set(guitarString, "_shadow", Child("Shadow", go.transform).AddComponent<Image>());
-            var mute = Child("Mute", go.transform);
-            mute.SetActive(false);
+            var mute = Inactive("Mute", go.transform);
             StandIn.Set(guitarString, "_muteIndicator", mute);
             return guitarString;
         }
@@ -82,8 +80,7 @@ namespace GuitarHost
             var control = bar.AddComponent<BRAROTIA.Guitar.FreeMode.SelectCordsControl>();
             control.removeButtonsEnabled = true;
             var chords = Child("Chords", bar.transform);
-            var prefabs = Child("Prefabs", bar.transform);
-            prefabs.SetActive(false);
+            var prefabs = Inactive("Prefabs", bar.transform);
 
             var prefab = Child("ChordUI", prefabs.transform);
             var chordUI = prefab.AddComponent<ChordUI>();

@@ -15,8 +15,7 @@ namespace GuitarHost
         /// RightHandButton, ChordsButton, ArpeggiosButton.</summary>
         public static GuitarConfigurationScreen BuildConfiguration(Transform parent, GuitarHolder holder)
         {
-            var root = Child("GuitarConfiguration", parent);
-            root.SetActive(false);
+            var root = Inactive("GuitarConfiguration", parent);
             var canvas = root.AddComponent<Canvas>();
             canvas.enabled = false;
             var screen = root.AddComponent<GuitarConfigurationScreen>();
@@ -49,8 +48,7 @@ namespace GuitarHost
         /// <summary>Carousel/GuitarCell(Clone) per guitar (made at Start), Pages, CloseButton, UnlockAllButton.</summary>
         public static GuitarList BuildList(Transform parent, GuitarHolder holder)
         {
-            var root = Child("GuitarList", parent);
-            root.SetActive(false);
+            var root = Inactive("GuitarList", parent);
             var list = root.AddComponent<GuitarList>();
             list.cellBackgroundBlurMaterial = new Material();
             list.unlockAllButton = Button(root.transform, "UnlockAllButton", list.unlockButtonClick);

@@ -16,8 +16,7 @@ namespace GuitarHost
         /// <summary>"IntroCarousel" (inactive): one page per IntroCarouselRessourceKind, and "CloseButton".</summary>
         public static IntroCarouselScreen BuildCarousel(Transform parent)
         {
-            var root = Child("IntroCarousel", parent);
-            root.SetActive(false);
+            var root = Inactive("IntroCarousel", parent);
             var pages = Enum.GetNames(typeof(IntroCarouselRessourceKind)).Select(name =>
             {
                 var page = Child(name, root.transform);
@@ -46,8 +45,7 @@ namespace GuitarHost
         /// <summary>"LoaderOverlay" (inactive until the router shows it) with its "Status" text.</summary>
         public static GameObject BuildLoaderOverlay(Transform parent)
         {
-            var root = Child("LoaderOverlay", parent);
-            root.SetActive(false);
+            var root = Inactive("LoaderOverlay", parent);
             var status = Child("Status", root.transform).AddComponent<Text>();
             var behaviour = root.AddComponent<LoaderGuitarBehavior>();
             StandIn.Set(behaviour, "_statusText", status);

@@ -50,13 +50,5 @@ namespace GuitarHost
             label.AddComponent<TranslatableElement>().key = "first_use_hint";
             misc.SetActive(true);
         }
-
-        static GameObject Inactive(string name, Transform parent)
-        {
-            var go = Child(name, parent);
-            go.SetActive(false);
-            return go;
-        }
-
     }
 }

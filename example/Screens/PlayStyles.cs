@@ -27,8 +27,7 @@ namespace GuitarHost
 
         private static GameObject BuildChords(Transform parent)
         {
-            var go = Child("ChordsScreen", parent);
-            go.SetActive(false);
+            var go = Inactive("ChordsScreen", parent);
             var cells = new ChordsStringCell[6];
             for (int i = 0; i < 6; i++)
             {
@@ -45,8 +44,7 @@ namespace GuitarHost
 
         private static GameObject BuildArpeggios(Transform parent, GuitarHolder holder)
         {
-            var go = Child("ArpeggiosScreen", parent);
-            go.SetActive(false);
+            var go = Inactive("ArpeggiosScreen", parent);
             var background = Child("Background", go.transform);
             var neck = Child("Neck", background.transform);
             var cellPrefab = BuildNoteCellPrefab();

@@ -17,8 +17,7 @@ namespace GuitarHost
         /// <summary>"Store" (inactive): CardTitle, CardDescription, Buy, Restore, Close, Legal.</summary>
         public static MonoBehaviour BuildStore(Transform parent)
         {
-            var root = Child("Store", parent);
-            root.SetActive(false);
+            var root = Inactive("Store", parent);
             var screen = root.AddComponent<StoreScreen>();
             StandIn.Set(screen, "_screenRoot", root);
             StandIn.Set(screen, "_cardTitle", Child("CardTitle", root.transform).AddComponent<Text>());
@@ -42,10 +41,8 @@ namespace GuitarHost
         /// </summary>
         public static SplashstoreScreenBehavior BuildSplashStore(Transform parent)
         {
-            var root = Child("SplashStore", parent);
-            root.SetActive(false);
-            var screenRoot = Child("Screen", root.transform);
-            screenRoot.SetActive(false);
+            var root = Inactive("SplashStore", parent);
+            var screenRoot = Inactive("Screen", root.transform);
             var splash = root.AddComponent<SplashstoreScreenBehavior>();
             StandIn.Set(splash, "_screenRoot", screenRoot);
             StandIn.Set(splash, "_iOSPriceText", Child("Price", screenRoot.transform).AddComponent<TextMeshProUGUI>());
