@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GuitarHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,9 +19,6 @@ public class ChordSelectorTests : IDisposable
     {
         _app?.Dispose();
     }
-
-    static void RestartChordList() =>
-        typeof(SelectedChordsList).GetField("_default", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     HostApp Open()
     {
@@ -109,7 +105,7 @@ public class ChordSelectorTests : IDisposable
         Assert.True(InBar());
         Assert.False(Get("Table/Content/Cell0/AddButton").activeSelf);
         Assert.True(Get("Table/Content/Cell0/RemoveButton").activeSelf);
-        RestartChordList();
+        DataFolder.RestartChordList();
         Assert.Contains(SelectedChordsList.DefaultList().GetPlayableChords(), c => c.IsEqual(cm));
 
         _app.Dispose();

@@ -24,17 +24,14 @@ public class FreePlayTests : IDisposable
     {
         StandIn.Reset(_dir);
         StandIn.Print = _printed.Add;
-        RestartChordList();
+        DataFolder.RestartChordList();
     }
 
     public void Dispose()
     {
         StandIn.Reset(_dir);
-        RestartChordList();
+        DataFolder.RestartChordList();
     }
-
-    static void RestartChordList() =>
-        typeof(SelectedChordsList).GetField("_default", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     static IMidiChord Chord(int[] notes) => new MidiChord(notes);
 
@@ -48,7 +45,7 @@ public class FreePlayTests : IDisposable
 
         list.SelectChord(Chord(Am));
         Assert.True(list.RemoveChord(Chord(F)));
-        RestartChordList();
+        DataFolder.RestartChordList();
         list = SelectedChordsList.DefaultList();
         Assert.Equal(4, list.GetPlayableChords().Count);
         Assert.True(list.GetCurrentMidiChord().IsEqual(Chord(Am)));
