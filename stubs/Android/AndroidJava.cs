@@ -64,7 +64,7 @@ namespace UnityEngine
             return value is T t ? t : (T)System.Convert.ChangeType(value, typeof(T));
         }
 
-        static object Run(Func<object> call)
+        internal static object Run(Func<object> call)
         {
             try { return call(); }
             catch (TargetInvocationException e) when (e.InnerException != null) { ExceptionDispatchInfo.Throw(e.InnerException); throw; }
@@ -89,8 +89,7 @@ namespace UnityEngine
             var method = GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
                 ?? throw new AndroidJavaException($"java.lang.AbstractMethodError: {GetType().Name} has no method {methodName} for {JavaInterface}");
-            try { return method.Invoke(this, args) as AndroidJavaObject; }
-            catch (TargetInvocationException e) when (e.InnerException != null) { ExceptionDispatchInfo.Throw(e.InnerException); throw; }
+            return AndroidJavaObject.Run(() => method.Invoke(this, args)) as AndroidJavaObject;
         }
     }
 }

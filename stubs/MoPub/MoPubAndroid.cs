@@ -43,6 +43,15 @@ public class MoPubAndroid : MoPubBase
         MoPubManager.Get<Action<string>>(nameof(MoPubManager.OnSdkInitalizedEvent))?.Invoke(sdkConfiguration.AdUnitId);
     }
 
+    // Offline, a request fails with the SDK's failure event for its kind.
+    private static bool FailsOffline(string kind, string adUnitId, string failedEvent)
+    {
+        if (!Offline) return false;
+        Print(kind + " " + adUnitId + " failed: no connection");
+        MoPubManager.Get<Action<string, string>>(failedEvent)?.Invoke(adUnitId, "No connection");
+        return true;
+    }
+
     public static void LoadBannerPluginsForAdUnits(string[] adUnitIds) => Print("banner ad units " + string.Join(", ", adUnitIds));
     public static void LoadInterstitialPluginsForAdUnits(string[] adUnitIds) => Print("interstitial ad units " + string.Join(", ", adUnitIds));
     public static void LoadRewardedVideoPluginsForAdUnits(string[] adUnitIds) => Print("rewarded video ad units " + string.Join(", ", adUnitIds));
@@ -50,12 +59,7 @@ public class MoPubAndroid : MoPubBase
     public static void RequestInterstitialAd(string adUnitId, string keywords = "", string userDataKeywords = "")
     {
         MoPubManager.Session();
-        if (Offline)
-        {
-            Print("interstitial " + adUnitId + " failed: no connection");
-            MoPubManager.Get<Action<string, string>>(nameof(MoPubManager.OnInterstitialFailedEvent))?.Invoke(adUnitId, "No connection");
-            return;
-        }
+        if (FailsOffline("interstitial", adUnitId, nameof(MoPubManager.OnInterstitialFailedEvent))) return;
         LoadedInterstitials.Add(adUnitId);
         Print("interstitial " + adUnitId + " loaded");
         MoPubManager.Get<Action<string>>(nameof(MoPubManager.OnInterstitialLoadedEvent))?.Invoke(adUnitId);
@@ -78,12 +82,7 @@ public class MoPubAndroid : MoPubBase
         string userDataKeywords = null, double latitude = 99999.0, double longitude = 99999.0, string customerId = null)
     {
         MoPubManager.Session();
-        if (Offline)
-        {
-            Print("rewarded video " + adUnitId + " failed: no connection");
-            MoPubManager.Get<Action<string, string>>(nameof(MoPubManager.OnRewardedVideoFailedEvent))?.Invoke(adUnitId, "No connection");
-            return;
-        }
+        if (FailsOffline("rewarded video", adUnitId, nameof(MoPubManager.OnRewardedVideoFailedEvent))) return;
         LoadedRewardedVideos.Add(adUnitId);
         Print("rewarded video " + adUnitId + " loaded");
         MoPubManager.Get<Action<string>>(nameof(MoPubManager.OnRewardedVideoLoadedEvent))?.Invoke(adUnitId);
@@ -106,12 +105,7 @@ public class MoPubAndroid : MoPubBase
     public static void CreateBanner(string adUnitId, AdPosition adPosition)
     {
         MoPubManager.Session();
-        if (Offline)
-        {
-            Print("banner " + adUnitId + " failed: no connection");
-            MoPubManager.Get<Action<string, string>>(nameof(MoPubManager.OnAdFailedEvent))?.Invoke(adUnitId, "No connection");
-            return;
-        }
+        if (FailsOffline("banner", adUnitId, nameof(MoPubManager.OnAdFailedEvent))) return;
         Print("banner " + adUnitId + " shown at " + adPosition + ", height " + BannerHeight);
         MoPubManager.Get<Action<string, float>>(nameof(MoPubManager.OnAdLoadedEvent))?.Invoke(adUnitId, BannerHeight);
     }

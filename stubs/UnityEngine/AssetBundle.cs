@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.AssetBundle, AssetBundleCreateRequest and AssetBundleRequest (local bundles):
 // a bundle is a folder (a path relative to the Resources folder, or absolute) whose files are its assets, named by
 // file name without extension; a .png asset loads as a blank Sprite named "<bundle>/<asset>".
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -10,7 +9,6 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         readonly string _folder;
-        readonly List<Object> _loaded = new List<Object>();
         bool _unloaded;
 
         AssetBundle(string folder)
@@ -35,17 +33,10 @@ namespace UnityEngine
             string file = Directory.GetFiles(_folder).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
             if (file == null || Path.GetExtension(file).ToLowerInvariant() != ".png" || !typeof(T).IsAssignableFrom(typeof(Sprite)))
                 return null;
-            var sprite = new Sprite(this.name + "/" + name);
-            _loaded.Add(sprite);
-            return sprite as T;
+            return new Sprite(this.name + "/" + name) as T;
         }
 
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            _unloaded = true;
-            if (unloadAllLoadedObjects) foreach (var asset in _loaded) DestroyImmediate(asset);
-            _loaded.Clear();
-        }
+        public void Unload(bool unloadAllLoadedObjects) => _unloaded = true;
     }
 
     public class AssetBundleCreateRequest : AsyncOperation

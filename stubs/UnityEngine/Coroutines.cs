@@ -110,7 +110,6 @@ namespace UnityEngine
             foreach (var co in running.ToArray())
             {
                 if (co.done) continue;
-                if (!co.owner) { co.done = true; continue; }
                 if (Ready(co)) Advance(co);
             }
             running.RemoveAll(c => c.done);

@@ -12,7 +12,7 @@ namespace UnityEngine
     public static class StandIn
     {
         public static Action<string> Print = Console.WriteLine;
-        public static float FrameTime = 1f / 30f;
+        public const float FrameTime = 1f / 30f;
         public static string ResourcesRoot => Resources.Root;
 
         public static void Reset(string persistentDataPath)
@@ -25,7 +25,6 @@ namespace UnityEngine
             Application.ResetDefaults();
             Application.persistentDataPath = persistentDataPath;
             Debug.isDebugBuild = false;
-            FrameTime = 1f / 30f;
         }
 
         public static void Step() => Engine.Step();
@@ -122,7 +121,7 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) => gameObjects.Add(go);
         internal static void WaitUntil(Func<bool> done) => waits.Add(done);
-        internal static GameObject[] AllGameObjects() => gameObjects.Where(g => !g.destroyed).ToArray();
+        internal static GameObject[] AllGameObjects() => gameObjects.ToArray();
 
         internal static IEnumerable<GameObject> Subtree(GameObject g)
         {
@@ -141,11 +140,17 @@ namespace UnityEngine
                 foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
             if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
+            var c = NewComponent(go, type);
+            if (go.activeInHierarchy) Wake(c);
+            return c;
+        }
+
+        static Component NewComponent(GameObject go, Type type)
+        {
             var c = (Component)Construct(type);
             c.attach(go);
             go.components.Add(c);
             if (c is MonoBehaviour mb) behaviours.Add(mb);
-            if (go.activeInHierarchy) Wake(c);
             return c;
         }
 
@@ -171,17 +176,20 @@ namespace UnityEngine
             Send(b, "OnDisable");
         }
 
+        // An inactive or destroyed object's behaviours stop their coroutines; disabling one alone does not.
+        static void Deactivate(Component c)
+        {
+            Disable(c);
+            if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+        }
+
         internal static void Propagate(GameObject go, bool active)
         {
             foreach (var g in Subtree(go).ToArray())
                 foreach (var c in g.components.ToArray())
                 {
                     if (active) { if (g.activeInHierarchy) Wake(c); }
-                    else if (!g.activeInHierarchy)
-                    {
-                        Disable(c);
-                        if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-                    }
+                    else if (!g.activeInHierarchy) Deactivate(c);
                 }
         }
 
@@ -228,7 +236,7 @@ namespace UnityEngine
                 case GameObject go:
                     var all = Subtree(go).ToArray();
                     foreach (var g in all)
-                        foreach (var c in g.components.ToArray()) { Disable(c); if (c is MonoBehaviour mb) Coroutines.StopAll(mb); }
+                        foreach (var c in g.components.ToArray()) Deactivate(c);
                     foreach (var g in all)
                         foreach (var c in g.components.ToArray()) if (c is Behaviour b && b.awoken) Send(b, "OnDestroy");
                     foreach (var g in all)
@@ -243,8 +251,8 @@ namespace UnityEngine
                     Debug.LogError("Destroying the transform component is not permitted.");
                     break;
                 case Component comp:
-                    Disable(comp);
-                    if (comp is MonoBehaviour m) { Coroutines.StopAll(m); behaviours.Remove(m); }
+                    Deactivate(comp);
+                    if (comp is MonoBehaviour m) behaviours.Remove(m);
                     if (comp is Behaviour bh && bh.awoken) Send(bh, "OnDestroy");
                     comp.destroyed = true;
                     comp.gameObject.components.Remove(comp);
@@ -303,7 +311,7 @@ namespace UnityEngine
             var op = pendingSceneOp;
             pendingScene = null;
             pendingSceneOp = null;
-            foreach (var root in AllGameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.isPrefab))
+            foreach (var root in StandIn.Roots.Where(g => !g.dontDestroyOnLoad).ToArray())
                 DestroyNow(root);
             scenes[name]();
             StandIn.Print($"[scene] loaded {name}");
@@ -358,10 +366,7 @@ namespace UnityEngine
                     if (st is RectTransform sr) { t.rect = sr.rect; t.anchorMin = sr.anchorMin; t.anchorMax = sr.anchorMax; }
                     continue;
                 }
-                var n = (Component)Construct(c.GetType());
-                n.attach(go);
-                go.components.Add(n);
-                if (n is MonoBehaviour mb) behaviours.Add(mb);
+                var n = NewComponent(go, c.GetType());
                 map[c] = n;
                 pairs.Add((c, n));
             }
@@ -405,15 +410,14 @@ namespace UnityEngine
             }
             var t = v.GetType();
             if (t.IsValueType || t.IsSubclassOf(typeof(Delegate))) return v;
-            if (v is IList list && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (v is IList list && SerializerRule.IsList(t))
             {
                 var nl = (IList)Activator.CreateInstance(t);
                 foreach (var item in list) nl.Add(CloneValue(item, map));
                 return nl;
             }
             if (!SerializerRule.SerializableClass(t)) return v;
-            var copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Construct(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            var copy = SerializerRule.New(t);
             CopyFields(v, copy, map);
             return copy;
         }
@@ -432,11 +436,18 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
             if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t)) return true;
             if (t.IsArray) return SerializableType(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
+            if (IsList(t)) return SerializableType(t.GetGenericArguments()[0]);
             return SerializableClass(t);
         }
 
         internal static bool SerializableClass(Type t) =>
             t.IsClass && !t.IsAbstract && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
+
+        internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+
+        // A new instance as the serializer makes one: by the parameterless constructor, else with no constructor run.
+        internal static object New(Type t) =>
+            t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
     }
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 
@@ -59,15 +58,11 @@ namespace UnityEngine
             return chain.SelectMany(t => t.GetFields(flags)).Where(SerializerRule.Serialized);
         }
 
-        static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-
         static object Create(Type type)
         {
             if (type.IsValueType) return Activator.CreateInstance(type);
             if (type.IsAbstract || type.IsInterface) throw new ArgumentException("Cannot create an instance of " + type.Name);
-            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true)
-                : RuntimeHelpers.GetUninitializedObject(type);
+            return SerializerRule.New(type);
         }
 
         static void Fill(object obj, JsonElement element, int depth)
@@ -103,7 +98,7 @@ namespace UnityEngine
                     for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
                     return array;
                 }
-                case JsonValueKind.Array when IsList(type):
+                case JsonValueKind.Array when SerializerRule.IsList(type):
                 {
                     var list = (IList)Activator.CreateInstance(type);
                     foreach (var x in e.EnumerateArray()) list.Add(Read(x, type.GetGenericArguments()[0], null, depth + 1));
@@ -144,7 +139,7 @@ namespace UnityEngine
             else if (type == typeof(double)) sb.Append(((double)value).ToString("R", CultureInfo.InvariantCulture));
             else if (type == typeof(char)) sb.Append((int)(char)value);
             else if (type.IsPrimitive) sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
-            else if (type.IsArray || IsList(type))
+            else if (type.IsArray || SerializerRule.IsList(type))
             {
                 var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 sb.Append('[');

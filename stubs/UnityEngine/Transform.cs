@@ -1,10 +1,9 @@
 // Stand-in for Unity's Transform and RectTransform (hierarchy, x/y positions without rotation or scale math).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform _parent;
@@ -36,7 +35,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public Transform root => _parent == null ? this : _parent.root;
         public Transform Find(string path) => StandIn.Walk(this, path)?.transform;
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
     }
 
     public class RectTransform : Transform
