@@ -14,7 +14,7 @@ namespace GuitarHost
             return go;
         }
 
-        /// <summary>A child saved inactive in the scene: its components wake when it is first shown.</summary>
+        /// <summary>A child (a root object when parent is null) saved inactive in the scene: its components wake when it is first shown.</summary>
         public static GameObject Inactive(string name, Transform parent)
         {
             var go = Child(name, parent);

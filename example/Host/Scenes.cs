@@ -28,8 +28,7 @@ namespace GuitarHost
         private static void BuildMainScene()
         {
             var holder = GuitarAssets.CreateHolder();
-            var application = new GameObject("Application");
-            application.SetActive(false);
+            var application = Inactive("Application", null);
             var graph = application.AddComponent<ApplicationGraph>();
             var router = application.AddComponent<ApplicationRouter>();
 

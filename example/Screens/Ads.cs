@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using BRAROTIA.Ads;
 using BRAROTIA.Core.Settings;
 using UnityEngine;
+using static GuitarHost.Build;
 
 namespace GuitarHost
 {
@@ -40,8 +41,7 @@ namespace GuitarHost
             });
 
             // Inactive while the Inspector fields are filled, so Awake sees them.
-            var go = new GameObject("BRAROTIAMoPubWrapper");
-            go.SetActive(false);
+            var go = Inactive("BRAROTIAMoPubWrapper", null);
             var wrapper = go.AddComponent<BRAROTIAMoPubWrapper>();
             wrapper.Configuration = configuration;
             wrapper.PlacementsContainer = container;

@@ -26,8 +26,7 @@ namespace GuitarHost
         {
             var status = Child("Status", new GameObject("Canvas").transform).AddComponent<Text>();
             // Inactive while the Inspector fields are filled, so Awake sees them.
-            var go = new GameObject("StartApplication");
-            go.SetActive(false);
+            var go = Inactive("StartApplication", null);
             var loader = go.AddComponent<RequiredResourceLoader>();
             loader.InternalStatusText = status;
             go.AddComponent<StartApplicationDemoController>().InternalResourceLoader = loader;

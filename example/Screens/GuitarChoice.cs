@@ -26,9 +26,7 @@ namespace GuitarHost
             var cells = new List<GuitarCell>();
             foreach (var guitar in holder.Items)
             {
-                var cell = BuildCell(guitars.transform, guitar.GuitarName, guitar);
-                cell.GetComponent<Button>().onClick.AddListener(cell.OnGuitarClicked);
-                cells.Add(cell);
+                cells.Add(BuildCell(guitars.transform, guitar.GuitarName, guitar));
             }
 
             StandIn.Set(screen, "_defaultImageBackground", normal);
@@ -55,7 +53,6 @@ namespace GuitarHost
             Button(root.transform, "CloseButton", list.closeButtonClick);
 
             var prefab = BuildCell(null, "GuitarCell", null);
-            prefab.GetComponent<Button>().onClick.AddListener(prefab.OnGuitarClicked);
             StandIn.Set(prefab, "_guitarNameText", Child("Name", prefab.transform).AddComponent<Text>());
             StandIn.Set(prefab, "_guitarImage", Child("Image", prefab.transform).AddComponent<Image>());
             prefab.transform.Find("Background").GetComponent<Image>().material = list.cellBackgroundBlurMaterial;
@@ -77,8 +74,9 @@ namespace GuitarHost
         private static GuitarCell BuildCell(Transform parent, string name, Guitar model)
         {
             var go = parent == null ? StandIn.Prefab(name) : Child(name, parent);
-            go.AddComponent<Button>();
+            var button = go.AddComponent<Button>();
             var cell = go.AddComponent<GuitarCell>();
+            button.onClick.AddListener(cell.OnGuitarClicked);
             var status = Child("Status", go.transform);
             var titleSelected = Child("TitleSelected", go.transform);
             var titleNotSelected = Child("TitleNotSelected", go.transform);

@@ -34,9 +34,8 @@ namespace GuitarHost
         public static Loader BuildLoader(Transform parent)
         {
             var root = Child("Loader", parent);
-            var display = Child("Display", root.transform);
+            var display = Inactive("Display", root.transform);
             display.AddComponent<Image>();
-            display.SetActive(false);
             var loader = root.AddComponent<Loader>();
             StandIn.Set(loader, "_display", display);
             return loader;
