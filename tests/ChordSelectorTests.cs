@@ -105,7 +105,7 @@ public class ChordSelectorTests : IDisposable
         Assert.True(InBar());
         Assert.False(Get("Table/Content/Cell0/AddButton").activeSelf);
         Assert.True(Get("Table/Content/Cell0/RemoveButton").activeSelf);
-        DataFolder.RestartChordList();
+        HostApp.RestartChordList();
         Assert.Contains(SelectedChordsList.DefaultList().GetPlayableChords(), c => c.IsEqual(cm));
 
         _app.Dispose();
@@ -129,7 +129,7 @@ public class ChordSelectorTests : IDisposable
         int Highlighted() => buttons.Count(Lit) == 1 ? Array.FindIndex(buttons, Lit) : -1;
         Assert.Equal(0, Highlighted());
 
-        _app.Strum(1000, 890 - 350, 890 - 350);
+        HostApp.Strum(1000, 890 - 350, 890 - 350);
         Assert.Equal("Cm", CellName(0));
         Assert.Equal(3, Highlighted());
 

@@ -20,8 +20,4 @@ static class DataFolder
         ((IDictionary)typeof(StandInStore).GetField("accounts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         return Dir;
     }
-
-    /// <summary>The chord list as a new app process finds it: not yet read from the data folder.</summary>
-    public static void RestartChordList() =>
-        typeof(SelectedChordsList).GetField("_default", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 }

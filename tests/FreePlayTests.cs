@@ -24,13 +24,13 @@ public class FreePlayTests : IDisposable
     {
         StandIn.Reset(_dir);
         StandIn.Print = _printed.Add;
-        DataFolder.RestartChordList();
+        HostApp.RestartChordList();
     }
 
     public void Dispose()
     {
         StandIn.Reset(_dir);
-        DataFolder.RestartChordList();
+        HostApp.RestartChordList();
     }
 
     static IMidiChord Chord(int[] notes) => new MidiChord(notes);
@@ -45,7 +45,7 @@ public class FreePlayTests : IDisposable
 
         list.SelectChord(Chord(Am));
         Assert.True(list.RemoveChord(Chord(F)));
-        DataFolder.RestartChordList();
+        HostApp.RestartChordList();
         list = SelectedChordsList.DefaultList();
         Assert.Equal(4, list.GetPlayableChords().Count);
         Assert.True(list.GetCurrentMidiChord().IsEqual(Chord(Am)));
@@ -84,7 +84,7 @@ public class FreePlayTests : IDisposable
         var list = SelectedChordsList.DefaultList();
         list.SelectChord(Chord(C));
 
-        Strum(800, 280);
+        HostApp.Strum(960, 800, 280);
         Assert.Equal(new[] { "stop", "on 0", "on 48", "on 52", "on 55", "on 60", "on 64" }, Notes());
         Assert.Null(StandIn.Get(strings.guitarStrings[0], "_oscillation"));
         Assert.All(strings.guitarStrings.Skip(1), s => Assert.NotNull(StandIn.Get(s, "_oscillation")));
@@ -92,17 +92,17 @@ public class FreePlayTests : IDisposable
         Assert.All(strings.guitarStrings, s => Assert.Null(StandIn.Get(s, "_oscillation")));
 
         // The same chord rings on; strings come in the direction of the strum.
-        Strum(280, 800);
+        HostApp.Strum(960, 280, 800);
         Assert.Equal(new[] { "on 64", "on 60", "on 55", "on 52", "on 48", "on 0" }, Notes());
 
         // A chord change stops the ringing notes first; a disabled string stays silent.
         list.SelectChord(Chord(G));
         strings.EnabledStringIndexes[2] = false;
-        Strum(800, 280);
+        HostApp.Strum(960, 800, 280);
         Assert.Equal(new[] { "stop", "on 43", "on 47", "on 55", "on 62", "on 67" }, Notes());
 
         // Touches outside the strings' band play nothing.
-        Strum(1000, 900);
+        HostApp.Strum(960, 1000, 900);
         Assert.Empty(Notes());
     }
 
@@ -137,7 +137,7 @@ public class FreePlayTests : IDisposable
         Click(chords.Find("Am"));
         Assert.True(list.GetCurrentMidiChord().IsEqual(Chord(Am)));
         Assert.Equal("C [Am] F G", shown());
-        Strum(800, 280);
+        HostApp.Strum(960, 800, 280);
         Assert.Equal(new[] { "stop", "on 0", "on 45", "on 52", "on 57", "on 60", "on 64" }, Notes());
 
         Click(chords.Find("Am"));
@@ -219,17 +219,6 @@ public class FreePlayTests : IDisposable
             .Select(l => l.StartsWith("[audio] all") ? "stop" : "on " + l.Split(' ')[6]).ToArray();
         _printed.Clear();
         return notes;
-    }
-
-    static void Strum(float y1, float y2)
-    {
-        for (int i = 0; i <= 10; i++)
-        {
-            Input.SetTouches(new Vector2(960, y1 + (y2 - y1) * i / 10));
-            StandIn.Step();
-        }
-        Input.ClearTouches();
-        StandIn.Step();
     }
 
     static void Click(Transform button)

@@ -58,7 +58,7 @@ public class LaunchTests : IDisposable
         Assert.False(StandIn.Find("Canvas/LoaderOverlay").activeSelf);
         Assert.False(StandIn.Find("Canvas/LaunchScreen").activeSelf);
         Assert.True(StandIn.Find("Canvas/FreeMode").activeInHierarchy);
-        app.Strum(960, 800, 280);
+        HostApp.Strum(960, 800, 280);
         Assert.True(app.Printed("[audio] note on track 0"));
         if (online) return;
 
@@ -157,8 +157,7 @@ public class LaunchTests : IDisposable
         }
 
         using var app = HostApp.Start(_dir, online, status);
-        app.Click("Canvas/IntroCarousel/CloseButton");
-        Assert.True(StandIn.RunUntil(() => StandIn.Find("Canvas/FreeMode").activeInHierarchy, 5f));
+        Assert.True(app.ReachFreeMode(5f));
         var shownAt = Time.time;
         var shown = StandIn.RunUntil(() => app.Printed("[event] SplashStoreDisplay"), 3f);
         Assert.Equal(splash, shown);

@@ -163,8 +163,7 @@ public class MiscTests
         Assert.Equal(new Vector2(2208, 1242), app.Find("Canvas/Misc/ScaledCanvas").GetComponent<CanvasScaler>().referenceResolution);
         Assert.Equal(5.4f, app.Find("Canvas/Misc/OrthographicCamera").GetComponent<Camera>().orthographicSize);
         app.Run(15);
-        app.Click("Canvas/IntroCarousel/CloseButton");
-        Assert.True(StandIn.RunUntil(() => app.Find("Canvas/FreeMode").activeInHierarchy, 30f));
+        Assert.True(app.ReachFreeMode());
         Assert.True(app.Printed("[facebook] init"));
         Assert.False(launch.activeInHierarchy);
     }

@@ -68,8 +68,7 @@ public class StoreTests : IDisposable
         const string Configuration = "Canvas/GuitarConfiguration/";
         using (var app = HostApp.Start(_dir))
         {
-            app.Click("Canvas/IntroCarousel/CloseButton");
-            app.Run(3);
+            Assert.True(app.ReachFreeMode());
             var store = GuitarApplication.ApplicationGraph.GetInappManager();
             var returned = false;
             ((StoreRouterImpl)StandIn.Get(GuitarApplication.ApplicationGraph.Get(), "_storeRouter"))
@@ -276,8 +275,7 @@ public class StoreTests : IDisposable
     {
         using (var first = HostApp.Start(_dir))
         {
-            first.Click("Canvas/IntroCarousel/CloseButton");
-            first.Run(3);
+            Assert.True(first.ReachFreeMode());
             first.Click("Canvas/FreeMode/GuitarButton");
             first.Click("Canvas/GuitarConfiguration/Guitars/Electric");
             Assert.True(first.Printed("[event] StoreDisplay CLICK_LOCKED_GUITAR"));

@@ -25,7 +25,7 @@ namespace GuitarHost
             // The phone's language setting.
             Application.systemLanguage = language;
             // A start is a new process: the app's singletons begin empty.
-            ClearStatic(typeof(SelectedChordsList), "_default");
+            RestartChordList();
             ClearStatic(typeof(GuitarApplication.ApplicationStatusHolderBehaviour), "_instance");
             ClearStatic(typeof(BRAROTIA.GameEvent.GameEventSender), "_instance");
             ClearStatic(typeof(BRAROTIA.Ads.BRAROTIAMoPubWrapper), "_instance");
@@ -44,6 +44,9 @@ namespace GuitarHost
             app.Run(seconds);
             return app;
         }
+
+        /// <summary>The chord list as a new process finds it: not yet read from the data folder.</summary>
+        public static void RestartChordList() => ClearStatic(typeof(SelectedChordsList), "_default");
 
         private static void ClearStatic(Type type, string field) =>
             type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
@@ -109,7 +112,7 @@ namespace GuitarHost
         }
 
         /// <summary>A touch moving from (x, y1) to (x, y2) in screen pixels over ten frames.</summary>
-        public void Strum(float x, float y1, float y2)
+        public static void Strum(float x, float y1, float y2)
         {
             const int steps = 10;
             for (int i = 0; i <= steps; i++)
