@@ -1,4 +1,3 @@
 public interface IChordsSelectorPresenter
 {
-    void OnBackButtonClick();
 }

@@ -1,12 +1,8 @@
-using System;
 using AssetBundles.GuitarSkin;
 using UnityEngine;
 
 public interface IGuitar
 {
-    event Action<bool> OnGuitarSelected;
-    bool isSelected { get; set; }
-
     string FilePath { get; }
     string GuitarName { get; }
     bool IsPremium { get; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BRAROTIA.Audio
 {
@@ -9,7 +10,6 @@ namespace BRAROTIA.Audio
     public class SamplerConfiguration
     {
         private readonly List<KeyValuePair<string, string>> _internalSamples = new List<KeyValuePair<string, string>>();
-        private readonly List<KeyValuePair<string, string>> _externalSamples = new List<KeyValuePair<string, string>>();
 
         public void AddInternal(string sampleId, string resourcePath)
         {
@@ -23,7 +23,7 @@ namespace BRAROTIA.Audio
 
         public IEnumerable<KeyValuePair<string, string>> GetExternalSamples()
         {
-            return _externalSamples;
+            return Enumerable.Empty<KeyValuePair<string, string>>();
         }
     }
 }

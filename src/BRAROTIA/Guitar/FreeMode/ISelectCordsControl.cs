@@ -4,8 +4,6 @@ namespace BRAROTIA.Guitar.FreeMode
 {
     public interface ISelectCordsControl
     {
-        void RefreshDetectableChord();
-        void StopDetectingTouches();
         event Action<IMidiChord> OnSelectedUITouched;
     }
 }
