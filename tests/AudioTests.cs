@@ -49,6 +49,8 @@ public class AudioTests : IDisposable
 
     string Extracted(string unit, string path) => Path.Combine(_dir, "game_audio", unit, path);
 
+    class Host : MonoBehaviour { }
+
     [Fact]
     public void Launch_builds_the_engine_loads_samples_and_guitar()
     {
@@ -96,6 +98,14 @@ public class AudioTests : IDisposable
     }
 
     [Fact]
+    public void Sampler_reports_a_sample_that_fails_to_extract()
+    {
+        var configuration = new SamplerConfiguration();
+        configuration.AddInternal("missing", "SamplesBRAROTIA/pianoLearn_missing");
+        Assert.False(Wait(done => Engine().GetSamplerUnit().Load(configuration, done)).IsSuccess());
+    }
+
+    [Fact]
     public void Extraction_copies_requested_files_and_removes_the_unit_s_earlier_ones()
     {
         var engine = Engine();
@@ -116,6 +126,15 @@ public class AudioTests : IDisposable
         Assert.True(Wait(done => engine.GetSamplingSynthUnit().LoadInternal("Guitars/Folk", done)).IsSuccess());
         Assert.False(File.Exists(Extracted("sampling_synth", "Guitars/Electric/note_40.opus")));
         Assert.Equal(16, Directory.GetFiles(Extracted("sampling_synth", "Guitars/Folk")).Length);
+    }
+
+    [Fact]
+    public void Instrument_with_a_note_file_that_fails_to_extract_reports_a_failure()
+    {
+        var instrument = Path.Combine(_dir, "Guitars", "Broken");
+        Directory.CreateDirectory(instrument);
+        File.WriteAllText(Path.Combine(instrument, "instrument_config.json"), "{ \"noteFiles\": [\"note_40.opus\"] }");
+        Assert.False(Wait(done => Engine().GetSamplingSynthUnit().LoadInternal(instrument, done)).IsSuccess());
     }
 
     [Fact]
@@ -166,5 +185,29 @@ public class AudioTests : IDisposable
         var engine = Engine(players: 0, samples: 0);
         Assert.Throws<ApplicationException>(() => engine.GetSamplerUnit());
         Assert.Throws<ApplicationException>(() => engine.GetMultiPlayerUnit());
+    }
+
+    [Fact]
+    public void Unity_player_end_of_file_follows_the_speed_and_a_seek()
+    {
+        var host = new GameObject("Audio").AddComponent<Host>();
+        var player = new BRAROTIA.Audio.Internal.UnityEngine.UnityEnginePlayer(host, "player");
+        host.GetComponent<AudioSource>().clip = new AudioClip { length = 10f };
+        int ends = 0;
+        player.EndOfFileReached += _ => ends++;
+        player.SetSpeed(2f);
+        player.Play();
+        StandIn.Run(4.9f);
+        Assert.Equal(0, ends);
+        StandIn.Run(0.3f);
+        Assert.Equal(1, ends);
+
+        player.SetSpeed(1f);
+        player.Play();
+        player.Seek(8f);
+        StandIn.Run(1.9f);
+        Assert.Equal(1, ends);
+        StandIn.Run(0.3f);
+        Assert.Equal(2, ends);
     }
 }

@@ -29,6 +29,7 @@ namespace UnityEngine
     {
         public string url { get; }
         public WWW(string url) => this.url = url;
+        public bool isDone => true;
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) => new AudioClip { name = System.IO.Path.GetFileNameWithoutExtension(url) };
         public void Dispose() { }
     }

@@ -165,7 +165,7 @@ namespace BRAROTIA.Audio.Internal.Android
         )
         {
             // Cleared at the start, so during loading and after a failure no id resolves and
-            // events for old indexes throw.
+            // events for old indexes are dropped.
             _loadedSampleIds.Clear();
 
             var resourcePaths = new List<string>();
@@ -204,8 +204,11 @@ namespace BRAROTIA.Audio.Internal.Android
             extractorSampler.RemoveUnusedFiles(requestSampler);
             var jobSampler = extractorSampler.Extract(requestSampler);
             yield return new WaitUntil(() => jobSampler.GetStatus() != ExtractorStatus.InProgress);
-            // Thrown inside the coroutine, so completion is never called on failure.
-            if (jobSampler.GetStatus() == ExtractorStatus.Error) throw new ApplicationException("Extraction failed");
+            if (jobSampler.GetStatus() == ExtractorStatus.Error)
+            {
+                completion(LoadingResult.Error("Extraction failed"));
+                yield break;
+            }
             
             // Load paths config for sampler
             _samplerUnit.Load(samplePathHolder);
@@ -218,16 +221,18 @@ namespace BRAROTIA.Audio.Internal.Android
         }
 
         /// <summary>
-        /// Throws if the native index has no loaded id.
+        /// Dropped if the native index has no loaded id.
         /// </summary>
         private void SamplerUnitOnSampleStopped(int sampleIndex)
         {
+            if (sampleIndex >= _loadedSampleIds.Count) return;
             var sampleId = GetSampleId(sampleIndex);
             SampleStopped?.Invoke(sampleId);
         }
 
         private void SamplerUnitOnSampleStarted(int sampleIndex)
         {
+            if (sampleIndex >= _loadedSampleIds.Count) return;
             var sampleId = GetSampleId(sampleIndex);
             SampleStarted?.Invoke(sampleId);
         }

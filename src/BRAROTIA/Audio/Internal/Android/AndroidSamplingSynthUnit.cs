@@ -106,8 +106,12 @@ namespace BRAROTIA.Audio.Internal.Android
             var job = extractor.Extract(request);
             yield return new WaitUntil(() => job.GetStatus() != ExtractorStatus.InProgress);
             var status = job.GetStatus();
-            // Any status other than Success fails the load, and completion is never called.
-            if (status != ExtractorStatus.Success) throw new ApplicationException("Extraction failed");
+            // Any status other than Success fails the load.
+            if (status != ExtractorStatus.Success)
+            {
+                completion(LoadingResult.Error("Extraction failed"));
+                yield break;
+            }
 
             _samplingSynthUnit.Load(instrumentConfig);
             completion(LoadingResult.Ok());

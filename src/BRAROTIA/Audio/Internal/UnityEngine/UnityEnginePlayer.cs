@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Threading;
 using UnityEngine;
 
 
@@ -34,12 +33,12 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
         public void LoadExternal(string diskPath, Action<LoadingResult> completion) {
             Stop(); // stop before loading any new clip
 
-            // Loads synchronously on the calling thread; the sleep gives the request time before
-            // the clip is read.
+            // Loads synchronously on the calling thread; the clip is read once the request is done,
+            // and not streamed, so it outlives the request.
             var www = new WWW("file://" + diskPath);
-            Thread.Sleep(50); // w8 file to loaded /!\ required
+            while (!www.isDone) { } // w8 file to loaded /!\ required
             
-            var clip =  www.GetAudioClip(false,true ,AudioType.MPEG);
+            var clip =  www.GetAudioClip(false,false ,AudioType.MPEG);
             clip.name = _name + "(" + diskPath + ")";
             clip.LoadAudioData();
             www.Dispose();
@@ -54,9 +53,12 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
         public void LoadInternal(string resourcePath, Action<LoadingResult> completion) {
             Stop(); // stop before loading any new clip
 
-            // The as-cast gives null for a missing or non-audio resource, and the rename then
-            // throws.
+            // The as-cast gives null for a missing or non-audio resource.
             var clip = Resources.Load(resourcePath) as AudioClip;
+            if (clip == null) {
+                completion(LoadingResult.Error("Resource not found: " + resourcePath));
+                return;
+            }
             clip.name = _name + " (" + clip.name + ")";// rename clip
             _audioSource.clip = clip;
 
@@ -116,6 +118,10 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
 
         public void Seek(float time) {
             _audioSource.time = time;
+            if (_audioSource.isPlaying) { // reschedule end of file from the new position
+                CancelPendingReachedEndOfFileCoroutine();
+                SchedulePendingReachedEndOfFileJob();
+            }
         }
 
         public void SetVolume(float newVolume) {
@@ -159,9 +165,8 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
             var currentTime = _audioSource.time;
             var clip = _audioSource.clip;
             var clipLength = clip.length;
-            // The timer uses clip time, not pitch. At speed 2, a 10 s clip started at 4 s still
-            // waits 6 s.
-            var remainingTime =  clipLength - currentTime;
+            // Clip time runs at pitch speed: at speed 2, a 10 s clip started at 4 s waits 3 s.
+            var remainingTime =  (clipLength - currentTime) / _audioSource.pitch;
             var coroutine = PendingReachedEndOfFileJob(remainingTime);
             _pendingReachedEndOfFileCoroutine = _monoBehaviour.StartCoroutine(coroutine);
         }

@@ -103,8 +103,8 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
         }
 
         /// <summary>
-        /// Sources are destroyed but the dictionary keeps them, so after StopAll the ids still
-        /// resolve to destroyed components until the next Load clears them.
+        /// Sources are destroyed and forgotten, so after StopAll the ids are no longer loaded
+        /// until the next Load.
         /// </summary>
         public void StopAll()
         {
@@ -115,6 +115,7 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
                 StopSample(sampleId, audioSource);
                 global::UnityEngine.Object.Destroy(audioSource);
             }
+            _loadedAudioSources.Clear();
         }
 
         private void StartSample(string sampleId, AudioSource audioSource)
@@ -238,6 +239,7 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
                     {
                         // One missing asset aborts the whole Load, leaving sources created so far
                         // in the dictionary.
+                        global::UnityEngine.Object.Destroy(audioSource);
                         throw new ArgumentException("Internal sample not found. Asset path: " + assetPath);
                     }
                     _audioClipCache[sampleId] = audioClip;
@@ -265,12 +267,14 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
                 else // We need to really load the AudioClip
                 {
                     var www = new WWW("file://" + diskPath);
-                    // Blocks the main thread 50 ms as a fixed wait for the local file request; a
-                    // longer read may still return an incomplete or null clip.
-                    System.Threading.Thread.Sleep(50);
-                    var audioClip = www.GetAudioClip(false, true, AudioType.MPEG);
+                    // Waits on the main thread until the local file request is done; the clip is
+                    // not streamed, so it outlives the request.
+                    while (!www.isDone) { }
+                    var audioClip = www.GetAudioClip(false, false, AudioType.MPEG);
                     if (audioClip == null)
                     {
+                        www.Dispose();
+                        global::UnityEngine.Object.Destroy(audioSource);
                         throw new ArgumentException("External sample not found. Disk path: " + diskPath);
                     }
                     

@@ -156,8 +156,9 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
           
             var noteDesc = _currentInstrumentPath + "/" + noteNumber.ToString("D3") + "_127.mp3";
             var www = new WWW(noteDesc);
-            System.Threading.Thread.Sleep(50);
-            var audioClip = www.GetAudioClip(false, true, AudioType.MPEG);
+            // Waits until the request is done; the clip is not streamed, so it outlives the request.
+            while (!www.isDone) { }
+            var audioClip = www.GetAudioClip(false, false, AudioType.MPEG);
             
             audioClip.name = noteDesc;
             audioClip.LoadAudioData();

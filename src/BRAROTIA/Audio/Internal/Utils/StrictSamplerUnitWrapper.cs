@@ -24,6 +24,7 @@ namespace BRAROTIA.Audio.Internal.Utils
         /// </summary>
         private readonly List<string> _loadedSamples;
         private bool _isLoaded;
+        private int _loadCount;
 
         /// <param name="samplerUnit">the decorated driver</param>
         public StrictSamplerUnitWrapper(SamplerUnit samplerUnit)
@@ -49,9 +50,16 @@ namespace BRAROTIA.Audio.Internal.Utils
             // Marked unloaded immediately so calls during a reload are rejected.
             _isLoaded = false;
             _loadedSamples.Clear();
+            var load = ++_loadCount;
             
             _samplerUnit.Load(configuration, result =>
             {
+                // A load overtaken by a later one only reports its result.
+                if (load != _loadCount)
+                {
+                    completion(result);
+                    return;
+                }
                 var sampleIds = ExtractSampleIds(configuration);
                 // Ids are added even when the result is a failure; _isLoaded still blocks calls in
                 // that case.

@@ -153,15 +153,17 @@ namespace BRAROTIA.Audio.Internal.iOS {
         /// </summary>
         public void NotifiyLoadExternalCompleted(LoadingResult result) {
             if (pendingLoadExternalCompletion != null) {
-                pendingLoadExternalCompletion(result);
+                var completion = pendingLoadExternalCompletion;
                 pendingLoadExternalCompletion = null;
+                completion(result);
             }
         }
 
         public void NotifiyLoadInternalCompleted(LoadingResult result) {
             if (pendingLoadInternalCompletion != null) {
-                pendingLoadInternalCompletion(result);
+                var completion = pendingLoadInternalCompletion;
                 pendingLoadInternalCompletion = null;
+                completion(result);
             }
         }
 

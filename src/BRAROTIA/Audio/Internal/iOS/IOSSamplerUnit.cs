@@ -198,7 +198,8 @@ namespace BRAROTIA.Audio.Internal.iOS {
 
         /// <summary>
         /// Returns the existing slot for the id, or the lowest free one. With 4 slots and 0, 1 and
-        /// 3 taken, the result is 2. It throws when all slots are used.
+        /// 3 taken, the result is 2. When all slots are used it empties the loading stack, so later
+        /// loads are not refused as already loading, and throws.
         /// </summary>
         int GenerateNativeIndex(string id) {
             // if already created index for this id
@@ -212,6 +213,7 @@ namespace BRAROTIA.Audio.Internal.iOS {
                     return i;
                 }
             }
+            _loadingStack.Clear();
             throw new Exception("Unable to find an available native for the id: " + id);
         }
 
@@ -235,15 +237,20 @@ namespace BRAROTIA.Audio.Internal.iOS {
             // removed the last loaded item
             var lastLoadedSample  = _loadingStack.Pop();
             
-            // add to samples map
+            // add to samples map; a failed load frees its slot and ends the chain with its result
             var sample = lastLoadedSample.sample;
-            _samplesMap[sample.id] = sample;
+            if (result.IsSuccess()) {
+                _samplesMap[sample.id] = sample;
+            } else {
+                ReleaseSampleId(sample.id);
+                _loadingStack.Clear();
+            }
 
             if (_loadingStack.Count == 0) {
                 if (_pendingLoadCompletion != null) {
                     var completion = _pendingLoadCompletion;
                     _pendingLoadCompletion = null;
-                    completion(LoadingResult.Ok());
+                    completion(result);
                 }
             } else {
                 _loadingStack.Peek().execute();

@@ -93,32 +93,36 @@ namespace BRAROTIA.Audio.Internal.iOS {
         // native callback
         public void OnInternalLoadingInstrumentSucceeded(LoadingResult result) {
             if (_pendingLoadInternalCompletion != null) {
-                _pendingLoadInternalCompletion(result);
+                var completion = _pendingLoadInternalCompletion;
                 _pendingLoadInternalCompletion = null;
+                completion(result);
             }
         }
 
         // native callback
         public void OnInternalLoadingInstrumentFailed(LoadingResult result) {
             if (_pendingLoadInternalCompletion != null) {
-                _pendingLoadInternalCompletion(result);
+                var completion = _pendingLoadInternalCompletion;
                 _pendingLoadInternalCompletion = null;
+                completion(result);
             }
         }
 
         // native callback
         public void OnExternalLoadingInstrumentSucceeded(LoadingResult result) {
             if (_pendingLoadExternalCompletion != null) {
-                _pendingLoadExternalCompletion(result);
+                var completion = _pendingLoadExternalCompletion;
                 _pendingLoadExternalCompletion = null;
+                completion(result);
             }
         }
 
         // native callback
         public void OnExternalLoadingInstrumentFailed(LoadingResult result) {
             if (_pendingLoadExternalCompletion != null) {
-                _pendingLoadExternalCompletion(result);
+                var completion = _pendingLoadExternalCompletion;
                 _pendingLoadExternalCompletion = null;
+                completion(result);
             }
         }
     }
