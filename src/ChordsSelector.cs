@@ -39,6 +39,8 @@ public class ChordsSelector : MonoBehaviour, IChordSelectionCellUIValuesProvider
 
     public ChordsSelectorPresenter presenter { get; private set; }
 
+    private OnCameraBlurRenderImage _blurRenderHandler;
+
     // Use this for initialization
     void Start ()
     {
@@ -64,12 +66,12 @@ public class ChordsSelector : MonoBehaviour, IChordSelectionCellUIValuesProvider
             this.chordsDrawerBackground.material = this.cellBackgroundBlurMaterial;
             int screentTextureId = Shader.PropertyToID("_ScreenTexture");
             GuitarApplication.ApplicationRouter applicationRouter = ApplicationGraph.GetApplicationRouter();
-            // A new handler is added on each enable and none is removed, so repeated enables add
-            // more handlers.
-            applicationRouter.GetBlurObject().cameraBlur.onCameraBlurRenderImage += (originalTex, blurTex, blurActive) =>
+            // The handler is added on each enable and removed on disable.
+            _blurRenderHandler = (originalTex, blurTex, blurActive) =>
             {
                 this.cellBackgroundBlurMaterial.SetTexture(screentTextureId, blurActive ? blurTex : originalTex);
             };
+            applicationRouter.GetBlurObject().cameraBlur.onCameraBlurRenderImage += _blurRenderHandler;
         }
         else
         {
@@ -77,6 +79,15 @@ public class ChordsSelector : MonoBehaviour, IChordSelectionCellUIValuesProvider
             this.chordsSelectorTableBackground.material = null;
             this.chordsFastAccessorBackground.material = null;
             this.chordsDrawerBackground.material = null;
+        }
+    }
+
+    private void OnDisable()
+    {
+        if (_blurRenderHandler != null)
+        {
+            ApplicationGraph.GetApplicationRouter().GetBlurObject().cameraBlur.onCameraBlurRenderImage -= _blurRenderHandler;
+            _blurRenderHandler = null;
         }
     }
 

@@ -56,6 +56,8 @@ public class GuitarCell : MonoBehaviour, IGuitarCell
         // Redraws on any in-app lock or unlock; the product id passed in is ignored.
         _inAppManager.OnInAppsLockedDelegate += UpdateGuitarCell;
         _inAppManager.OnInAppsUnlockedDelegate += UpdateGuitarCell;
+        // Changes made while the cell was inactive are drawn now.
+        UpdateGuitarCell();
     }
 
     private void OnDisable()
@@ -179,8 +181,8 @@ public class GuitarCell : MonoBehaviour, IGuitarCell
             return;
         }
         _isSelectedState = isSelectedState;
-        // An inactive cell only stores the state; UpdateGuitarCell applies it on the next Awake or
-        // redraw.
+        // An inactive cell only stores the state; UpdateGuitarCell applies it when the cell is
+        // enabled again.
         if (isActiveAndEnabled)
         {
             UpdateGuitarCell();

@@ -83,8 +83,9 @@ public class GuitarCellHandler : MonoBehaviour, IGuitarCellHandler, IGuitarCellI
 
     void OnDisable()
     {
-        // Assumes Start ran; disabling before Start would hit a null presenter.
-        presenter.OnViewDidDisappear();
+        // Null when disabled before Start has made the presenter.
+        if (presenter != null)
+            presenter.OnViewDidDisappear();
     }
 
     IEnumerator AddScrollSnapListenerRoutine()

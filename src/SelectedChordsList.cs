@@ -175,9 +175,8 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
         int listSize = persistance._playableChords.Count;
         bool removeSelectedCurrentChord = false;
 
-        // Removal is refused at the minimum size, so the list never becomes empty through this
-        // method. RemoveAll removes every equal entry, so removing duplicates can still leave the
-        // list below the minimum.
+        // Removal is refused at the minimum size, and when removing every equal entry would leave
+        // the list below it, so the list never becomes empty through this method.
         if (listSize <= minimumChords) { return false; }
 
         // The current chord is captured before removal so that its new index can be found
@@ -185,6 +184,7 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
         var currentChord = GetCurrentMidiChord();
         Predicate<IMidiChord> compare = c => c.IsEqual(chord);
         List<int> indexesWhichContainsChord = persistance._playableChords.IndexesWhere(compare);
+        if (listSize - indexesWhichContainsChord.Count < minimumChords) { return false; }
 
         persistance._playableChords.RemoveAll(compare);
         persistance.saveToFile();

@@ -20,7 +20,7 @@ public class iOSOrthographicCameraAdapter : MonoBehaviour {
 
 		thiscamera.orthographic = true;
 			// orthographicSize is half the view height in world units; 5 shows 10 units.
-			thiscamera.orthographicSize = iphoneCameraSize;
+			thiscamera.orthographicSize = interfaceIdiomEditor == InterfaceIdiomEditor.iPad ? ipadCameraSize : iphoneCameraSize;
 	}
 
 }

@@ -55,6 +55,10 @@ public class FreePlayTests : IDisposable
             Assert.True(list.RemoveChord(Chord(chord)));
         Assert.False(list.RemoveChord(MidiChord.EmptyChord()));
         Assert.Single(list.GetPlayableChords());
+
+        list.AddChord(MidiChord.EmptyChord());
+        Assert.False(list.RemoveChord(MidiChord.EmptyChord()));
+        Assert.True(list.GetCurrentMidiChord().IsEmptyChord());
     }
 
     [Fact]

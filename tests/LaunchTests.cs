@@ -125,6 +125,7 @@ public class LaunchTests : IDisposable
     [InlineData("control", IntroCarouselRessourceKind.android_control, "control")]
     [InlineData("carousel_image_2", IntroCarouselRessourceKind.android_variation1, "carousel_image_2")]
     [InlineData(null, IntroCarouselRessourceKind.android_control, "failed_default_choice")]
+    [InlineData("carousel_image_3", IntroCarouselRessourceKind.android_control, "carousel_image_3")]
     public void Carousel_variant_follows_the_a_b_test(string served, IntroCarouselRessourceKind kind, string key)
     {
         var runner = StartEngine();

@@ -169,6 +169,21 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void Each_legal_link_opens_its_own_page()
+    {
+        Start(online: false);
+        _router.ShowStoreFromFreeModeInterface();
+        foreach (var x in new[] { 100f, 700f, 1300f })
+        {
+            Input.mousePosition = new Vector3(x, 30);
+            _screen.transform.Find("Legal").GetComponent<URLStoreManager>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        }
+        lock (_out)
+            Assert.Equal(new[] { "[url] https://legal.example/products/guitar/tos", "[url] https://legal.example/products/guitar/privacy",
+                "[url] https://terms.example/subscriptions/terms_of_service/android/android_tos_subscriptions_guitar.html" }, _out.Where(l => l.StartsWith("[url]")));
+    }
+
+    [Fact]
     public void At_start_saved_unlocks_are_checked_against_the_store_receipts()
     {
         // No receipt at all: everything is locked at once.

@@ -128,7 +128,7 @@ namespace InHouseAds
         private void PreloadAd()
         {
             // The load state is ignored.
-            _externalAdsWrapper.LoadContent(PlacementType.Interstitial, "InterstitialPlacement", state =>
+            _externalAdsWrapper.LoadContent(PlacementType.Interstitial, adPlacementId, state =>
             {
             }, false);
         }

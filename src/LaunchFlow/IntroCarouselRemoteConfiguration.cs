@@ -75,10 +75,10 @@ namespace LaunchFlow {
 						break;
 
 					default:
-						// Any other key throws inside the fetch callback, and the flag below is
-						// then never set, so the coroutine keeps polling and the callback never
-						// runs.
-						throw new Exception("variation is not known in this context");
+						// Any other key, such as a newly added variation, also falls back to the
+						// control carousel.
+						_ressourceKind = IntroCarouselRessourceKind.android_control;
+						break;
 				}
 
 				_didReceiveVariation = true;

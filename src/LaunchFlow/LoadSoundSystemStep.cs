@@ -8,7 +8,7 @@ namespace LaunchFlow
 {
     /// <summary>
     /// Builds the audio engine, then loads the selected guitar's sampling synth and the UI sound
-    /// samples. It reports the engine only after both loads succeed.
+    /// samples. It reports the engine once both loads have reported.
     /// </summary>
     public class LoadSoundSystemStep
     {
@@ -70,13 +70,14 @@ namespace LaunchFlow
             samplerLoadConfiguration.AddInternal("4", "SamplesBRAROTIA/pianoLearn_scoreUp");
             samplerLoadConfiguration.AddInternal("5", "SamplesBRAROTIA/pianoLearn_click");
 
-            // Both loads run at the same time. Each flag becomes true only on a successful result.
+            // Both loads run at the same time. Each flag becomes true when its load reports, even on
+            // a failure, so a failed load does not hold the launch forever.
             bool isSamplingSynthLoaded = false;
             samplingSynth.LoadInternal(_guitarHolder.selectedGuitar.FilePath,
-                result => { isSamplingSynthLoaded = result.IsSuccess(); });
+                result => { isSamplingSynthLoaded = true; });
 
             bool isSamplerLoaded = false;
-            sampler.Load(samplerLoadConfiguration, result => { isSamplerLoaded = result.IsSuccess(); });
+            sampler.Load(samplerLoadConfiguration, result => { isSamplerLoaded = true; });
 
             yield return new WaitUntil(() => isSamplingSynthLoaded && isSamplerLoaded);
 

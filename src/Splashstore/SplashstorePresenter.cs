@@ -68,6 +68,9 @@ namespace Splashstore
             }
             else
             {
+                // Removing before adding keeps a single subscription when the screen is shown
+                // repeatedly.
+                _inAppManager.OnInAppInitializedDelegate -= OnInAppManagerInitialized;
                 _inAppManager.OnInAppInitializedDelegate += OnInAppManagerInitialized;
             }
             

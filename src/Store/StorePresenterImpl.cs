@@ -61,8 +61,9 @@ namespace Store
                     CardTitle: "----",
                     CardDescription: "----");
 
-                // This handler is added on each ShowScreen call before init and is never removed,
-                // so repeated opens stack up duplicate refreshes.
+                // Removing before adding keeps a single handler when the store is opened repeatedly
+                // before init.
+                _inappManager.OnInAppInitializedDelegate -= OnInAppManagerInitialized;
                 _inappManager.OnInAppInitializedDelegate += OnInAppManagerInitialized;
             }
         }

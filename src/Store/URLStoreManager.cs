@@ -32,7 +32,7 @@ namespace Store
                         break;
                     // Privacy and Policy
                     case "link2":
-                        Application.OpenURL("https://legal.example/products/guitar/tos");
+                        Application.OpenURL("https://legal.example/products/guitar/privacy");
                         break;
                     // Subscriptions Terms and Conditions
                     case "link3":

@@ -94,6 +94,14 @@ namespace BRAROTIA.Ads
             _closingCompletionAction = closingCompletionAction;
         }
         
+        public void NotifyDisplayFailed()
+        {
+            if (_displayCompletionAction != null)
+            {
+                _displayCompletionAction(PlacementShowHideResult.ShowHideFailed);
+            }
+        }
+        
         /// <summary>
         /// Only Displayed and NotDisplayed trigger callbacks; other display states are ignored.
         /// </summary>

@@ -15,6 +15,7 @@ namespace BRAROTIA.Ads
 	    private string _lastRequestedPlacementName;
 	    private string _lastDisplayedPlacementName;
 	    private BRAROTIAMoPubWrapper _parentWrapper;
+	    private readonly Dictionary<Placement, Coroutine> _loadingTimeoutRoutines = new Dictionary<Placement, Coroutine>();
 	
 	    public MonoBehaviour coroutineLauncher;
 	    
@@ -76,7 +77,7 @@ namespace BRAROTIA.Ads
 	            placement.NotifyLoadingCompleted();
 	        };
 	
-	        // Only validates the id; placement state is left unchanged.
+	        // The show fails and the placement is ready for a new display.
 	        MoPubManager.OnRewardedVideoFailedToPlayEvent += delegate(string adUnitId, string errorMessage)
 	        {
 	            Placement placement = _placementsContainer.GetPlacementWithId(adUnitId);
@@ -85,6 +86,9 @@ namespace BRAROTIA.Ads
 	            {
 	                throw new Exception("[MoPubWrapper][RewardVideo] placement not found");
 	            }
+
+	            placement.NotifyDisplayFailed();
+	            placement.PrepareForNewDisplay();
 	        };
 	
 	        MoPubManager.OnRewardedVideoReceivedRewardEvent += delegate(string adUnitId, string label, float amount)
@@ -162,8 +166,12 @@ namespace BRAROTIA.Ads
 	        _parentWrapper.OnAdRequestNativeEventTriggered(PlacementType.RewardVideo, "mopub", placement.GetPlacementId());
             MoPubAndroid.RequestRewardedVideo(placement.GetPlacementId());
 
-			// Each fresh request starts its own timeout coroutine.
-			coroutineLauncher.StartCoroutine (loadingTimeoutRoutine (placement));
+			// Each fresh request starts its own timeout coroutine, and stops the one of the
+			// placement's previous request.
+			Coroutine previousTimeoutRoutine;
+			if (_loadingTimeoutRoutines.TryGetValue(placement, out previousTimeoutRoutine))
+				coroutineLauncher.StopCoroutine(previousTimeoutRoutine);
+			_loadingTimeoutRoutines[placement] = coroutineLauncher.StartCoroutine (loadingTimeoutRoutine (placement));
 	    }
 
 		/// <summary>
@@ -182,8 +190,6 @@ namespace BRAROTIA.Ads
 			{
 				yield return new WaitForSeconds (tick); 
 				timer += tick;
-				// Checks only state, so if a load finishes and a new one starts within a tick,
-				// this coroutine keeps timing the new load from the old start.
 				if (placement.LoadingState == PlacementLoadingState.Loading && timer > loadingTimeout)
 				{
 					placement.LoadingState = PlacementLoadingState.Failure;

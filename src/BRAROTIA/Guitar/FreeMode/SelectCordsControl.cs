@@ -35,6 +35,18 @@ namespace BRAROTIA.Guitar.FreeMode
             selectedChords.OnSelectedChodsListChanged += OnSelectedChodsListChanged;
         }
 
+        /// <summary>
+        /// The shared list outlives this control, so its handlers are removed here.
+        /// </summary>
+        private void OnDestroy()
+        {
+            if (selectedChords != null)
+            {
+                selectedChords.OnSelectedChodChanged -= OnSelectedChodChanged;
+                selectedChords.OnSelectedChodsListChanged -= OnSelectedChodsListChanged;
+            }
+        }
+
         public void RefreshDetectableChord()
         {
             // Empty chords stay in the list but are never shown as a button.

@@ -122,12 +122,12 @@ namespace BRAROTIA.Guitar.GuitarStyle
             if (_fretIndicator1 == null && _fretIndicator2 == null)
                 return;
 
-            // If only indicator2 is given, this branch runs with a null indicator1, so nothing is
-            // shown.
-            if (_fretIndicator2 == null)
+            // A single indicator, whichever sprite it shows, takes the solo position.
+            if (_fretIndicator1 == null || _fretIndicator2 == null)
             {
-                _fretIndicator1.sprite = indicator1;
-                _fretIndicator1.gameObject.transform.localPosition = _soloFretIndicatorPos;
+                var soloFretIndicator = _fretIndicator1 != null ? _fretIndicator1 : _fretIndicator2;
+                soloFretIndicator.sprite = indicator1 != null ? indicator1 : indicator2;
+                soloFretIndicator.gameObject.transform.localPosition = _soloFretIndicatorPos;
             }
             else
             {

@@ -16,14 +16,18 @@ namespace Assets.BRAROTIA.Core.Utils
         {
             if (_advertisingId == null)
             {
-                // The tracking flag and error are ignored.
-                Application.RequestAdvertisingIdentifierAsync(
+                // The tracking flag and error are ignored. Where the platform takes no request, the
+                // callback gets an empty id at once.
+                if (!Application.RequestAdvertisingIdentifierAsync(
                     delegate(string advertisingId, bool trackingEnabled, string error)
                     {
                         _advertisingId = advertisingId;
                         callback(_advertisingId);
                     }
-                );
+                ))
+                {
+                    callback(string.Empty);
+                }
             }
             else
             {
