@@ -49,8 +49,6 @@ public class AudioTests : IDisposable
 
     string Extracted(string unit, string path) => Path.Combine(_dir, "game_audio", unit, path);
 
-    class Host : MonoBehaviour { }
-
     [Fact]
     public void Launch_builds_the_engine_loads_samples_and_guitar()
     {
@@ -190,8 +188,9 @@ public class AudioTests : IDisposable
     [Fact]
     public void Unity_player_end_of_file_follows_the_speed_and_a_seek()
     {
-        var host = new GameObject("Audio").AddComponent<Host>();
-        var player = new BRAROTIA.Audio.Internal.UnityEngine.UnityEnginePlayer(host, "player");
+        var host = new GameObject("Audio").AddComponent<AudioEngineFactory>();
+        var player = (BRAROTIA.Audio.Internal.UnityEngine.UnityEnginePlayer)BRAROTIA.Audio.Internal.UnityEngine.UnityEngineFactory
+            .Create(host, 1, 0, 0).GetMultiPlayerUnit().GetPlayer(0);
         host.GetComponent<AudioSource>().clip = new AudioClip { length = 10f };
         int ends = 0;
         player.EndOfFileReached += _ => ends++;

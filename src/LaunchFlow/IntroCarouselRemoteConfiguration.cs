@@ -67,17 +67,14 @@ namespace LaunchFlow {
 					case ABTest.Constantes.IntroCarousel.VariationControlKey_Android:
 					// A failed fetch reports this key and falls back to the control carousel.
 					case "failed_default_choice":
+					// Any other key, such as a newly added variation, falls back to the control
+					// carousel too.
+					default:
 						_ressourceKind = IntroCarouselRessourceKind.android_control;
 						break;
 
 					case ABTest.Constantes.IntroCarousel.VariationAKey_Android:
 						_ressourceKind = IntroCarouselRessourceKind.android_variation1;
-						break;
-
-					default:
-						// Any other key, such as a newly added variation, also falls back to the
-						// control carousel.
-						_ressourceKind = IntroCarouselRessourceKind.android_control;
 						break;
 				}
 

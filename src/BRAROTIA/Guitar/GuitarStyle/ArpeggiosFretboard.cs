@@ -122,12 +122,16 @@ namespace BRAROTIA.Guitar.GuitarStyle
             if (_fretIndicator1 == null && _fretIndicator2 == null)
                 return;
 
-            // A single indicator, whichever sprite it shows, takes the solo position.
-            if (_fretIndicator1 == null || _fretIndicator2 == null)
+            // A lone indicator, first or second, takes the solo position.
+            if (_fretIndicator2 == null)
             {
-                var soloFretIndicator = _fretIndicator1 != null ? _fretIndicator1 : _fretIndicator2;
-                soloFretIndicator.sprite = indicator1 != null ? indicator1 : indicator2;
-                soloFretIndicator.gameObject.transform.localPosition = _soloFretIndicatorPos;
+                _fretIndicator1.sprite = indicator1;
+                _fretIndicator1.gameObject.transform.localPosition = _soloFretIndicatorPos;
+            }
+            else if (_fretIndicator1 == null)
+            {
+                _fretIndicator2.sprite = indicator2;
+                _fretIndicator2.gameObject.transform.localPosition = _soloFretIndicatorPos;
             }
             else
             {
