@@ -208,5 +208,11 @@ public class AudioTests : IDisposable
         Assert.Equal(1, ends);
         StandIn.Run(0.3f);
         Assert.Equal(2, ends);
+
+        player.Stop();
+        player.Play();
+        player.SetSpeed(4f);
+        StandIn.Run(2.6f);
+        Assert.Equal(3, ends);
     }
 }

@@ -134,6 +134,10 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
 
         public void SetSpeed(float newSpeed) {
             _audioSource.pitch = newSpeed;
+            if (_audioSource.isPlaying) { // reschedule end of file at the new speed
+                CancelPendingReachedEndOfFileCoroutine();
+                SchedulePendingReachedEndOfFileJob();
+            }
         }
 
         public float GetSpeed() {
