@@ -3,14 +3,14 @@ using System.Collections.Generic;
 
 public interface ICurrentChordProvider
 {
-    event Action<ICurrentChordProvider, IMidiChord> OnCurrentChodeDidChange;
+    event Action<ICurrentChordProvider, IMidiChord> OnCurrentChordDidChange;
     IMidiChord GetCurrentMidiChord();
     bool GetIsMuteRepresentationEnabled();
 }
 
 public interface IChordsList
 {
-    event Action<IChordsList> OnSelectedChodsListChanged;
+    event Action<IChordsList> OnSelectedChordsListChanged;
     List<IMidiChord> GetPlayableChords();
     void AddChord(IMidiChord chord);
     bool RemoveChord(IMidiChord chord);
@@ -18,5 +18,5 @@ public interface IChordsList
 
 public interface ISelectedChord
 {
-    event Action<ISelectedChord, IMidiChord> OnSelectedChodChanged;
+    event Action<ISelectedChord, IMidiChord> OnSelectedChordChanged;
 }

@@ -6,7 +6,7 @@ public partial class ChordMap
 {
     static Dictionary<int, ChordContainer> _internalMap = null;
 
-    public static readonly int[] wrongOldEmpltyChordMidiNumbers = new int[] { 160, 160, 160, 160, 160, 160, };
+    public static readonly int[] wrongOldEmptyChordMidiNumbers = new int[] { 160, 160, 160, 160, 160, 160, };
     public static readonly int[] emptyChordMidiNumbers = new int[] { 57, 57, 57, 57, 57, 57, };
     /// <summary>
     /// Declared after emptyChordMidiNumbers so that array is already set when this initializer

@@ -64,12 +64,12 @@ public class ChordsSelector : MonoBehaviour, IChordSelectionCellUIValuesProvider
             this.chordsSelectorTableBackground.material = this.cellBackgroundBlurMaterial;
             this.chordsFastAccessorBackground.material = this.cellBackgroundBlurMaterial;
             this.chordsDrawerBackground.material = this.cellBackgroundBlurMaterial;
-            int screentTextureId = Shader.PropertyToID("_ScreenTexture");
+            int screenTextureId = Shader.PropertyToID("_ScreenTexture");
             GuitarApplication.ApplicationRouter applicationRouter = ApplicationGraph.GetApplicationRouter();
             // The handler is added on each enable and removed on disable.
             _blurRenderHandler = (originalTex, blurTex, blurActive) =>
             {
-                this.cellBackgroundBlurMaterial.SetTexture(screentTextureId, blurActive ? blurTex : originalTex);
+                this.cellBackgroundBlurMaterial.SetTexture(screenTextureId, blurActive ? blurTex : originalTex);
             };
             applicationRouter.GetBlurObject().cameraBlur.onCameraBlurRenderImage += _blurRenderHandler;
         }

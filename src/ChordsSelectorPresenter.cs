@@ -15,7 +15,7 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
     public BRAROTIA.Guitar.FreeMode.ISelectCordsControl selectCordsControl { get; private set; }
     public ITableView tableView { get; private set; }
     public IChordsDrawer chordsDrawer { get; private set; }
-    public IChordSelectionCellUIValuesProvider UIValuesPovider { get; private set; }
+    public IChordSelectionCellUIValuesProvider UIValuesProvider { get; private set; }
     public IChordsFastAccessor chordsfastAccessor { get; private set; }
 
     public ApplicationRouter router { get; private set; }
@@ -27,7 +27,7 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
         BRAROTIA.Guitar.FreeMode.ISelectCordsControl selectCordsControl,
         ITableView tableView,
         IChordsDrawer chordsDrawer,
-        IChordSelectionCellUIValuesProvider UIValuesPovider,
+        IChordSelectionCellUIValuesProvider UIValuesProvider,
         IChordsFastAccessor chordsfastAccessor,
         ApplicationRouter router)
     {
@@ -36,7 +36,7 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
         Utils.Precondition.CheckNotNull(selectCordsControl);
         Utils.Precondition.CheckNotNull(tableView);
         Utils.Precondition.CheckNotNull(chordsDrawer);
-        Utils.Precondition.CheckNotNull(UIValuesPovider);
+        Utils.Precondition.CheckNotNull(UIValuesProvider);
         Utils.Precondition.CheckNotNull(chordsfastAccessor);
         Utils.Precondition.CheckNotNull(router);
 
@@ -45,7 +45,7 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
         this.selectCordsControl = selectCordsControl;
         this.tableView = tableView;
         this.chordsDrawer = chordsDrawer;
-        this.UIValuesPovider = UIValuesPovider;
+        this.UIValuesProvider = UIValuesProvider;
         this.chordsfastAccessor = chordsfastAccessor;
         this.router = router;
 
@@ -64,7 +64,7 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
 
         chordsfastAccessor.onFastAccessorSelect += OnFastAccessorSelectChord;
         selectCordsControl.OnSelectedUITouched += OnSelectedUITouched;
-        freeModeChords.OnSelectedChodsListChanged += OnSelectedChodsListChanged;
+        freeModeChords.OnSelectedChordsListChanged += OnSelectedChordsListChanged;
     }
 
     // tableview implementation
@@ -103,16 +103,16 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
         // selection de la case
         if (_selectedChordIndex == index)
         {
-            csCell.SetBackgroundImageColor(UIValuesPovider.GetCellSelectedBackgroundColor());
-            csCell.SetChordNameColor(UIValuesPovider.GetCellSelectedTextColor());
+            csCell.SetBackgroundImageColor(UIValuesProvider.GetCellSelectedBackgroundColor());
+            csCell.SetChordNameColor(UIValuesProvider.GetCellSelectedTextColor());
 
             csCell.SetAddButtonVisibility(!isAddedToFreeModeChords);
             csCell.SetRemoveButtonVisibility(isAddedToFreeModeChords);
         }
         else
         {
-            csCell.SetBackgroundImageColor(UIValuesPovider.GetCellBackgroundColor());
-            csCell.SetChordNameColor(isAddedToFreeModeChords ? UIValuesPovider.GetCellAddedTextColor() : UIValuesPovider.GetCellTextColor());
+            csCell.SetBackgroundImageColor(UIValuesProvider.GetCellBackgroundColor());
+            csCell.SetChordNameColor(isAddedToFreeModeChords ? UIValuesProvider.GetCellAddedTextColor() : UIValuesProvider.GetCellTextColor());
             csCell.SetAddButtonVisibility(false);
             csCell.SetRemoveButtonVisibility(isAddedToFreeModeChords);
         }
@@ -134,7 +134,7 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
         _selectedChordIndex = cell.GetCellIndex();
         chordsDrawer.DrawChord(allChords[_selectedChordIndex]);
 
-        tableView.reloadVisiblesCell();
+        tableView.reloadVisibleCells();
     }
 
     /// <summary>
@@ -144,20 +144,20 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
     {
         freeModeChords.AddChord(allChords[cell.GetCellIndex()].GetMidiChord());
 
-        tableView.reloadVisiblesCell();
+        tableView.reloadVisibleCells();
     }
 
     public void onRemove(IChordsSelectorTableViewCell cell)
     {
         freeModeChords.RemoveChord(allChords[cell.GetCellIndex()].GetMidiChord());
 
-        tableView.reloadVisiblesCell();
+        tableView.reloadVisibleCells();
     }
 
     public void OnBackButtonClick()
     {
         // Free mode chordsVC
-        router.RouteToFreeModeFromChordSelectior();
+        router.RouteToFreeModeFromChordSelector();
     }
 
     // listen to fast accessor events
@@ -183,12 +183,12 @@ public class ChordsSelectorPresenter : IChordsSelectorPresenter, TableViewDelega
         chordsDrawer.DrawChord(allChords[_selectedChordIndex]);
 
         // reload the cell below
-        tableView.reloadVisiblesCell();
+        tableView.reloadVisibleCells();
     }
 
-    private void OnSelectedChodsListChanged(IChordsList list)
+    private void OnSelectedChordsListChanged(IChordsList list)
     {
         // Reload the cells to update "added to play list" informations
-        tableView.reloadVisiblesCell();
+        tableView.reloadVisibleCells();
     }
 }

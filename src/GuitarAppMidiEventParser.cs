@@ -17,7 +17,7 @@ public class GuitarAppMidiEventParser
     public const int nbStrings = 6;
     public const int notesTrackIndex = 0;
     public const int chordsTrackIndex = 1;
-    public const int nbTrackIndex = 2;
+    public const int nbTracks = 2;
 
     public const int muteMidiNumber = 0;
     public const int strumDownMidiNumber = 0;

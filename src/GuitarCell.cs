@@ -68,7 +68,7 @@ public class GuitarCell : MonoBehaviour, IGuitarCell
         _inAppManager.OnInAppsUnlockedDelegate -= UpdateGuitarCell;
     }
 
-    private void UpdateGuitarCell(string inapId = null)
+    private void UpdateGuitarCell(string inappId = null)
     {
         // The selection look is reapplied on every redraw because SetSelectedGuitar skips
         // redrawing while the cell is inactive.
@@ -158,12 +158,12 @@ public class GuitarCell : MonoBehaviour, IGuitarCell
         _guitarImage.sprite = sprite;
     }
 
-    public void SetStatText(string text)
+    public void SetStatusText(string text)
     {
         _guitarStateText.text = text;
     }
 
-    public void SetVisibleIcone(GuitarCellIcon icon)
+    public void SetVisibleIcon(GuitarCellIcon icon)
     {
         SetGuitarState(_guitarStateText.text, icon);
     }

@@ -67,20 +67,20 @@ public class GuitarCellPresenter : IGuitarCellPresenter
         {
             if (inAppManager.IsSubscribe())
             {
-                cell.SetStatText(unlockStatusText);
-                cell.SetVisibleIcone(GuitarCellIcon.Unlocked);
+                cell.SetStatusText(unlockStatusText);
+                cell.SetVisibleIcon(GuitarCellIcon.Unlocked);
             }
             else
             {
-                cell.SetStatText(lockStatusText);
-                cell.SetVisibleIcone(GuitarCellIcon.Premium);
+                cell.SetStatusText(lockStatusText);
+                cell.SetVisibleIcon(GuitarCellIcon.Premium);
             }
         }
         else
         {
-            cell.SetStatText(freeStatusText);
+            cell.SetStatusText(freeStatusText);
             // Free guitars share the unlocked icon.
-            cell.SetVisibleIcone(GuitarCellIcon.Unlocked);
+            cell.SetVisibleIcon(GuitarCellIcon.Unlocked);
         }
     }
 

@@ -21,7 +21,7 @@ public class GuitarList : MonoBehaviour
 		{
 			// The property ID is looked up once here so the per-frame blur callback does not hash
 			// the name on every render.
-			int screentTextureId = Shader.PropertyToID("_ScreenTexture");
+			int screenTextureId = Shader.PropertyToID("_ScreenTexture");
 			
 			ApplicationRouter router = ApplicationGraph.GetApplicationRouter();
 
@@ -31,27 +31,27 @@ public class GuitarList : MonoBehaviour
 			{
 				// When blur is inactive the unblurred frame is used, so the cell background still
 				// tracks the screen.
-				cellBackgroundBlurMaterial.SetTexture(screentTextureId, blurActive ? blurTex : originalTex);
+				cellBackgroundBlurMaterial.SetTexture(screenTextureId, blurActive ? blurTex : originalTex);
 			};
 		}
 
-		InAppManager inappMananger = ApplicationGraph.GetInappManager();
+		InAppManager inAppManager = ApplicationGraph.GetInappManager();
 		// Initial visibility follows subscription state; the delegates below keep it in sync
 		// afterwards.
-		unlockAllButton.gameObject.SetActive(!inappMananger.IsSubscribe());
+		unlockAllButton.gameObject.SetActive(!inAppManager.IsSubscribe());
 
-		inappMananger.OnInAppsLockedDelegate += id =>
+		inAppManager.OnInAppsLockedDelegate += id =>
 		{
 			// A lock event alone does not show the button; the subscription must also be gone.
-			if (!inappMananger.IsSubscribe())
+			if (!inAppManager.IsSubscribe())
 			{
 				unlockAllButton.gameObject.SetActive(true);
 			}
 		};
 
-		inappMananger.OnInAppsUnlockedDelegate += id =>
+		inAppManager.OnInAppsUnlockedDelegate += id =>
 		{
-			if (inappMananger.IsSubscribe())
+			if (inAppManager.IsSubscribe())
 			{
 				unlockAllButton.gameObject.SetActive(false);
 			}
@@ -64,7 +64,7 @@ public class GuitarList : MonoBehaviour
 	[UsedImplicitly]
 	public void closeButtonClick()
 	{
-		ApplicationGraph.GetApplicationRouter().RouteFreeModeFromGuitarList();
+		ApplicationGraph.GetApplicationRouter().RouteToFreeModeFromGuitarList();
 	}
 
 	[UsedImplicitly]

@@ -50,23 +50,23 @@ public class GuitarSelectionHandler : IGuitarSelectionHandler
 {
     private readonly ApplicationRouter _applicationRouter;
     private readonly InAppManager _inAppManager;
-    private readonly SamplingSynthUnit _samplingSynch;
+    private readonly SamplingSynthUnit _samplingSynth;
     private readonly IGuitarHolder _guitarHolder;
     private readonly IErrorDisplayer _errorDisplayer;
     private IGuitar _preSelectedGuitar;
 
     public GuitarSelectionHandler(ApplicationRouter applicationRouter, InAppManager inAppManager, 
-        SamplingSynthUnit samplingSynch, IGuitarHolder guitarHolder, IErrorDisplayer errorDisplayer)
+        SamplingSynthUnit samplingSynth, IGuitarHolder guitarHolder, IErrorDisplayer errorDisplayer)
     {
         Utils.Precondition.CheckNotNull(applicationRouter);
         Utils.Precondition.CheckNotNull(inAppManager);
-        Utils.Precondition.CheckNotNull(samplingSynch);
+        Utils.Precondition.CheckNotNull(samplingSynth);
         Utils.Precondition.CheckNotNull(guitarHolder);
         Utils.Precondition.CheckNotNull(errorDisplayer);
 
         _applicationRouter = applicationRouter;
         _inAppManager = inAppManager;
-        _samplingSynch = samplingSynch;
+        _samplingSynth = samplingSynth;
         _guitarHolder = guitarHolder;
         _errorDisplayer = errorDisplayer;
         _preSelectedGuitar = guitarHolder.selectedGuitar;
@@ -140,7 +140,7 @@ public class GuitarSelectionHandler : IGuitarSelectionHandler
                 return;
             }
 
-            _samplingSynch.LoadInternal(selectedGuitar.FilePath, result =>
+            _samplingSynth.LoadInternal(selectedGuitar.FilePath, result =>
             {
                 if (result.IsSuccess())
                 {

@@ -21,7 +21,7 @@ public class GuitarStrings : MonoBehaviour
     /// One flag per string, indexed like guitarStrings and the chord's MIDI numbers.
     /// </summary>
     public bool[] EnabledStringIndexes = new bool[6] { true, true, true, true, true, true };
-    private IMidiChord _previouseChord;
+    private IMidiChord _previousChord;
 
     private SamplingSynthUnit _samplingSynth = null;
 
@@ -51,13 +51,13 @@ public class GuitarStrings : MonoBehaviour
     {
         if (this.chordProvider != null)
         {
-            this.chordProvider.OnCurrentChodeDidChange -= OnCurrentChodeDidChangeCallback;
+            this.chordProvider.OnCurrentChordDidChange -= OnCurrentChordDidChangeCallback;
         }
 
         this.chordProvider = chordProvider;
         // Resets to an invalid chord so the first strum after a provider change always stops held
         // notes.
-        _previouseChord = MidiChord.DefaultInvalideChord();
+        _previousChord = MidiChord.DefaultInvalidChord();
 
         if (chordProvider == null)
         {
@@ -68,7 +68,7 @@ public class GuitarStrings : MonoBehaviour
             UpdateMutedStrings(chordProvider.GetCurrentMidiChord());
 
             // Assign delegate
-            this.chordProvider.OnCurrentChodeDidChange += OnCurrentChodeDidChangeCallback;
+            this.chordProvider.OnCurrentChordDidChange += OnCurrentChordDidChangeCallback;
         }
         else
             HideAllMutedStrings();
@@ -120,10 +120,10 @@ public class GuitarStrings : MonoBehaviour
 
         // Changing chord cuts ringing notes of the previous one; strums within the same chord let
         // notes ring.
-        if (midiChord.IsEqual(_previouseChord) == false)
+        if (midiChord.IsEqual(_previousChord) == false)
         {
             _samplingSynth.StopAllNotes(true);
-            _previouseChord = midiChord;
+            _previousChord = midiChord;
         }
 
         // Note 0 is still sent for a muted string; only the string animation is skipped.
@@ -142,7 +142,7 @@ public class GuitarStrings : MonoBehaviour
 
     ///////////////////////////////////////////////////////
     /// Mute Representation
-    private void OnCurrentChodeDidChangeCallback(ICurrentChordProvider sender, IMidiChord midiChord)
+    private void OnCurrentChordDidChangeCallback(ICurrentChordProvider sender, IMidiChord midiChord)
     {
         UpdateMutedStrings(midiChord);
     }

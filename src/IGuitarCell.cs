@@ -9,10 +9,10 @@ public interface IGuitarCell
 
 	void SetGuitarSprite(Sprite sprite);
 
-	void SetStatText(string text);
+	void SetStatusText(string text);
 
 	/// <summary>
 	/// Only one icon is visible at a time, given by the value passed.
 	/// </summary>
-	void SetVisibleIcone(GuitarCellIcon icon);
+	void SetVisibleIcon(GuitarCellIcon icon);
 }

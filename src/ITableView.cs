@@ -2,6 +2,6 @@ public interface ITableView
 {
     TableViewDelegate tableViewDelegate { set; }
     void startTableView();
-    void reloadVisiblesCell();
+    void reloadVisibleCells();
     void jumpToRow(int row);
 }

@@ -18,7 +18,7 @@ public class MidiChord : IMidiChord
     /// <summary>
     /// No string holds a note, so its hash matches no real chord.
     /// </summary>
-    public static IMidiChord DefaultInvalideChord()
+    public static IMidiChord DefaultInvalidChord()
     {
         return new MidiChord(new int[0]);
     }

@@ -25,8 +25,8 @@ public class PersistableSO {
 
 	public void Save(object objectToSave)
 	{
-		string jsonfromObject = JsonUtility.ToJson (objectToSave);
+		string jsonFromObject = JsonUtility.ToJson (objectToSave);
 
-		File.WriteAllText (filePath, jsonfromObject);
+		File.WriteAllText (filePath, jsonFromObject);
 	}
 }

@@ -89,23 +89,23 @@ public class SelectedChordsListPersistance
 /// </summary>
 public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProvider
 {
-    public event Action<IChordsList> OnSelectedChodsListChanged;
-    public event Action<ISelectedChord, IMidiChord> OnSelectedChodChanged;
-    public event Action<ICurrentChordProvider, IMidiChord> OnCurrentChodeDidChange;
+    public event Action<IChordsList> OnSelectedChordsListChanged;
+    public event Action<ISelectedChord, IMidiChord> OnSelectedChordChanged;
+    public event Action<ICurrentChordProvider, IMidiChord> OnCurrentChordDidChange;
 
     public const int minimumChords = 1;
-    private SelectedChordsListPersistance persistance;
+    private SelectedChordsListPersistance persistence;
     private static SelectedChordsList _default;
     private int maxChordListSize;
 
     private SelectedChordsList(int maxChordListSize)
     {
         this.maxChordListSize = maxChordListSize;
-        persistance = SelectedChordsListPersistance.loadFromFile();
+        persistence = SelectedChordsListPersistance.loadFromFile();
         // A missing or empty save is seeded with the empty chord and four chords, then saved.
-        if (persistance._playableChords.Count == 0)
+        if (persistence._playableChords.Count == 0)
         {
-            persistance._playableChords = new List<IMidiChord>
+            persistence._playableChords = new List<IMidiChord>
             {
                 new MidiChord(ChordMap.emptyChordMidiNumbers),
                 new MidiChord(new int[]{0, 48, 52, 55, 60, 64}),
@@ -113,7 +113,7 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
                 new MidiChord(new int[]{41, 48, 53, 57, 60, 65}),
                 new MidiChord(new int[]{43, 47, 50, 55, 62, 67})
             };
-            persistance.saveToFile();
+            persistence.saveToFile();
         }
         // Runs after seeding, so the index is always checked against a non-empty list.
         SafeChecking();
@@ -121,7 +121,7 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
 
     public List<IMidiChord> GetPlayableChords()
     {
-        return persistance._playableChords;
+        return persistence._playableChords;
     }
 
     /// <summary>
@@ -142,19 +142,19 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
 
     private void SafeChecking() {
         // An index past the end is reset to 0, so GetCurrentMidiChord does not throw.
-        if (persistance.currentChordIndex >= persistance._playableChords.Count() ){
-            persistance.currentChordIndex = 0;
-            persistance.saveToFile();
+        if (persistence.currentChordIndex >= persistence._playableChords.Count() ){
+            persistence.currentChordIndex = 0;
+            persistence.saveToFile();
         }
-        var mutedChord = new MidiChord((ChordMap.wrongOldEmpltyChordMidiNumbers));
+        var mutedChord = new MidiChord((ChordMap.wrongOldEmptyChordMidiNumbers));
         // workaround for a moment in the history of this game where we stored
         // a wrong version of a muted chord with more than 6 strings.
         // chaging the array to more values than 6 cause a change in the hash causing
-        // mutedChord != wrongOldEmpltyChordMidiNumbers
+        // mutedChord != wrongOldEmptyChordMidiNumbers
         // so we have store any muted chord with a wrong number of values as the right muterd chord.
-        for (int i = 0; i < persistance._playableChords.Count; i++) {
-            if (mutedChord.IsEqual(persistance._playableChords[i])){
-                persistance._playableChords[i] = new MidiChord(ChordMap.emptyChordMidiNumbers);
+        for (int i = 0; i < persistence._playableChords.Count; i++) {
+            if (mutedChord.IsEqual(persistence._playableChords[i])){
+                persistence._playableChords[i] = new MidiChord(ChordMap.emptyChordMidiNumbers);
             }
         }
     }
@@ -162,17 +162,17 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
     public void AddChord(IMidiChord chord)
     {
         // Adds are silently dropped when the list is full, and no event fires.
-        if (persistance._playableChords.Count >= maxChordListSize) { return; }
+        if (persistence._playableChords.Count >= maxChordListSize) { return; }
 
-        persistance._playableChords.Add(chord);
-        persistance.saveToFile();
+        persistence._playableChords.Add(chord);
+        persistence.saveToFile();
 
-        OnSelectedChodsListChanged?.Invoke(this);
+        OnSelectedChordsListChanged?.Invoke(this);
     }
 
     public bool RemoveChord(IMidiChord chord)
     {
-        int listSize = persistance._playableChords.Count;
+        int listSize = persistence._playableChords.Count;
         bool removeSelectedCurrentChord = false;
 
         // Removal is refused at the minimum size, and when removing every equal entry would leave
@@ -183,31 +183,31 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
         // afterwards.
         var currentChord = GetCurrentMidiChord();
         Predicate<IMidiChord> compare = c => c.IsEqual(chord);
-        List<int> indexesWhichContainsChord = persistance._playableChords.IndexesWhere(compare);
+        List<int> indexesWhichContainsChord = persistence._playableChords.IndexesWhere(compare);
         if (listSize - indexesWhichContainsChord.Count < minimumChords) { return false; }
 
-        persistance._playableChords.RemoveAll(compare);
-        persistance.saveToFile();
+        persistence._playableChords.RemoveAll(compare);
+        persistence.saveToFile();
 
         // If the selected chord was removed, selection falls back to index 0. Only in that case
         // are the selection events raised.
-        if (indexesWhichContainsChord.Contains(persistance.currentChordIndex))
+        if (indexesWhichContainsChord.Contains(persistence.currentChordIndex))
         {
-            persistance.currentChordIndex = 0;
+            persistence.currentChordIndex = 0;
             removeSelectedCurrentChord = true;
         }
         else
         {
             // Fix currentIndex after remove item in the list
-            persistance.currentChordIndex = persistance._playableChords.IndexOf(currentChord);
+            persistence.currentChordIndex = persistence._playableChords.IndexOf(currentChord);
         }
-        persistance.saveToFile();
+        persistence.saveToFile();
 
-        OnSelectedChodsListChanged?.Invoke(this);
+        OnSelectedChordsListChanged?.Invoke(this);
         if (removeSelectedCurrentChord)
         {
-            OnSelectedChodChanged?.Invoke(this, GetCurrentMidiChord());
-            OnCurrentChodeDidChange?.Invoke(this, GetCurrentMidiChord());
+            OnSelectedChordChanged?.Invoke(this, GetCurrentMidiChord());
+            OnCurrentChordDidChange?.Invoke(this, GetCurrentMidiChord());
         }
         return true;
     }
@@ -215,15 +215,15 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
     public void SelectChord(IMidiChord chord)
     {
         bool selected = false;
-        for (int i = 0; i < persistance._playableChords.Count; i++)
+        for (int i = 0; i < persistence._playableChords.Count; i++)
         {
-            if (chord.IsEqual(persistance._playableChords[i]))
+            if (chord.IsEqual(persistence._playableChords[i]))
             {
-                persistance.currentChordIndex = i;
-                persistance.saveToFile();
+                persistence.currentChordIndex = i;
+                persistence.saveToFile();
                 selected = true;
-                OnSelectedChodChanged?.Invoke(this, chord);
-                OnCurrentChodeDidChange?.Invoke(this, chord);
+                OnSelectedChordChanged?.Invoke(this, chord);
+                OnCurrentChordDidChange?.Invoke(this, chord);
 
                 break;
             }
@@ -236,11 +236,11 @@ public class SelectedChordsList : IChordsList, ISelectedChord, ICurrentChordProv
     public IMidiChord GetCurrentMidiChord()
     {
         // Throws if the index is out of range.
-        return persistance._playableChords[persistance.currentChordIndex];
+        return persistence._playableChords[persistence.currentChordIndex];
     }
 
     public int GetCurrentMidiChordIndex()
     {
-        return persistance.currentChordIndex;
+        return persistence.currentChordIndex;
     }
 }

@@ -29,7 +29,7 @@ public class StringsTouchDetector : MonoBehaviour
     private List<int> currentTrackingTouches = new List<int>();
 
     public GuitarString[] guitarStrings { get; private set; }
-    private RectTransform[] _stringRecs = null;
+    private RectTransform[] _stringRects = null;
 
     private Coroutine _routine = null;
 
@@ -51,7 +51,7 @@ public class StringsTouchDetector : MonoBehaviour
     {
         this.guitarStrings = guitarStrings;
 
-        _stringRecs = guitarStrings.Select(c => c.GetComponent<RectTransform>()).ToArray();
+        _stringRects = guitarStrings.Select(c => c.GetComponent<RectTransform>()).ToArray();
     }
 
     public void StartDetecting()
@@ -90,7 +90,7 @@ public class StringsTouchDetector : MonoBehaviour
     {
         // String positions are read once when detection starts; moving strings later is not picked
         // up.
-        StringCoordinate[] stringCoordinates = _stringRecs.Select(c => new StringCoordinate() { position = c.position, rect = c.rect }).ToArray();
+        StringCoordinate[] stringCoordinates = _stringRects.Select(c => new StringCoordinate() { position = c.position, rect = c.rect }).ToArray();
         // All strings are assumed to be the height of the first one.
         float halfHeight = stringCoordinates[0].rect.height * 0.5f;
         float yMin = stringCoordinates.Min(c=> c.position.y);

@@ -35,7 +35,7 @@ public class TableView : MonoBehaviour, ITableView, IDragHandler
         ScrollTo(0f);
     }
 
-    public void reloadVisiblesCell()
+    public void reloadVisibleCells()
     {
         foreach (var cell in _cells)
         {

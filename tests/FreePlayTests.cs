@@ -73,10 +73,10 @@ public class FreePlayTests : IDisposable
             Assert.True(ChordMap.Map[hash].MidiChord.IsEqual(chord));
             Assert.Equal(new int[6], chord.ToChord().GetFingers());
             Assert.False(chord.IsEmptyChord() || chord.IsSolo());
-            Assert.False(chord.IsEqual(MidiChord.DefaultInvalideChord()));
+            Assert.False(chord.IsEqual(MidiChord.DefaultInvalidChord()));
         }
         Assert.True(MidiChord.EmptyChord().IsEmptyChord());
-        Assert.False(MidiChord.EmptyChord().IsEqual(MidiChord.DefaultInvalideChord()));
+        Assert.False(MidiChord.EmptyChord().IsEqual(MidiChord.DefaultInvalidChord()));
         Assert.False(Chord(C).IsEqual(Chord(Am)));
     }
 

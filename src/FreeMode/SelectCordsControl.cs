@@ -34,8 +34,8 @@ namespace FreeMode
             RefreshDetectableChord();
             SetSelectedChordUI(selectedChords.GetCurrentMidiChord());
 
-            selectedChords.OnSelectedChodChanged += OnSelectedChodChanged;
-            selectedChords.OnSelectedChodsListChanged += OnSelectedChodsListChanged;
+            selectedChords.OnSelectedChordChanged += OnSelectedChordChanged;
+            selectedChords.OnSelectedChordsListChanged += OnSelectedChordsListChanged;
         }
 
         public void RefreshDetectableChord()
@@ -112,12 +112,12 @@ namespace FreeMode
             }
         }
 
-        private void OnSelectedChodChanged(ISelectedChord sender, IMidiChord chord)
+        private void OnSelectedChordChanged(ISelectedChord sender, IMidiChord chord)
         {
             SetSelectedChordUI(chord);
         }
 
-        private void OnSelectedChodsListChanged(IChordsList list)
+        private void OnSelectedChordsListChanged(IChordsList list)
         {
             RefreshDetectableChord();
 

@@ -18,7 +18,7 @@ namespace GuitarApplication
     {
 
         void RouteToStoreFromClickToLockedGuitar();
-        void RouteFreeModeFromGuitarList();
+        void RouteToFreeModeFromGuitarList();
         /// <summary>
         /// Takes the song to play in game.
         /// </summary>
@@ -26,7 +26,7 @@ namespace GuitarApplication
         void RouteToFreeModeFromTrackList();
         void RouteToStoreFromClickVIPTrackListCell();
         void RouteToStoreFromTrackListNavBar();
-        void RouteToFreeModeFromChordSelectior();
+        void RouteToFreeModeFromChordSelector();
         /// <summary>
         /// The track passed is the one to start after the end screen.
         /// </summary>
@@ -103,13 +103,13 @@ namespace GuitarApplication
             RouteToFreeMode();
         }
 
-        public void RouteFreeModeFromGuitarList()
+        public void RouteToFreeModeFromGuitarList()
         {
             _guitarList.gameObject.SetActive(false);
             RouteToFreeMode();
         }
 
-        public void RouteToFreeModeFromChordSelectior()
+        public void RouteToFreeModeFromChordSelector()
         {
             _chordsSelector.gameObject.SetActive(false);
             RouteToFreeMode();

@@ -63,7 +63,7 @@ namespace GuitarConfiguration
 
 
         private ApplicationRouter _applicationRouter;
-        private InAppManager _inAppMananger;
+        private InAppManager _inAppManager;
         private UserSettings _userSettings;
         private IGuitarPreviewPlayer _previewPlayer;
         private IGuitarSelectionHandler _guitarSelectionHandler;
@@ -77,14 +77,14 @@ namespace GuitarConfiguration
         {
             _applicationRouter = ApplicationGraph.GetApplicationRouter();
             _userSettings = ApplicationGraph.GetUserSettings();
-            _inAppMananger = ApplicationGraph.GetInappManager();
+            _inAppManager = ApplicationGraph.GetInappManager();
             var gamingAudioEngine = ApplicationGraph.GetMusicGamingAudioEngine();
             // Previews always go through player 0 of the multi-player unit.
             var audioPlayer = gamingAudioEngine.GetMultiPlayerUnit().GetPlayer(0);
             _previewPlayer = new GuitarPreviewPlayer(audioPlayer);
 
             var samplingSynth = gamingAudioEngine.GetSamplingSynthUnit();
-            _guitarSelectionHandler = new GuitarSelectionHandler(_applicationRouter, _inAppMananger, samplingSynth,
+            _guitarSelectionHandler = new GuitarSelectionHandler(_applicationRouter, _inAppManager, samplingSynth,
                 _guitarHolder,
                 new ErrorDisplayer());
 
@@ -120,8 +120,8 @@ namespace GuitarConfiguration
             SyncUiWithGuitarChoice(_guitarSelectionHandler.GetPreSelectedGuitar());
             // Without the matching removal in Hide, a second Show would run each handler twice per
             // event.
-            _inAppMananger.OnInAppsLockedDelegate += SyncUiWithInAppManager;
-            _inAppMananger.OnInAppsUnlockedDelegate += SyncUiWithInAppManager;
+            _inAppManager.OnInAppsLockedDelegate += SyncUiWithInAppManager;
+            _inAppManager.OnInAppsUnlockedDelegate += SyncUiWithInAppManager;
             foreach (var guitarCell in _guitarCells)
             {
                 // Cell clicks are only handled while the screen is shown.
@@ -134,8 +134,8 @@ namespace GuitarConfiguration
             _canvas.enabled = false;
             // Stops a preview still sounding when the screen closes.
             _previewPlayer.StopPreview();
-            _inAppMananger.OnInAppsLockedDelegate -= SyncUiWithInAppManager;
-            _inAppMananger.OnInAppsUnlockedDelegate -= SyncUiWithInAppManager;
+            _inAppManager.OnInAppsLockedDelegate -= SyncUiWithInAppManager;
+            _inAppManager.OnInAppsUnlockedDelegate -= SyncUiWithInAppManager;
             foreach (var guitarCell in _guitarCells)
             {
                 guitarCell.OnGuitarCellClicked -= OnGuitarCellClicked;
@@ -240,7 +240,7 @@ namespace GuitarConfiguration
         /// </summary>
         private void SyncUiWithInAppManager(string inappId = null)
         {
-            _unlockAllButton.gameObject.SetActive(!_inAppMananger.IsSubscribe());
+            _unlockAllButton.gameObject.SetActive(!_inAppManager.IsSubscribe());
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace LaunchFlow {
 		private Action _callback;
 		private IVariation _variation;
 
-		private IntroCarouselRessourceKind _ressourceKind;
+		private IntroCarouselRessourceKind _resourceKind;
 
 		private bool _didReceiveVariation;
 		private bool _didReceiveWeeklyFeaturedTrack;
@@ -70,11 +70,11 @@ namespace LaunchFlow {
 					// Any other key, such as a newly added variation, falls back to the control
 					// carousel too.
 					default:
-						_ressourceKind = IntroCarouselRessourceKind.android_control;
+						_resourceKind = IntroCarouselRessourceKind.android_control;
 						break;
 
 					case ABTest.Constantes.IntroCarousel.VariationAKey_Android:
-						_ressourceKind = IntroCarouselRessourceKind.android_variation1;
+						_resourceKind = IntroCarouselRessourceKind.android_variation1;
 						break;
 				}
 
@@ -100,7 +100,7 @@ namespace LaunchFlow {
 			}
 
 			if (callback != null) {
-				callback(_ressourceKind, _variation);
+				callback(_resourceKind, _variation);
 			}
 		}
 	}

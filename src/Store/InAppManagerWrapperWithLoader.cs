@@ -6,16 +6,16 @@ namespace Store
 {
     public class InAppManagerWrapperWithLoader : InAppManager
     {
-        private readonly Action<bool> _loaderVisibilyAction;
+        private readonly Action<bool> _loaderVisibilityAction;
         private readonly InAppManager _inAppManager;
 
         public InAppManagerWrapperWithLoader(
             InAppManager inAppManager, 
-            Action<bool> loaderVisibilyAction)
+            Action<bool> loaderVisibilityAction)
         {
             CheckNotNull(inAppManager);
-            CheckNotNull(loaderVisibilyAction);
-            _loaderVisibilyAction = loaderVisibilyAction;
+            CheckNotNull(loaderVisibilityAction);
+            _loaderVisibilityAction = loaderVisibilityAction;
             _inAppManager = inAppManager;
             _inAppManager.OnInAppInitializedDelegate += InAppManagerOnOnInAppInitializedDelegate;
             _inAppManager.OnInAppsLockedDelegate += InAppManagerOnOnInAppsLockedDelegate;
@@ -45,10 +45,10 @@ namespace Store
 
         public InAppData Buy(string productId, Action<Payment.Result> callback = null)
         {
-            _loaderVisibilyAction(true);
+            _loaderVisibilityAction(true);
             return _inAppManager.Buy(productId, result =>
             {
-                _loaderVisibilyAction(false);
+                _loaderVisibilityAction(false);
                 if (callback != null) callback(result);
             });
         }
@@ -75,10 +75,10 @@ namespace Store
 
         public void Restore(Action<bool> callback)
         {
-            _loaderVisibilyAction(true);
+            _loaderVisibilityAction(true);
             _inAppManager.Restore(b =>
             {
-                _loaderVisibilyAction(false);
+                _loaderVisibilityAction(false);
                 callback(b);
             });
         }

@@ -51,7 +51,7 @@ namespace Store
         /// Determines whether this instance is valide.
         /// </summary>
         /// <returns><c>true</c> if this instance is valide; otherwise, <c>false</c>.</returns>
-        public bool IsValide()
+        public bool IsValid()
         {
             // A payment with a null or empty product id is invalid, and whitespace still counts as
             // valid.

@@ -36,14 +36,14 @@ namespace Store
             storePresenter.SetupRouter(this);
         }
 
-        private string _origineInterfaceName;
+        private string _originInterfaceName;
 
         // ========================= FromFreeModeInterface =========================
         public event Action ShowFreeModeInterface;
 
         public void ShowStoreFromFreeModeInterface()
         {
-            _origineInterfaceName = freeModeRefName;
+            _originInterfaceName = freeModeRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.FreeModeInterface.StringValue());
         }
@@ -54,7 +54,7 @@ namespace Store
         /// </summary>
         public void ShowStoreFromOpeningApp()
         {
-            _origineInterfaceName = freeModeRefName;
+            _originInterfaceName = freeModeRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.OpeningApp.StringValue());
         }
@@ -64,7 +64,7 @@ namespace Store
 
         public void ShowStoreFromPauseInGameInterface()
         {
-            _origineInterfaceName = pauseMenuModeRefName;
+            _originInterfaceName = pauseMenuModeRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.IngamePauseNavBar.StringValue());
         }
@@ -74,14 +74,14 @@ namespace Store
 
         public void ShowStoreFromSelectLockedGuitar()
         {
-            _origineInterfaceName = guitarSelectionMenuRefName;
+            _originInterfaceName = guitarSelectionMenuRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.ClickLockedGuitar.StringValue());
         }
 
         public void ShowStoreFromClickUnlockAllOnGuitarList()
         {
-            _origineInterfaceName = guitarSelectionMenuRefName;
+            _originInterfaceName = guitarSelectionMenuRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.GuitarStoreNavBar.StringValue());
         }
@@ -91,14 +91,14 @@ namespace Store
 
         public void ShowStoreFromClickVIPTrack()
         {
-            _origineInterfaceName = trackListRefName;
+            _originInterfaceName = trackListRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.ClickPremiumTrack.StringValue());
         }
 
         public void ShowStoreFromTrackListNavBar()
         {
-            _origineInterfaceName = trackListRefName;
+            _originInterfaceName = trackListRefName;
             storePresenter.ShowScreen();
             gameEventSender.SendEvent(EventType.StoreDisplay, StoreDisplaySource.TrackListNavBar.StringValue());
         }
@@ -106,7 +106,7 @@ namespace Store
         // ========================================================================
         public void OnStoreHide()
         {
-            switch (_origineInterfaceName)
+            switch (_originInterfaceName)
             {
                 case freeModeRefName:
                     if (ShowFreeModeInterface != null)
@@ -142,7 +142,7 @@ namespace Store
         /// </summary>
         public void DisplayInHouseStore()
         {
-            _origineInterfaceName = inHouseRefName;
+            _originInterfaceName = inHouseRefName;
             storePresenter.ShowScreen();
         }
     }

@@ -7,7 +7,7 @@ namespace Store
         public ReceiptStatus ReceiptStatus;
         public JToken ReceiptInfo;
 
-        public bool IsValide() =>
+        public bool IsValid() =>
             ReceiptStatus == ReceiptStatus.Ok && ReceiptInfo != null;
 
         public bool IsExplicitWrong() =>

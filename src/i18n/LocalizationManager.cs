@@ -23,7 +23,7 @@ namespace i18n
     public class LocalizationManager
     {
         private Dictionary<string, string> _localizedText;
-        private Dictionary<string, string> _defaultlocalizedText; // English
+        private Dictionary<string, string> _defaultLocalizedText; // English
 
         public LocalizationManager()
         {
@@ -33,7 +33,7 @@ namespace i18n
         void LoadLocalizedText(SystemLanguage language)
         {
             _localizedText = new Dictionary<string, string>();
-            _defaultlocalizedText = new Dictionary<string, string>();
+            _defaultLocalizedText = new Dictionary<string, string>();
             // The resource name is the enum name, e.g. "i18n/French".
             var textFile = Resources.Load("i18n/" + language) as TextAsset;
             if (textFile)
@@ -50,7 +50,7 @@ namespace i18n
                 if (language == SystemLanguage.English)
                 {
                     // English shares one dictionary, so the fallback lookup hits the same entries.
-                    _defaultlocalizedText = _localizedText;
+                    _defaultLocalizedText = _localizedText;
                 }
                 else
                 {
@@ -61,7 +61,7 @@ namespace i18n
                         var dataAsJsonEn = textFileEn.text;
                         var loadedDataEn = JsonUtility.FromJson<LocalizationData>(dataAsJsonEn);
                         foreach (var itemEn in loadedDataEn.items)
-                            _defaultlocalizedText.Add(itemEn.key, itemEn.value);
+                            _defaultLocalizedText.Add(itemEn.key, itemEn.value);
                     }
                 }
             }
@@ -85,8 +85,8 @@ namespace i18n
         {
             if (_localizedText.ContainsKey(key))
                 return _localizedText[key];
-            if (_defaultlocalizedText.ContainsKey(key)) // get English default text if the key is not in the language file
-                return _defaultlocalizedText[key];
+            if (_defaultLocalizedText.ContainsKey(key)) // get English default text if the key is not in the language file
+                return _defaultLocalizedText[key];
             return key; // return the key if not found in the i18n file
         }
     }

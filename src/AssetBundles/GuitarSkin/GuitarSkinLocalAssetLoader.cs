@@ -8,13 +8,13 @@ namespace AssetBundles.GuitarSkin
     /// </summary>
     public class GuitarSkinLocalAssetLoader
     {
-        protected readonly string ressourcePath;
+        protected readonly string resourcePath;
         protected readonly GuitarSkin skin;
         protected AssetBundle _assetBundle;
 
-        public GuitarSkinLocalAssetLoader(string ressourcePath, GuitarSkin skinToFill)
+        public GuitarSkinLocalAssetLoader(string resourcePath, GuitarSkin skinToFill)
         {
-            this.ressourcePath = ressourcePath;
+            this.resourcePath = resourcePath;
             skin = skinToFill;
         }
 
@@ -43,7 +43,7 @@ namespace AssetBundles.GuitarSkin
 
         protected virtual IEnumerator LoadBundle()
         {
-            var request = AssetBundle.LoadFromFileAsync(ressourcePath);
+            var request = AssetBundle.LoadFromFileAsync(resourcePath);
             yield return request;
             _assetBundle = request.assetBundle;
         }

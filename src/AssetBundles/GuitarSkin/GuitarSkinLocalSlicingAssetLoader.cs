@@ -5,7 +5,7 @@ namespace AssetBundles.GuitarSkin
 {
 	public class GuitarSkinLocalSlicingAssetLoader : GuitarSkinLocalAssetLoader
 	{
-		public GuitarSkinLocalSlicingAssetLoader(string ressourcePath, GuitarSkin skinToFill) :base(ressourcePath, skinToFill)
+		public GuitarSkinLocalSlicingAssetLoader(string resourcePath, GuitarSkin skinToFill) :base(resourcePath, skinToFill)
 		{
 		}
 
@@ -29,7 +29,7 @@ namespace AssetBundles.GuitarSkin
 
 		protected override IEnumerator LoadBundle()
 		{
-			var request = AssetBundle.LoadFromFileAsync(ressourcePath);
+			var request = AssetBundle.LoadFromFileAsync(resourcePath);
 			yield return request;
 			_assetBundle = request.assetBundle;
 		}

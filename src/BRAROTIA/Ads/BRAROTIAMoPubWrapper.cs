@@ -89,8 +89,8 @@ namespace BRAROTIA.Ads
 
             if (Configuration.Interstitials)
             {
-                var interstitoalWrapper = new InterstitialWrapper();
-                _enabledPlacementsTypeWrappers.Add(PlacementType.Interstitial, interstitoalWrapper);
+                var interstitialWrapper = new InterstitialWrapper();
+                _enabledPlacementsTypeWrappers.Add(PlacementType.Interstitial, interstitialWrapper);
             }
 
             if (Configuration.Banners)
@@ -315,10 +315,10 @@ namespace BRAROTIA.Ads
         //--------------------- Events callbacks ---------------------------------------------------------------------
 
         // Banner display state.
-        private void OnBannerDisplayStateDidChange(PlacementDisplayState newDisplayState, float bannerheight)
+        private void OnBannerDisplayStateDidChange(PlacementDisplayState newDisplayState, float bannerHeight)
         {
             if (BannerDisplayStateDidChangeEvent != null) 
-                BannerDisplayStateDidChangeEvent(newDisplayState, bannerheight);
+                BannerDisplayStateDidChangeEvent(newDisplayState, bannerHeight);
         }
         
         //-------------------- GameEvents -------
@@ -347,7 +347,7 @@ namespace BRAROTIA.Ads
             return _instance;
         }
 
-        public static bool IsInstanciated()
+        public static bool IsInstantiated()
         {
             return _instance != null;
         }

@@ -16,7 +16,7 @@ namespace BRAROTIA.Ads
 	    /// <summary>
 	    /// Minimum number of seconds between two banner creation requests in ReloadContent.
 	    /// </summary>
-	    private const double _bannerRecreateTreshold = 30;
+	    private const double _bannerRecreateThreshold = 30;
 	
 	    private Placement _uniqueBannerPlacement;
 	    private BRAROTIAMoPubWrapper _parentWrapper;
@@ -36,12 +36,12 @@ namespace BRAROTIA.Ads
 	        get { return _uniqueBannerPlacement == null ? PlacementDisplayState.NotDisplayed : _uniqueBannerPlacement.DisplayState; }
 	    }
 	
-	    public override void Initialize(List<Placement> placements, BRAROTIAMoPubApplicationPlacementContainer placementsContainer, BRAROTIAMoPubWrapper parrentWrapper)
+	    public override void Initialize(List<Placement> placements, BRAROTIAMoPubApplicationPlacementContainer placementsContainer, BRAROTIAMoPubWrapper parentWrapper)
 	    {
 	        _placementsContainer = placementsContainer;
 	        BannerHeight = 0;
 	        _uniqueBannerPlacement = null;
-	        _parentWrapper = parrentWrapper;
+	        _parentWrapper = parentWrapper;
 	        
 	        string[] bannerPlacements = BRAROTIAMoPubApplicationPlacementContainer.GetPlacementIdsForTypeFromList(PlacementType.Banner, placements);
 	        // Every banner event is routed to _uniqueBannerPlacement regardless of ad unit id, so
@@ -54,7 +54,7 @@ namespace BRAROTIA.Ads
 	        MoPubAndroid.LoadBannerPluginsForAdUnits(bannerPlacements);
 	        // Backdating by the threshold lets the first ReloadContent pass the rate check
 	        // immediately instead of waiting 30 seconds.
-	        _lastBannerCreationRequestDate = DateTime.Now.AddSeconds(-_bannerRecreateTreshold);
+	        _lastBannerCreationRequestDate = DateTime.Now.AddSeconds(-_bannerRecreateThreshold);
 	    }
 	
 	    public override void RegisterToMoPubEvents()
@@ -208,7 +208,7 @@ namespace BRAROTIA.Ads
 	        }
 	
 	        // If this call is less than 30 sec after an existing request, discard it
-	        if (DateTime.Now.Subtract(_lastBannerCreationRequestDate).TotalSeconds < _bannerRecreateTreshold)
+	        if (DateTime.Now.Subtract(_lastBannerCreationRequestDate).TotalSeconds < _bannerRecreateThreshold)
 	        {
 	            loadingResult(PlacementLoadingState.Failure);
 	            return;

@@ -18,10 +18,10 @@ namespace BRAROTIA.Ads
 	    {
 	    }
 	
-	    public override void Initialize(List<Placement> placements, BRAROTIAMoPubApplicationPlacementContainer placementsContainer, BRAROTIAMoPubWrapper parrentWrapper)
+	    public override void Initialize(List<Placement> placements, BRAROTIAMoPubApplicationPlacementContainer placementsContainer, BRAROTIAMoPubWrapper parentWrapper)
 	    {
 	        _placementsContainer = placementsContainer;
-	        _parentWrapper = parrentWrapper;
+	        _parentWrapper = parentWrapper;
 	
 	        string[] interstitialPlacements = BRAROTIAMoPubApplicationPlacementContainer.GetPlacementIdsForTypeFromList(PlacementType.Interstitial, placements);
 	        MoPubAndroid.LoadInterstitialPluginsForAdUnits(interstitialPlacements);

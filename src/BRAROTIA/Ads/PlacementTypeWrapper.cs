@@ -10,7 +10,7 @@ namespace BRAROTIA.Ads
     {
 	    protected BRAROTIAMoPubApplicationPlacementContainer _placementsContainer;
 	
-	    public abstract void Initialize(List<Placement> placements, BRAROTIAMoPubApplicationPlacementContainer placementsContainer, BRAROTIAMoPubWrapper parrentWrapper);
+	    public abstract void Initialize(List<Placement> placements, BRAROTIAMoPubApplicationPlacementContainer placementsContainer, BRAROTIAMoPubWrapper parentWrapper);
 	    
 	    public abstract void RegisterToMoPubEvents();
 	

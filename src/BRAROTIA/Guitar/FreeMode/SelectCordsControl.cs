@@ -31,8 +31,8 @@ namespace BRAROTIA.Guitar.FreeMode
             RefreshDetectableChord();
             SetSelectedChordUI(selectedChords.GetCurrentMidiChord());
 
-            selectedChords.OnSelectedChodChanged += OnSelectedChodChanged;
-            selectedChords.OnSelectedChodsListChanged += OnSelectedChodsListChanged;
+            selectedChords.OnSelectedChordChanged += OnSelectedChordChanged;
+            selectedChords.OnSelectedChordsListChanged += OnSelectedChordsListChanged;
         }
 
         /// <summary>
@@ -42,8 +42,8 @@ namespace BRAROTIA.Guitar.FreeMode
         {
             if (selectedChords != null)
             {
-                selectedChords.OnSelectedChodChanged -= OnSelectedChodChanged;
-                selectedChords.OnSelectedChodsListChanged -= OnSelectedChodsListChanged;
+                selectedChords.OnSelectedChordChanged -= OnSelectedChordChanged;
+                selectedChords.OnSelectedChordsListChanged -= OnSelectedChordsListChanged;
             }
         }
 
@@ -113,7 +113,7 @@ namespace BRAROTIA.Guitar.FreeMode
             }
         }
 
-        private void OnSelectedChodChanged(ISelectedChord sender, IMidiChord chord)
+        private void OnSelectedChordChanged(ISelectedChord sender, IMidiChord chord)
         {
             SetSelectedChordUI(chord);
         }
@@ -122,7 +122,7 @@ namespace BRAROTIA.Guitar.FreeMode
         /// The UIs are rebuilt before highlighting, because the highlight only walks the chords
         /// currently displayed.
         /// </summary>
-        private void OnSelectedChodsListChanged(IChordsList list) {
+        private void OnSelectedChordsListChanged(IChordsList list) {
             RefreshDetectableChord();
             SetSelectedChordUI(selectedChords.GetCurrentMidiChord());
         }

@@ -40,7 +40,7 @@ namespace BRAROTIA.Guitar.GuitarStyle
         {
             _chordProvider = provider;
             // An invalid chord makes the first touch after a provider change stop held notes.
-            _previousChord = MidiChord.DefaultInvalideChord();
+            _previousChord = MidiChord.DefaultInvalidChord();
         }
 
         private void HandleStringTouched(GuitarString touchedString, int stringIndex)

@@ -77,7 +77,7 @@ namespace BRAROTIA.Audio.Internal.iOS {
 
         /// <summary>
         /// Completion is not called here; it runs later when the native side calls
-        /// NotifiyLoadExternalCompleted.
+        /// NotifyLoadExternalCompleted.
         /// </summary>
         public void LoadExternal(string diskPath, Action<LoadingResult> completion) {
             pendingLoadExternalCompletion = completion;
@@ -151,7 +151,7 @@ namespace BRAROTIA.Audio.Internal.iOS {
         /// Native callback. The pending callback is invoked at most once; with no load pending the
         /// result is dropped.
         /// </summary>
-        public void NotifiyLoadExternalCompleted(LoadingResult result) {
+        public void NotifyLoadExternalCompleted(LoadingResult result) {
             if (pendingLoadExternalCompletion != null) {
                 var completion = pendingLoadExternalCompletion;
                 pendingLoadExternalCompletion = null;
@@ -159,7 +159,7 @@ namespace BRAROTIA.Audio.Internal.iOS {
             }
         }
 
-        public void NotifiyLoadInternalCompleted(LoadingResult result) {
+        public void NotifyLoadInternalCompleted(LoadingResult result) {
             if (pendingLoadInternalCompletion != null) {
                 var completion = pendingLoadInternalCompletion;
                 pendingLoadInternalCompletion = null;

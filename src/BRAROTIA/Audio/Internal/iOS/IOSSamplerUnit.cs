@@ -52,12 +52,12 @@ namespace BRAROTIA.Audio.Internal.iOS {
                 this.id = id;
                 this.source = source;
                 this.path = path;
-                natifIndex = -1;
+                nativeIndex = -1;
             }
-            public int natifIndex { get; private set; }
+            public int nativeIndex { get; private set; }
 
-            public void SetNatifIndex(int natifIndex) {
-                this.natifIndex = natifIndex;
+            public void SetNativeIndex(int nativeIndex) {
+                this.nativeIndex = nativeIndex;
             }
         }
 
@@ -179,13 +179,13 @@ namespace BRAROTIA.Audio.Internal.iOS {
 
         private void Load(Sample sample) {
             //create native index
-            sample.SetNatifIndex(GenerateNativeIndex(sample.id));
+            sample.SetNativeIndex(GenerateNativeIndex(sample.id));
             switch (sample.source) {
                 case Sample.Source.local:
-                    sampler_loadInternal(sample.natifIndex, sample.path);
+                    sampler_loadInternal(sample.nativeIndex, sample.path);
                     break;
                 case Sample.Source.external:
-                    sampler_loadExternal(sample.natifIndex, "file://" + sample.path);
+                    sampler_loadExternal(sample.nativeIndex, "file://" + sample.path);
                     break;
             }
         }
@@ -193,7 +193,7 @@ namespace BRAROTIA.Audio.Internal.iOS {
         private void Unload(Sample sample) {
             // release native index
             ReleaseSampleId(sample.id);
-            sampler_unload(sample.natifIndex);
+            sampler_unload(sample.nativeIndex);
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace BRAROTIA.Audio.Internal.iOS {
             return _idToNativeIndexMap[id];
         }
 
-        string GetSamplerIdFromNativeIndex(int nativeIndex) {
+        string GetSampleIdFromNativeIndex(int nativeIndex) {
             // Throws when no id maps to the slot, for example after its release.
             return _idToNativeIndexMap.First(c => c.Value == nativeIndex).Key;
         }
@@ -285,14 +285,14 @@ namespace BRAROTIA.Audio.Internal.iOS {
         // native callbacks
         public void NotifySamplerStarted(int sampleIndex) {
             if (SampleStarted != null) {
-                SampleStarted(GetSamplerIdFromNativeIndex(sampleIndex));
+                SampleStarted(GetSampleIdFromNativeIndex(sampleIndex));
             }
         }
 
         // native callbacks
         public void NotifySamplerStopped(int sampleIndex) {
             if (SampleStopped != null) {
-                SampleStopped(GetSamplerIdFromNativeIndex(sampleIndex));
+                SampleStopped(GetSampleIdFromNativeIndex(sampleIndex));
             }
         }
 
