@@ -67,8 +67,8 @@ public class ChordsFastAccessor : MonoBehaviour, IChordsFastAccessor
     {
         // The height is split evenly between buttons. Example: with 4 buttons, y 0.6 gives index
         // 2.
-        var chordSelectedHeight = 1.0f / allFastAccessorButton.Count;
-        var index = Mathf.FloorToInt(normalTouchPos.y / chordSelectedHeight);
+        var buttonHeight = 1.0f / allFastAccessorButton.Count;
+        var index = Mathf.FloorToInt(normalTouchPos.y / buttonHeight);
 
         // The counter is a float and is compared with the int index, so the first button is 0.
         var currentIndex = -1f;

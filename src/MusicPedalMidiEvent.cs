@@ -3,12 +3,12 @@
 /// </summary>
 public class MusicPedalMidiEvent : MidiEvent
 {
-    public MusicPedalMidiEvent(float time, bool onOffValue, int track) : base(time)
+    public MusicPedalMidiEvent(float time, bool onOffValue, int trackIndex) : base(time)
     {
         OnOffValue = onOffValue;
-        trackIDX = track;
+        TrackIndex = trackIndex;
     }
 
     public bool OnOffValue;
-    public int trackIDX;
+    public int TrackIndex;
 }

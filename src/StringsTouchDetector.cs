@@ -123,21 +123,21 @@ public class StringsTouchDetector : MonoBehaviour
 
     private IEnumerator RoutineForTouchIndex(int touchIndex, StringCoordinate[] stringCoordinates)
     {
-        Vector2 _previousTouchInWorld = TouchInWorld(targetCamera, touchIndex);
+        Vector2 previousTouchInWorld = TouchInWorld(targetCamera, touchIndex);
 
         while (true)
         {
-            yield return TouchingRoutine(touchIndex, _previousTouchInWorld, stringCoordinates);
+            yield return TouchingRoutine(touchIndex, previousTouchInWorld, stringCoordinates);
 
             // After the touch leaves, the coroutine waits for the index to reappear instead of
             // ending.
             yield return new WaitUntil(() => currentTouchesIndex.Contains(touchIndex));
 
-            _previousTouchInWorld = TouchInWorld(targetCamera, touchIndex);
+            previousTouchInWorld = TouchInWorld(targetCamera, touchIndex);
         }
     }
 
-    private IEnumerator TouchingRoutine(int touchIndex, Vector2 _previousTouchInWorld,StringCoordinate[] stringCoordinates)
+    private IEnumerator TouchingRoutine(int touchIndex, Vector2 previousTouchInWorld,StringCoordinate[] stringCoordinates)
     {
         List<int> indexes = new List<int>();
         List<int> previousIndexes = new List<int>();
@@ -146,7 +146,7 @@ public class StringsTouchDetector : MonoBehaviour
         {
             Vector2 touchInWorld = TouchInWorld(targetCamera, touchIndex);
             indexes.Clear();
-            FindIndexOfMatchingRec(stringCoordinates, touchInWorld, _previousTouchInWorld, indexes);
+            FindIndexOfMatchingRec(stringCoordinates, touchInWorld, previousTouchInWorld, indexes);
 
             foreach (int index in indexes)
             {
@@ -163,7 +163,7 @@ public class StringsTouchDetector : MonoBehaviour
             previousIndexes.AddRange( indexes );
             // Each frame tests the segment from the previous to the current position, so fast
             // swipes still hit strings in between.
-            _previousTouchInWorld = touchInWorld;
+            previousTouchInWorld = touchInWorld;
 
             yield return null;
         }
@@ -198,22 +198,22 @@ public class StringsTouchDetector : MonoBehaviour
         return camera.ScreenToWorldPoint(touchPosition);
     }
 
-    private static void FindIndexOfMatchingRec(StringCoordinate[] stringCoordinates,Vector2 position, Vector2 lastPosition, List<int> io)
+    private static void FindIndexOfMatchingRec(StringCoordinate[] stringCoordinates,Vector2 position, Vector2 lastPosition, List<int> crossedIndexes)
     {
         float positionY = position.y;
         float lastPositionY = lastPosition.y;
         float halfHeight = stringCoordinates[0].rect.height * 0.5f;
 
         int i = 0;
-        Action AABB = () =>
+        Action addIfCrossed = () =>
         {
             float recY = stringCoordinates[i].position.y;
             float recMax = recY + halfHeight;
             float recMin = recY - halfHeight;
 
-            if (VectorContainVector(lastPositionY, positionY, recMin, recMax))
+            if (RangesOverlap(lastPositionY, positionY, recMin, recMax))
             {
-                io.Add(i);
+                crossedIndexes.Add(i);
             }
         };
 
@@ -223,31 +223,31 @@ public class StringsTouchDetector : MonoBehaviour
         {
             for (i = 0; i < stringCoordinates.Length; i++)
             {
-                AABB();
+                addIfCrossed();
             }
         }
         else
         {
             for (i = stringCoordinates.Length - 1; i >= 0; i--)
             {
-                AABB();
+                addIfCrossed();
             }
         }
     }
 
-    private static bool VectorContainPoint(float vx, float vy, float value)
+    private static bool RangeContainsValue(float start, float end, float value)
     {
-        return (value >= vx && value <= vy) || (value <= vx && value >= vy);
+        return (value >= start && value <= end) || (value <= start && value >= end);
     }
 
     /// <summary>
     /// True when the two ranges overlap in either order; the third check covers a touch range lying
     /// inside a string band.
     /// </summary>
-    private static bool VectorContainVector(float vx1, float vy1, float vx2, float vy2)
+    private static bool RangesOverlap(float start1, float end1, float start2, float end2)
     {
-        return VectorContainPoint(vx1, vy1, vx2) ||
-               VectorContainPoint(vx1, vy1, vy2) ||
-               VectorContainPoint(vx2, vy2, vx1);
+        return RangeContainsValue(start1, end1, start2) ||
+               RangeContainsValue(start1, end1, end2) ||
+               RangeContainsValue(start2, end2, start1);
     }
 }

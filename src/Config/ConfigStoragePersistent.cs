@@ -9,13 +9,13 @@ namespace Config
         /// </summary>
         private static readonly string ConfigStorageDataPath = UnityEngine.Application.persistentDataPath + "/config-storage";
 
-        private ConfigStorageContainer _isConfigActivated;
+        private ConfigStorageContainer _config;
 
         public ConfigStoragePersistent()
         {
             if (!File.Exists(ConfigStorageDataPath))
             {
-                _isConfigActivated = new ConfigStorageContainer();
+                _config = new ConfigStorageContainer();
                 
                 return;
             }
@@ -26,13 +26,13 @@ namespace Config
                 // A file of any other length falls back to both flags false.
                 if (fileStream.Length != 2)
                 {
-                    _isConfigActivated = new ConfigStorageContainer();
+                    _config = new ConfigStorageContainer();
                     return;
                 }
 
                 var hasWonSubscription = reader.ReadBoolean();
                 var fourthSlideDisabled = reader.ReadBoolean();
-                _isConfigActivated = new ConfigStorageContainer(hasWonSubscription, fourthSlideDisabled);
+                _config = new ConfigStorageContainer(hasWonSubscription, fourthSlideDisabled);
             }
         }
 
@@ -41,7 +41,7 @@ namespace Config
         /// </summary>
         public void SaveConfig(ConfigStorageContainer config)
         {
-            _isConfigActivated = config;
+            _config = config;
 
             using (FileStream fileStream = File.Create(ConfigStorageDataPath))
             using (var writer = new BinaryWriter(fileStream))
@@ -53,7 +53,7 @@ namespace Config
 
         public ConfigStorageContainer GetConfig()
         {
-            return _isConfigActivated;
+            return _config;
         }
     }
 }

@@ -44,10 +44,10 @@ namespace Config
             );
         }
 
-        private IEnumerator CreateRequestWeeklyFeaturedTrackCoroutine(string deviceType, Action<WeeklyFeaturedTrack> callback)
+        private IEnumerator CreateRequestWeeklyFeaturedTrackCoroutine(string platformName, Action<WeeklyFeaturedTrack> callback)
         {
             // The platform name is appended as the value of the platform query parameter.
-            var request = UnityWebRequest.Get(WeeklyFeaturedTrackEndPoint + deviceType);
+            var request = UnityWebRequest.Get(WeeklyFeaturedTrackEndPoint + platformName);
             request.SetRequestHeader("x-env", "prod");
             request.timeout = _timeout;
             using (request)

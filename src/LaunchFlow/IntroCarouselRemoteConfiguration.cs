@@ -83,7 +83,7 @@ namespace LaunchFlow {
 		}
 
 		private void FetchWeeklyFeaturedTrack() {
-			_weeklyFeaturedTrackManager.RequestWeeklyFeaturedTrack((completion) => {;
+			_weeklyFeaturedTrackManager.RequestWeeklyFeaturedTrack((featuredTrack) => {
 				// Only completion matters here; the result itself is ignored.
 				_didReceiveWeeklyFeaturedTrack = true;
 			});

@@ -41,7 +41,7 @@ namespace LaunchFlow
         private readonly SubscriptionManager _subscriptionManager;
         private readonly DeviceManager _deviceManager;
         private readonly WeeklyFeaturedTrackManager _weeklyFeaturedTrackManager;
-        private readonly ConfigStorage _configStorageContainer;
+        private readonly ConfigStorage _configStorage;
 
         public LaunchFlowController(
             MonoBehaviour monoBehaviour,
@@ -59,7 +59,7 @@ namespace LaunchFlow
             SubscriptionManager subscriptionManager,
             DeviceManager deviceManager,
             WeeklyFeaturedTrackManager weeklyFeaturedTrackManager,
-            ConfigStorage configStorageContainer)
+            ConfigStorage configStorage)
         {
             Precondition.CheckNotNull(monoBehaviour);
             Precondition.CheckNotNull(soundSystemLoader);
@@ -76,7 +76,7 @@ namespace LaunchFlow
             Precondition.CheckNotNull(subscriptionManager);
             Precondition.CheckNotNull(deviceManager);
             Precondition.CheckNotNull(weeklyFeaturedTrackManager);
-            Precondition.CheckNotNull(configStorageContainer);
+            Precondition.CheckNotNull(configStorage);
 
             _monoBehaviour = monoBehaviour;
             _soundSystemLoader = soundSystemLoader;
@@ -93,7 +93,7 @@ namespace LaunchFlow
             _subscriptionManager = subscriptionManager;
             _deviceManager = deviceManager;
             _weeklyFeaturedTrackManager = weeklyFeaturedTrackManager;
-            _configStorageContainer = configStorageContainer;
+            _configStorage = configStorage;
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace LaunchFlow
                 }
 
                 // The variation request sets the SKU, and it finishes before the carousel runs.
-                if (!_configStorageContainer.GetConfig().HasWonSubscriptionValue)
+                if (!_configStorage.GetConfig().HasWonSubscriptionValue)
                 {
                     bool requestInAppOptimizationCompleted = false;
                     RequestInAppOptimization(() => { requestInAppOptimizationCompleted = true; });

@@ -12,7 +12,7 @@ namespace SongCatalog
         string GetName();
         string GetArtist();
         bool GetIsTutoTrack();
-        Song.SongType GetType();
+        Song.SongType GetSongType();
         int GetCatalogVersion();
     }
 
@@ -101,10 +101,7 @@ namespace SongCatalog
             return isTutoTrack;
         }
 
-        /// <summary>
-        /// This hides object.GetType, so calls through an object reference do not reach it.
-        /// </summary>
-        public SongType GetType()
+        public SongType GetSongType()
         {
             return type;
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Song = SongCatalog;
+using SongCatalog;
 
 namespace SongRepository
 {
@@ -11,19 +11,19 @@ namespace SongRepository
     public class SongRepositoryBehavior : UnityEngine.MonoBehaviour, SongRepository
     {
         [UnityEngine.SerializeField] private Patch.PatchDataList _patchDataList;
-        private List<Song.ISong> _songs;
+        private List<ISong> _songs;
 
         void Awake()
         {
-            _songs = new List<Song.ISong>();
+            _songs = new List<ISong>();
             Refresh();
         }
 
-        public List<Song.ISong> GetSongs()
+        public List<ISong> GetSongs()
         {
             // A copy is returned so callers can't change the cached list; Refresh rebuilds it in
             // place.
-            return new List<Song.ISong>(_songs);
+            return new List<ISong>(_songs);
         }
 
         public void Refresh()
@@ -39,10 +39,10 @@ namespace SongRepository
                 _songs.Add(song);
             }
 
-            var addContentProvider = GuitarApplication.ApplicationGraph.GetAdditionalContentProvider();
-            var addSongs = addContentProvider.GetAdditionalSongs();
-            var songsOrder = addContentProvider.GetSongsOrder();
-            foreach (var song in addSongs)
+            var additionalContentProvider = GuitarApplication.ApplicationGraph.GetAdditionalContentProvider();
+            var additionalSongs = additionalContentProvider.GetAdditionalSongs();
+            var songsOrder = additionalContentProvider.GetSongsOrder();
+            foreach (var song in additionalSongs)
             {
                 _songs.Add(song);
             }
@@ -52,7 +52,7 @@ namespace SongRepository
             OrderSongs(songsOrder, this._songs);
         }
         
-        private static void OrderSongs(List<string> songsOrder, List<Song.ISong> notOrderedSongs)
+        private static void OrderSongs(List<string> songsOrder, List<ISong> notOrderedSongs)
         {
             // An empty order list keeps the merge order: patch songs first, then additional songs.
             if (songsOrder.Count == 0)

@@ -17,7 +17,7 @@ namespace Splashstore
     {
         private readonly SplashstoreView _view;
         private readonly InAppManager _inAppManager;
-        private readonly IGameEventSender _event;
+        private readonly IGameEventSender _eventSender;
         private readonly DeviceManager _deviceManager;
         private readonly LocalizationManager _localizationManager;
         private readonly SubscriptionManager _subscriptionManager;
@@ -41,7 +41,7 @@ namespace Splashstore
 
             _view = view;
             _inAppManager = inAppManager;
-            _event = eventSender;
+            _eventSender = eventSender;
             _deviceManager = deviceManager;
             _localizationManager = localizationManager;
             _subscriptionManager = subscriptionManager;
@@ -56,7 +56,7 @@ namespace Splashstore
 
         public void ShowScreen()
         {
-            _event.SendEvent(EventType.SplashStoreDisplay, string.Empty);
+            _eventSender.SendEvent(EventType.SplashStoreDisplay, string.Empty);
             
             // When the store is already initialised the price is shown straight away; otherwise it
             // is shown when the init callback fires.
@@ -108,7 +108,7 @@ namespace Splashstore
                 productInfo.CurrencyCode,
                 productInfo.Price
             );
-            _event.SendEvent(EventType.ClickBuy, clickBuyEvent.ToJsonString());
+            _eventSender.SendEvent(EventType.ClickBuy, clickBuyEvent.ToJsonString());
         }
 
         private void BuyCallback(Store.Payment.Result paymentResult)
@@ -117,13 +117,13 @@ namespace Splashstore
             if (paymentResult.IsSuccess)
             {
                 _view.HideView();
-                _event.SendEvent(EventType.SplashStoreDismiss, _inAppToBuy);
+                _eventSender.SendEvent(EventType.SplashStoreDismiss, _inAppToBuy);
             }
         }
 
         public void OnBackButtonClicked()
         {
-            _event.SendEvent(EventType.SplashStoreDismiss, StoreDismissReason.CloseButton.ToString());
+            _eventSender.SendEvent(EventType.SplashStoreDismiss, StoreDismissReason.CloseButton.ToString());
             _view.HideView();
         }
 

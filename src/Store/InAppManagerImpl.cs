@@ -352,13 +352,13 @@ namespace Store
 
         private static void DisplayNoInternetDialog()
         {
-            var rq = new MNPopup("No internet connection",
+            var popup = new MNPopup("No internet connection",
                 "Connect to internet and try again.");
-            rq.AddAction("OK", () =>
+            popup.AddAction("OK", () =>
             {
                 return;
             });
-            rq.Show();
+            popup.Show();
         }
 
         public static string ExtractEditorPrice(string[] skuWithoutPrefixSplit, bool isSkuSubscription)

@@ -76,10 +76,10 @@ namespace Store
         public void Restore(Action<bool> callback)
         {
             _loaderVisibilityAction(true);
-            _inAppManager.Restore(b =>
+            _inAppManager.Restore(success =>
             {
                 _loaderVisibilityAction(false);
-                callback(b);
+                callback(success);
             });
         }
     }

@@ -34,8 +34,8 @@ namespace Store
                 else
                 {
                     // Parsing the integer part drops leading zeros, so "03" becomes "3".
-                    int intExisting = int.Parse(intPart);
-                    return intExisting + "." + floatPart + "$";
+                    int intPartValue = int.Parse(intPart);
+                    return intPartValue + "." + floatPart + "$";
                 }
             }
 

@@ -13,13 +13,13 @@ namespace AssetBundles.GuitarSkin
         {
 			yield return LoadBundle();
 
-            var task = AssetLoader<Sprite>.Load(_assetBundle, "GUITAR-BACKGROUND",
-				    (Sprite r) =>
+            var spriteLoad = AssetLoader<Sprite>.Load(_assetBundle, "GUITAR-BACKGROUND",
+				    (Sprite sprite) =>
 				    {
-					    skin.guitarBackground = r;
+					    skin.guitarBackground = sprite;
 				    });
 			// The sprite must finish loading before the bundle is unloaded.
-			yield return task;
+			yield return spriteLoad;
 
 			// Passing false frees the bundle but keeps the sprite the skin uses; true would
 			// destroy it.

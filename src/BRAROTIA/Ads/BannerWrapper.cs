@@ -82,7 +82,7 @@ namespace BRAROTIA.Ads
                 _parentWrapper.OnAdDisplayNativeEventTriggered(PlacementType.Banner, "mopub", _uniqueBannerPlacement.GetPlacementId());
 	        };
 	
-	        MoPubManager.OnAdFailedEvent += delegate(string adUnitId, string variable)
+	        MoPubManager.OnAdFailedEvent += delegate(string adUnitId, string errorMessage)
 	        {
 	            if (_uniqueBannerPlacement == null)
 	            {

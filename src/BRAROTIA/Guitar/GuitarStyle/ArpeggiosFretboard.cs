@@ -58,11 +58,11 @@ namespace BRAROTIA.Guitar.GuitarStyle
         {
             if (_initialised)
                 return;
-            Initialised();
+            Initialise();
             _initialised = true;
         }
 
-        private void Initialised()
+        private void Initialise()
         {
             _renderer = GetComponent<SpriteRenderer>();
             _arpeggiosNoteCells = new ArpeggiosNoteCell[NumberOfStrings];

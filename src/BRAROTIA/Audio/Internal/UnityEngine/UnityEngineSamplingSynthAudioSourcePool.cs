@@ -129,13 +129,13 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
         
         private AudioSourceNoteNumberPair GetAnIdleAudioSource(int trackIndex)
         {
-            var idleAudioSource = _pool[trackIndex].Find(audioSource => !audioSource.AudioSource.isPlaying);
-            if (idleAudioSource == null)
+            var idlePair = _pool[trackIndex].Find(pair => !pair.AudioSource.isPlaying);
+            if (idlePair == null)
             {
                 throw new Exception("UnityEngineSamplingSynthAudioSourcePool: no more audio source available. Please increase `maxSimultaneousNotes` at init.");
             }
             
-            return idleAudioSource;
+            return idlePair;
         }
         
         private void Prepare()

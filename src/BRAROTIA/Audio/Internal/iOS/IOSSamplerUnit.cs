@@ -235,10 +235,10 @@ namespace BRAROTIA.Audio.Internal.iOS {
         // native callbacks
         public void NotifyLoadCompleted(int sampleIndex, LoadingResult result) {
             // removed the last loaded item
-            var lastLoadedSample  = _loadingStack.Pop();
+            var lastLoadTask  = _loadingStack.Pop();
             
             // add to samples map; a failed load frees its slot and ends the chain with its result
-            var sample = lastLoadedSample.sample;
+            var sample = lastLoadTask.sample;
             if (result.IsSuccess()) {
                 _samplesMap[sample.id] = sample;
             } else {
@@ -260,9 +260,9 @@ namespace BRAROTIA.Audio.Internal.iOS {
         // native callbacks
         public void NotifyUnloadCompleted(int sampleIndex, bool success) {
             // removed the last unloaded item
-            var lastUnloadedSample = _unloadingStack.Pop();
+            var lastUnloadTask = _unloadingStack.Pop();
             
-            var sample = lastUnloadedSample.sample;
+            var sample = lastUnloadTask.sample;
             // Removal from the map happens only when the native unload reports back, whatever the
             // success flag says.
             _samplesMap.Remove(sample.id);
