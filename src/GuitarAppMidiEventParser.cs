@@ -225,10 +225,9 @@ public class GuitarAppMidiEventParser
     private static ChordNameCorrespondance ChordCorrespondanceFromTrack(MidiTrack track)
     {
         MidiChord midiChord = ChordFromList(track.notes);
-        ChordNameCorrespondance chordNameCorrespondance = new ChordNameCorrespondance
+        return new ChordNameCorrespondance
         {
             MidiNumbers = midiChord.MidiNumbers
         };
-        return chordNameCorrespondance;
     }
 }

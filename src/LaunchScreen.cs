@@ -14,7 +14,6 @@ public class LaunchScreen : MonoBehaviour
     private void UpdateUI()
     {
         // If no LAUNCHSCREEN sprite is found in Resources, this is null and the image stays empty.
-        var loadedSprite = Resources.Load<Sprite>("LAUNCHSCREEN");
-        image.sprite = loadedSprite;
+        image.sprite = Resources.Load<Sprite>("LAUNCHSCREEN");
     }
 }

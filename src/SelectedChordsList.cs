@@ -22,11 +22,9 @@ public class SelectedChordsListPersistance
             BinaryFormatter bf = new BinaryFormatter();
             // The binder limits which types can be built from the file.
             bf.Binder = new ChordsSerializationBinder();
-            const System.IO.FileMode fileMode = System.IO.FileMode.Open;
-            using (System.IO.FileStream file = System.IO.File.Open(Application.persistentDataPath + "/SelectedChords.dat", fileMode))
+            using (System.IO.FileStream file = System.IO.File.Open(Application.persistentDataPath + "/SelectedChords.dat", System.IO.FileMode.Open))
             {
-                SelectedChordsListPersistance obj = (SelectedChordsListPersistance)bf.Deserialize(file);
-                return obj;
+                return (SelectedChordsListPersistance)bf.Deserialize(file);
             }
         }
         // With no file, the result is an empty list at index 0, and the list constructor then

@@ -31,6 +31,5 @@ public class iOSCanvasScaler : MonoBehaviour {
 
 		// Layouts are authored against 2208 by 1242 and scaled to the real screen.
 		canvasScaler.referenceResolution = new Vector2 (2208, 1242);
-		return;
 	}
 }

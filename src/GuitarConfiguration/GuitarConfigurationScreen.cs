@@ -261,8 +261,7 @@ namespace GuitarConfiguration
         private void OnGuitarCellClicked(IGuitar guitar)
         {
             _previewPlayer.PlayPreviewForGuitar(guitar);
-            var selectionResult = _guitarSelectionHandler.HandleGuitarSelection(guitar);
-            if (selectionResult)
+            if (_guitarSelectionHandler.HandleGuitarSelection(guitar))
             {
                 foreach (var guitarCell in _guitarCells)
                 {

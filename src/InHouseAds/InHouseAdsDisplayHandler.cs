@@ -47,14 +47,12 @@ namespace InHouseAds
         /// </summary>
         public void PreloadExternalAds()
         {
-            var isSubscribe = _inAppManager.IsSubscribe();
-            if (isSubscribe)
+            if (_inAppManager.IsSubscribe())
             {
                 return;
             }
 
-            var initialized = _externalAdsWrapper.IsInitialized();
-            if (initialized)
+            if (_externalAdsWrapper.IsInitialized())
             {
                 PreloadAd();
             }

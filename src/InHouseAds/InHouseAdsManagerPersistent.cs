@@ -42,8 +42,7 @@ namespace InHouseAds
 
         public bool ShowInHouseAdsIfAppropriate(Func<InHouseAdsPlacement, bool> showInHouseScreenFunction)
         {
-            var isSubscribe = _inappManager.IsSubscribe();
-            if (isSubscribe)
+            if (_inappManager.IsSubscribe())
             {
                 return false;
             }

@@ -68,9 +68,7 @@ namespace SongCatalog
         {
             get
             {
-                GuitarAppMidiEventParser.ParsingResult? currentValue = _parsedJSON;
-
-                if (currentValue != null)
+                if (_parsedJSON != null)
                 {
                     return _parsedJSON.Value;
                 }

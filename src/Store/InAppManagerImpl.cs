@@ -203,8 +203,7 @@ namespace Store
             _controller.InitiatePurchase(product);
 
             var metadata = product.metadata;
-            var inAppData = new InAppData(payment.ProductId, metadata.isoCurrencyCode, (float) metadata.localizedPrice);
-            return inAppData;
+            return new InAppData(payment.ProductId, metadata.isoCurrencyCode, (float) metadata.localizedPrice);
         }
 
         public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
@@ -354,10 +353,7 @@ namespace Store
         {
             var popup = new MNPopup("No internet connection",
                 "Connect to internet and try again.");
-            popup.AddAction("OK", () =>
-            {
-                return;
-            });
+            popup.AddAction("OK", () => { });
             popup.Show();
         }
 

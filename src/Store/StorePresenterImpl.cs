@@ -89,8 +89,7 @@ namespace Store
         /// </summary>
         public void OnBuyButtonClicked()
         {
-            bool isSubscribe = _inappManager.IsSubscribe();
-            if (isSubscribe)
+            if (_inappManager.IsSubscribe())
             {
                 throw new Exception("Buy button should not be visible if subscribed");
             }
@@ -112,8 +111,7 @@ namespace Store
 
         public void OnRestoreButtonClicked()
         {
-            bool isSubscribe = _inappManager.IsSubscribe();
-            if (isSubscribe)
+            if (_inappManager.IsSubscribe())
             {
                 throw new Exception("Restore button should not be visible if subscribed");
             }
@@ -127,8 +125,7 @@ namespace Store
         /// </summary>
         private void RestoreCallback(bool isProcessFinished)
         {
-            bool isSubscribe = _inappManager.IsSubscribe();
-            if (!isSubscribe)
+            if (!_inappManager.IsSubscribe())
             {
                 return;
             }

@@ -93,8 +93,7 @@ namespace BRAROTIA.Ads
 	
 	        MoPubManager.OnRewardedVideoReceivedRewardEvent += delegate(string adUnitId, string label, float amount)
 	        {
-	            string id = adUnitId;
-	            Placement placement = _placementsContainer.GetPlacementWithId(id);
+	            Placement placement = _placementsContainer.GetPlacementWithId(adUnitId);
 	            
 	            if (placement == null)
 	            {

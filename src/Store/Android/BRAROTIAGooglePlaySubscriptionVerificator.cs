@@ -94,8 +94,7 @@ namespace Store.Android {
         /// </summary>
         void VerifySubscriptionEditorRuntime(List<GooglePlaySubInfos> subsInfos, Action<Dictionary<string,bool>> completion)
         {
-            var cor = FakeServerValidation(subsInfos, completion);
-            MonoBehaviour.StartCoroutine(cor);
+            MonoBehaviour.StartCoroutine(FakeServerValidation(subsInfos, completion));
         }
 
         private static IEnumerator FakeServerValidation(List<GooglePlaySubInfos> subsInfos, Action<Dictionary<string,bool>> completion)

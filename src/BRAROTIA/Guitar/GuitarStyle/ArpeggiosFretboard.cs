@@ -186,8 +186,7 @@ namespace BRAROTIA.Guitar.GuitarStyle
         private static int GetNoteNumber(int stringIndex, int fretIndex)
         {
             var emptyChordMidiNumber = ChordsDrawer.midiEmptyRef[stringIndex];
-            var noteToPlay = emptyChordMidiNumber + fretIndex;
-            return noteToPlay;
+            return emptyChordMidiNumber + fretIndex;
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace BRAROTIA.Guitar.GuitarStyle
             // An aspect ratio of 2 or more (2160/1080 = 2.0) uses the 19:9 distance, and 1.444 or
             // less (4:3 = 1.333) uses the 4:3 distance. Anything between, such as 16:9 = 1.778,
             // uses the default.
-            var screenAspectRatio = (float)Screen.width / (float)Screen.height;
+            var screenAspectRatio = (float)Screen.width / Screen.height;
             if (screenAspectRatio >= 2f)
             {
                 return _neckMaxDistance19By9;

@@ -53,9 +53,7 @@ namespace BRAROTIA.Audio.Internal.Android
                 ? new AndroidSamplingSynthUnit(monoBehaviour, preferredNbTracks, audioEngineImpl.GetSamplingSynthUnit())
                 : null;
 
-            var result = new AndroidMusicGamingAudioEngine(audioEngineImpl, multiPlayer, sampler, samplingSynth);
-
-            return result;
+            return new AndroidMusicGamingAudioEngine(audioEngineImpl, multiPlayer, sampler, samplingSynth);
         }
 
         #endregion

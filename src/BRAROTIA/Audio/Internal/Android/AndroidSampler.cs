@@ -108,8 +108,7 @@ namespace BRAROTIA.Audio.Internal.Android
         /// </summary>
         public void Load(SamplerConfiguration configuration, Action<LoadingResult> completion)
         {
-            var loadCo = LoadJob(configuration, completion);
-            _monoBehaviour.StartCoroutine(loadCo);
+            _monoBehaviour.StartCoroutine(LoadJob(configuration, completion));
         }
         
         public void Start(string sampleId)

@@ -15,8 +15,7 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
             // The third argument is passed through unexplained; this factory ignores nbSamples
             // beyond its sign check.
             var samplingSynthUnit = preferredNbTracks > 0 ? new UnityEngineSamplingSynthUnit(monoBehaviour, preferredNbTracks, 6) : null;
-            var engine = new MusicGamingAudioEngineImpl(multiPlayerUnit, samplerUnit, samplingSynthUnit);
-            return engine;
+            return new MusicGamingAudioEngineImpl(multiPlayerUnit, samplerUnit, samplingSynthUnit);
         }        
     }
 }

@@ -197,15 +197,12 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
         {
             foreach(var kvp in _loadedAudioSources)
             {
-                var key = kvp.Key;
-                var value = kvp.Value;
-                
-                if (key != sampleId)
+                if (kvp.Key != sampleId)
                 {
                     continue;
                 }
 
-                return value;
+                return kvp.Value;
             }
             
             throw new ApplicationException("No sample loaded for id: " + sampleId);

@@ -148,10 +148,8 @@ namespace BRAROTIA.Audio.Internal.UnityEngine
                 // Files are expected as three-digit note number plus "_127", e.g. note 60 gives
                 // "060_127"; only the velocity-127 sample is used and loudness comes from volume.
                 var noteName = _currentInstrumentPath + "/" + noteNumber.ToString("D3") + "_127";
-                var res = Resources.Load(noteName) as AudioClip;
-
                 // Returns null for a missing asset, and that null is cached and later played.
-                return res;
+                return Resources.Load(noteName) as AudioClip;
             }
           
             var noteDesc = _currentInstrumentPath + "/" + noteNumber.ToString("D3") + "_127.mp3";
