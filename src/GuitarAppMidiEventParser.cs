@@ -218,8 +218,7 @@ public class GuitarAppMidiEventParser
 
     private static MusicNoteMidiEvent MusicMidiEventFrom(MidiNote midiNote, MidiChordEvent chord)
     {
-        // The track index is always 0 here, the notes track.
-        return new MusicNoteMidiEvent(midiNote, 0, StringIndexFromChord(midiNote.midi, chord.MidiChord));
+        return new MusicNoteMidiEvent(midiNote, notesTrackIndex, StringIndexFromChord(midiNote.midi, chord.MidiChord));
     }
 
     private static ChordNameCorrespondance ChordCorrespondanceFromTrack(MidiTrack track)

@@ -21,7 +21,7 @@ namespace GuitarApplication
 		{
 			// Runs as a coroutine so the loader shown above stays up while the main scene loads
 			// asynchronously.
-			yield return SceneManager.LoadSceneAsync("MainScene");
+			yield return SceneManager.LoadSceneAsync(ApplicationConstant.MainSceneName);
 		}
 	}
 }

@@ -82,8 +82,7 @@ namespace BRAROTIA.Ads
 
 			IEnumerator WaitRoutine()
 			{
-				// Uses a literal 2 rather than Duration; change both together.
-				yield return new WaitForSeconds (2); 
+				yield return new WaitForSeconds (Duration); 
 				if (OnTrigger != null) 
 				{
 					OnTrigger (this);
