@@ -118,10 +118,7 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
 
         public void Seek(float time) {
             _audioSource.time = time;
-            if (_audioSource.isPlaying) { // reschedule end of file from the new position
-                CancelPendingReachedEndOfFileCoroutine();
-                SchedulePendingReachedEndOfFileJob();
-            }
+            RescheduleEndOfFileIfPlaying(); // from the new position
         }
 
         public void SetVolume(float newVolume) {
@@ -134,10 +131,7 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
 
         public void SetSpeed(float newSpeed) {
             _audioSource.pitch = newSpeed;
-            if (_audioSource.isPlaying) { // reschedule end of file at the new speed
-                CancelPendingReachedEndOfFileCoroutine();
-                SchedulePendingReachedEndOfFileJob();
-            }
+            RescheduleEndOfFileIfPlaying(); // at the new speed
         }
 
         public float GetSpeed() {
@@ -162,6 +156,13 @@ namespace BRAROTIA.Audio.Internal.UnityEngine {
             if (_pendingReachedEndOfFileCoroutine != null) {
                 _monoBehaviour.StopCoroutine(_pendingReachedEndOfFileCoroutine);
                 _pendingReachedEndOfFileCoroutine = null;
+            }
+        }
+
+        private void RescheduleEndOfFileIfPlaying() {
+            if (_audioSource.isPlaying) {
+                CancelPendingReachedEndOfFileCoroutine();
+                SchedulePendingReachedEndOfFileJob();
             }
         }
 
